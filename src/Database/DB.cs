@@ -1,0 +1,1114 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Documents;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using System.Windows.Shapes;
+using Community.CsharpSqlite.SQLiteClient;
+using System.Globalization;
+using PCSpeedUp.Misc;
+using PCSpeedUp.Scanners;
+using PCSpeedUp.LogStartupApplicationsServices;
+using System.Collections.ObjectModel;
+
+namespace PCSpeedUp.Database
+{
+    public class DB
+    {
+        #region Variables
+
+        /// <summary>
+        /// A single connection shared by every static member. Every helper does nothing, or returns
+        /// null, while it is null.
+        /// </summary>
+        private static Community.CsharpSqlite.SQLiteDatabase db;
+
+        #endregion
+        #region Plain Functions
+
+        /// <summary>
+        /// Runs once, before the first use of any DB member. It opens the database and builds the
+        /// schema when the Settings table is absent.
+        /// </summary>
+        static DB()
+        {
+            db = new Community.CsharpSqlite.SQLiteDatabase();
+
+            // Check if the database was created
+            string result = DB.ExecuteScalar("SELECT COUNT(*) FROM sqlite_master WHERE type='table' AND name='Settings';");
+
+            // ExecuteScalar returns the count as text, so an empty schema gives "0". A failed
+            // query returns null, which is not "0", so CreateDB is skipped in that case.
+            if (result == "0")
+            {
+                Logger.Instance.LogMessage("The database has no Settings table. Re-creating the tables.", Logger.MessageType.Warning);
+                // Settings is the marker table. If some tables already exist but Settings does
+                // not, their CREATE statements fail and are logged. Each statement runs as a
+                // separate call, so the remaining tables are still created.
+                DB.CreateDB();
+            }
+        }
+
+        /// <summary>
+        /// Convenience overload for commands without parameters.
+        /// </summary>
+        public static void ExecuteNonQuery(string commandText, bool reportException)
+        {
+            DB.ExecuteNonQuery(commandText, null, reportException);
+        }
+
+        /// <summary>
+        /// Runs a command that returns no rows. Errors are logged and never thrown, so callers
+        /// cannot tell whether the command succeeded.
+        /// </summary>
+        public static void ExecuteNonQuery(string commandText, SQLiteParameter[] parameters, bool reportException)
+        {
+            if (db != null)
+            {
+                try
+                {
+                    if (parameters != null)
+                    {
+                        // Parameters are merged into the command text before it runs, so the text
+                        // passed to the library holds the final values.
+                        commandText = Utils.ParseSqlCommand(commandText, parameters);
+                    }
+
+                    db.ExecuteNonQuery(commandText);
+                }
+                catch (Exception ex)
+                {
+                    // When reportException is true the error is also reported, not only written to
+                    // the log.
+                    if (reportException)
+                    {
+                        Logger.Instance.LogAndReportException(ex);
+                    }
+                    else
+                    {
+                        Logger.Instance.LogException(ex);
+                    }
+                }
+            }
+        }
+
+        public static string ExecuteScalar(string commandText, bool reportException)
+        {
+            return DB.ExecuteScalar(commandText, null, reportException);
+        }
+
+        public static string ExecuteScalar(string commandText)
+        {
+            return DB.ExecuteScalar(commandText, null, true);
+        }
+
+        public static string ExecuteScalar(string commandText, SQLiteParameter[] parameters)
+        {
+            return DB.ExecuteScalar(commandText, parameters, true);
+        }
+
+        /// <summary>
+        /// Returns the first value as text. Callers treat null both as "no row" and as "the query
+        /// failed", and create a new row when they get it.
+        /// </summary>
+        public static string ExecuteScalar(string commandText, SQLiteParameter[] parameters, bool reportException)
+        {
+            try
+            {
+                if (parameters != null)
+                {
+                    commandText = Utils.ParseSqlCommand(commandText, parameters);
+                }
+
+                // This call has no null check on db, unlike ExecuteNonQuery and ExecuteReader.
+                return db.ExecuteScalar(commandText);
+            }
+            catch (Exception ex)
+            {
+                if (reportException)
+                {
+                    Logger.Instance.LogAndReportException(ex);
+                }
+                else
+                {
+                    Logger.Instance.LogException(ex);
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Calls the action once per row, in result order, with each row keyed by column name. An
+        /// exception thrown by the action stops the remaining rows and is reported.
+        /// </summary>
+        public static void ExecuteReader(string commandText, Action<Dictionary<string, string>> action)
+        {
+            if (db == null)
+            {
+                return;
+            }
+
+            try
+            {
+                Community.CsharpSqlite.SQLiteResultSet reader = db.ExecuteReader(commandText);
+
+                for (int i = 0; i < reader.RowCount; i++)
+                {
+                    Dictionary<string, string> row = reader.GetRow(i);
+                    action(row);
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.LogAndReportException(ex);
+            }
+        }
+
+        /// <summary>
+        /// Opens a scan row and returns its ID, or -1 if the insert failed. Start is filled by its
+        /// column default, and Status begins at 0.
+        /// </summary>
+        public static long ScanStarted()
+        {
+            // The insert and last_insert_rowid() run in one command, so the ID returned belongs to
+            // this insert.
+            string resultID = DB.ExecuteScalar("INSERT INTO Scans(End, Status) VALUES(NULL, 0); SELECT last_insert_rowid();");
+
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        public static void ScanEnded(long scanID, int status)
+        {
+            // -1 is the failure value from ScanStarted, so no update is attempted for a scan that
+            // was never stored.
+            if (scanID != -1)
+            {
+                // Status is added to the stored value rather than replacing it. Because a scan
+                // starts at 0, a single call gives the final status. Calling it twice sums both
+                // values, for example 0 + 2 + 1 = 3.
+                DB.ExecuteNonQuery("UPDATE Scans SET End=CURRENT_TIMESTAMP, Status=Status+" + status + " WHERE ID=" + scanID + ";", true);
+            }
+        }
+
+        public static string[] GetStartupLocations(int? type)
+        {
+            var resultList = new List<string>();
+
+            // A null type returns every known location. Otherwise only rows with that Type are
+            // returned: 1 for the registry keys and 2 for the folders seeded in CreateDB.
+            DB.ExecuteReader("SELECT * FROM StartupLocations" + (type == null ? "" : " WHERE Type=" + type),
+                (row) =>
+                {
+                    resultList.Add(row["Path"]);
+                });
+
+            return resultList.ToArray();
+
+        }
+
+        // Scan helper methods
+
+        public static long GetApplicationID(ApplicationDetails ad)
+        {
+            // Retrieving Application ID
+            SQLiteParameter[] applicationParameters = new SQLiteParameter[] {
+                            new SQLiteParameter("@CompanyName", ad.CompanyName), 
+                            new SQLiteParameter("@ProductName", ad.ProductName),
+                            new SQLiteParameter("@ProductVersion", ad.ProductVersion),
+                            new SQLiteParameter("@FileLength", ad.FileLength),
+                            new SQLiteParameter("@FileHash", ad.FileHash),
+                            new SQLiteParameter("@FileVersion", ad.FileVersion),
+                            new SQLiteParameter("@FileDescription", ad.FileDescription),
+                            new SQLiteParameter("@Language", ad.Language)
+                        };
+
+            // An application is matched only on FileLength and FileHash. The other details are
+            // stored on first insert and are never updated afterwards.
+            string resultID = DB.ExecuteScalar("SELECT ID FROM Applications WHERE FileLength=@FileLength AND FileHash=@FileHash;", applicationParameters);
+
+            // If the application doesn't exist in the database, insert it.
+            if (resultID == null)
+            {
+                // The same parameter array serves both the lookup and the insert, so the lookup
+                // needs no separate set of values.
+                resultID = DB.ExecuteScalar("INSERT INTO Applications(CompanyName, ProductName, ProductVersion, FileLength, FileHash, FileVersion, FileDescription, Language) VALUES(@CompanyName, @ProductName, @ProductVersion, @FileLength, @FileHash, @FileVersion, @FileDescription, @Language); SELECT last_insert_rowid();", applicationParameters, true);
+            }
+
+            // -1 tells callers that the ID could not be read or created.
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        public static long GetLocationID(LocationDetails ld)
+        {
+            // Retrieving Location ID
+            SQLiteParameter[] locationParameters = new SQLiteParameter[] 
+                        {
+                            new SQLiteParameter("@Path", ld.Path), 
+                            new SQLiteParameter("@Type", (int)ld.Type) 
+                        };
+
+            // A location is identified by Path and Type together. Path is also UNIQUE in the
+            // table, so the same path with a different Type fails to insert and yields -1.
+            string resultID = DB.ExecuteScalar("SELECT ID FROM Locations WHERE Path=@Path AND Type=@Type;", locationParameters);
+
+            // If the location doesn't exist in the database, insert it.
+            if (resultID == null)
+            {
+                resultID = DB.ExecuteScalar("INSERT INTO Locations(Path, Type) VALUES(@Path, @Type); SELECT last_insert_rowid();", locationParameters, true);
+            }
+
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        public static long GetStartupID(StartupDetails sd)
+        {
+            // Retrieving Startup ID
+            SQLiteParameter[] startupParameters = new SQLiteParameter[] 
+                        {
+                            new SQLiteParameter("@ValueName", sd.ValueName), 
+                            new SQLiteParameter("@ValueData", sd.ValueData),
+                            new SQLiteParameter("@ValueType", sd.ValueType)
+                        };
+
+            // A startup entry is matched on all three value fields. Any change in its data or type
+            // produces a new row.
+            string resultID = DB.ExecuteScalar("SELECT ID FROM Startups WHERE ValueName=@ValueName AND ValueData=@ValueData AND ValueType=@ValueType;", startupParameters);
+
+            // If the startup doesn't exist in the database, insert it.
+            if (resultID == null)
+            {
+                resultID = DB.ExecuteScalar("INSERT INTO Startups(ValueName, ValueData, ValueType) VALUES(@ValueName, @ValueData, @ValueType); SELECT last_insert_rowid();", startupParameters, true);
+            }
+
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        /// <summary>
+        /// Returns -1 for an unknown startup and 1 otherwise, even when the update itself failed,
+        /// because errors are only logged.
+        /// </summary>
+        public static int UpdateStartupAction(long startupID, BootApplicationSummary.ActionType action)
+        {
+            if (startupID == -1)
+            {
+                return -1;
+            }
+
+            SQLiteParameter[] startupParameters = new SQLiteParameter[] 
+                        {
+                            new SQLiteParameter("@ID", startupID), 
+                            new SQLiteParameter("@Action", action)
+                        };
+
+            DB.ExecuteNonQuery("UPDATE Startups SET Action=@Action WHERE ID=@ID;", startupParameters, true);
+
+            return 1;
+        }
+
+        public static long GetServiceID(ServiceDetails sd)
+        {
+            // Retrieving Service ID
+            SQLiteParameter[] serviceParameters = new SQLiteParameter[] 
+                        {
+                            new SQLiteParameter("@SubKeyName", sd.SubKeyName), 
+                            new SQLiteParameter("@ImagePath", sd.ImagePath),
+                            new SQLiteParameter("@Type", sd.Type),
+                            new SQLiteParameter("@Start", sd.Start)
+                        };
+
+            // A service is matched on all four fields. A changed Start value creates a new row
+            // instead of updating the old one.
+            string resultID = DB.ExecuteScalar("SELECT ID FROM Services WHERE SubKeyName=@SubKeyName AND ImagePath=@ImagePath AND Type=@Type AND Start=@Start;", serviceParameters);
+
+            // If the service doesn't exist in the database, insert it.
+            if (resultID == null)
+            {
+                resultID = DB.ExecuteScalar("INSERT INTO Services(SubKeyName, ImagePath, Type, Start) VALUES(@SubKeyName, @ImagePath, @Type, @Start); SELECT last_insert_rowid();", serviceParameters, true);
+            }
+
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        /// <summary>
+        /// New sent applications start with Status 0. UpdateSentApplications later moves them to 1.
+        /// </summary>
+        public static long GetSentApplicationID(long IDApplication, string commandLine, bool isService)
+        {
+            // Retrieving Sent Application ID
+            SQLiteParameter[] parameters = new SQLiteParameter[] 
+                        {
+                            new SQLiteParameter("@IDApplication", IDApplication), 
+                            new SQLiteParameter("@CommandLine", commandLine),
+                            new SQLiteParameter("@IsService", isService ? 1 : 0)
+                        };
+
+            string resultID = DB.ExecuteScalar("SELECT ID FROM SentApplications WHERE IDApplication=@IDApplication AND CommandLine=@CommandLine AND IsService=@IsService;", parameters);
+
+            // If the sent application doesn't exist in the database, insert it.
+            if (resultID == null)
+            {
+                resultID = DB.ExecuteScalar("INSERT INTO SentApplications(IDApplication, CommandLine, IsService, Status) VALUES(@IDApplication, @CommandLine, @IsService, 0); SELECT last_insert_rowid();", parameters, true);
+            }
+
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        public static void UpdateSentApplications(StartupAppResult[] results)
+        {
+            for (int i = 0; i < results.Length; i++)
+            {
+                // A DefaultAction of -1 means no action was supplied, so that entry is skipped.
+                // Null entries are skipped as well.
+                if (results[i] != null && results[i].DefaultAction != -1)
+                {
+                    try
+                    {
+                        SQLiteParameter[] startupAppParameters = new SQLiteParameter[] 
+                        {
+                            new SQLiteParameter("@FileHash", results[i].FileHash), 
+                            new SQLiteParameter("@DefaultAction", results[i].DefaultAction)
+                        };
+
+                        // Every application row sharing this hash is updated.
+                        DB.ExecuteNonQuery("UPDATE Applications SET DefaultAction=@DefaultAction WHERE FileHash=@FileHash;", startupAppParameters, true);
+                    }
+                    catch (Exception ex)
+                    {
+                        // One failing entry is logged and does not stop the rest.
+                        Logger.Instance.LogException(ex);
+                    }
+                }
+            }
+
+            // Mark these applications as received
+            DB.ExecuteNonQuery("UPDATE SentApplications SET Status=1 WHERE Status=0;", true);
+
+            return;
+        }
+
+        public static StartupApp[] GetSentApplications(int? status)
+        {
+            var resultList = new List<StartupApp>();
+
+            // A null status returns sent applications in any state. Only rows joined to an
+            // existing application are returned.
+            DB.ExecuteReader("SELECT CommandLine, CompanyName, FileDescription, FileHash, FileLength, FileVersion, IsService, Language, ProductName, ProductVersion FROM SentApplications sa, Applications a WHERE (a.ID = sa.IDApplication)" + (status == null ? "" : " AND (sa.Status=" + status + ")"),
+                (row) =>
+                {
+                    StartupApp sa = new StartupApp();
+
+                    sa.commandLine = row["CommandLine"] == null ? "" : row["CommandLine"];
+                    sa.companyName = row["CompanyName"] == null ? "" : row["CompanyName"];
+                    sa.fileDescription = row["FileDescription"] == null ? "" : row["FileDescription"];
+                    sa.fileHash = row["FileHash"] == null ? "" : row["FileHash"];
+                    sa.fileLength = Convert.ToInt32(row["FileLength"]);
+                    sa.fileVersion = row["FileVersion"] == null ? "" : row["FileVersion"];
+                    // The install path is not stored, so it is always empty.
+                    sa.installPath = "";
+                    sa.isService = Convert.ToBoolean(row["IsService"]);
+                    sa.language = row["Language"] == null ? "" : row["Language"];
+                    sa.productName = row["ProductName"] == null ? "" : row["ProductName"];
+                    sa.productVersion = row["ProductVersion"] == null ? "" : row["ProductVersion"];
+
+                    resultList.Add(sa);
+                });
+
+            return resultList.ToArray();
+        }
+
+        /// <summary>
+        /// Produces one action per problem whose startup entry appears in the most recent scan.
+        /// Problems with no match are left out, so the result can be shorter than the collection.
+        /// </summary>
+        public static StartupAppAction[] GetStartupActions(ObservableCollection<RegistryProblem> collection)
+        {
+            var resultList = new List<StartupAppAction>(collection.Count);
+            
+            foreach (var item in collection)
+            {
+                try
+                {
+                    SQLiteParameter[] parameters = new SQLiteParameter[] 
+                        {
+                            new SQLiteParameter("@Path", item.KeyName), 
+                            new SQLiteParameter("@Data", item.OldValue)
+                        };
+
+                    // The key name is lowercased before it is compared with Locations.Path. "The
+                    // most recent scan" is the one with the greatest Start value.
+                    var fileHash = DB.ExecuteScalar("SELECT a.FileHash FROM applications a, locations l, scanstartupapplications ssua, startups su, scans s WHERE(l.Path = lower(@Path)) AND (su.ValueData = @Data) AND (ssua.IDLocation = l.ID) AND (ssua.IDStartup = su.ID) AND (ssua.IDApplication = a.ID) AND (ssua.IDScan = s.ID) AND (s.Start = (SELECT MAX(Start) FROM scans))", parameters);
+
+                    if (fileHash != null)
+                    {
+                        StartupAppAction item2 = new StartupAppAction();
+
+                        item2.fileHash = fileHash;
+                        // A selected problem maps to action 1, and an unselected one to 0.
+                        item2.action = (sbyte)(item.IsSelected ? 1 : 0);
+                        resultList.Add(item2);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Logger.Instance.LogException(ex);
+                }
+
+            }
+
+            return resultList.ToArray();
+        }
+
+        public static long SaveScanStartupApplication(long scanID, StartupApplication sa)
+        {
+            // An ID of -1 marks a detail whose lookup or insert failed, so the row is not stored.
+            // ApplicationDetails is optional and is stored as NULL when absent.
+            if (sa == null || sa.LocationDetails == null || sa.StartupDetails == null || sa.LocationDetails.ID == -1 || sa.StartupDetails.ID == -1 || (sa.ApplicationDetails != null && sa.ApplicationDetails.ID == -1))
+            {
+                return -1;
+            }
+
+            string resultID = DB.ExecuteScalar("INSERT INTO ScanStartupApplications(IDScan, IDLocation, IDStartup, IDApplication) VALUES(" + scanID + ", " + sa.LocationDetails.ID + ", " + sa.StartupDetails.ID + ", " + (sa.ApplicationDetails == null ? "NULL" : sa.ApplicationDetails.ID.ToString()) + "); SELECT last_insert_rowid();", true);
+
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        public static long SaveScanServiceApplication(long scanID, ServiceApplication sa)
+        {
+            if (sa == null || sa.ServiceDetails == null || sa.ServiceDetails.ID == -1 || (sa.ApplicationDetails != null && sa.ApplicationDetails.ID == -1))
+            {
+                return -1;
+            }
+
+            // This insert reports errors, because that is the default of the overload used.
+            string resultID = DB.ExecuteScalar("INSERT INTO ScanServiceApplications(IDScan, IDService, IDApplication) VALUES(" + scanID + ", " + sa.ServiceDetails.ID + ", " + (sa.ApplicationDetails == null ? "NULL" : sa.ApplicationDetails.ID.ToString()) + "); SELECT last_insert_rowid();");
+
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        // Settings
+        public static string GetSettingValue(string name)
+        {
+            string result = null;
+
+            // A null or empty name returns null without querying.
+            if (!string.IsNullOrEmpty(name))
+            {
+                SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@Name", name)};
+                string value = DB.ExecuteScalar("SELECT Value FROM Settings WHERE Name=@Name;", parameters);
+
+                if (value != null)
+                {
+                    result = value;
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Returns DateTime.MinValue when the setting is missing, empty or unparsable. Only the
+        /// parse failure is reported.
+        /// </summary>
+        public static DateTime GetSettingValueAsDateTime(string name)
+        {
+            string value;
+
+            try
+            {
+                value = GetSettingValue(name);
+
+                if (string.IsNullOrEmpty(value))
+                {
+                    return DateTime.MinValue;
+                }
+
+                // Invariant culture matches the format written by the DateTime overload of
+                // SetSettingValue, so values read back the same on any locale.
+                return DateTime.Parse(value, CultureInfo.InvariantCulture);
+            }
+            catch (Exception ex)
+            {
+                System.Text.StringBuilder sb = new System.Text.StringBuilder();
+
+                sb.AppendFormat("Error GetSettingValueAsDateTime, name=[{0}]; ", name);
+
+                Logger.Instance.LogAndReportException(sb.ToString(), ex);
+            }
+
+            return DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// Inserts the setting if no row has this name, and updates it otherwise. Name is UNIQUE,
+        /// so there is never more than one row per name.
+        /// </summary>
+        public static void SetSettingValue(string name, string value)
+        {
+            SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@Name", name), 
+                                                                new SQLiteParameter("@Value", value) };
+            // The same parameter array holds both Name and Value and serves the lookup and the
+            // write.
+            if (DB.ExecuteScalar("SELECT ID FROM Settings WHERE Name=@Name;", parameters) == null)
+            {
+                DB.ExecuteNonQuery("INSERT INTO Settings(Name, Value) VALUES(@Name, @Value);", parameters, true);
+            }
+            else
+            {
+                DB.ExecuteNonQuery("UPDATE Settings SET Value=@Value WHERE Name=@Name;", parameters, true);
+            }
+        }
+
+        public static void SetSettingValue(string name, DateTime value)
+        {
+            DB.SetSettingValue(name, value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        // RegistryProblems
+        /// <summary>
+        /// Adds problem with specified category.
+        /// </summary>
+        /// <param name="category">RegistryProblems category.</param>
+        /// <param name="registryProblem">RegistryProblems problem.</param>
+        public static void AddRegistryProblem(string category, RegistryProblem registryProblem)
+        {
+            // A missing category or problem is ignored silently.
+            if (string.IsNullOrEmpty(category) || registryProblem == null)
+            {
+                return;
+            }
+
+            SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@Category", category), 
+                                                                new SQLiteParameter("@KeyName", registryProblem.KeyName), 
+                                                                new SQLiteParameter("@ValueName", registryProblem.ValueName), 
+                                                                new SQLiteParameter("@ValueKind", registryProblem.ValueKind.ToString()),
+                                                                new SQLiteParameter("@Value", registryProblem.Value),
+                                                                new SQLiteParameter("@OldValue", registryProblem.OldValue),
+                                                                new SQLiteParameter("@Action", registryProblem.Action.ToString()),
+                                                                new SQLiteParameter("@Description", registryProblem.Description),
+                                                                new SQLiteParameter("@Inserted", App.lastActionStart)
+                                                                };
+
+            // Create new one
+            DB.ExecuteNonQuery("INSERT INTO RegistryProblems(Category, KeyName, ValueName, ValueKind, Value, OldValue, Action, Description, Inserted) " +
+                "VALUES(@Category, @KeyName, @ValueName, @ValueKind, @Value, @OldValue, @Action, @Description, @Inserted);", parameters, true);
+        }
+
+        /// <summary>
+        /// Deletes problem with specified category.
+        /// </summary>
+        /// <param name="category">RegistryProblems category.</param>
+        /// <param name="registryProblem">RegistryProblems problem.</param>
+        public static void DeleteRegistryProblem(string category, RegistryProblem registryProblem, string restorationPoint)
+        {
+            if (string.IsNullOrEmpty(category) || registryProblem == null)
+            {
+                return;
+            }
+
+            // A null restoration point becomes an empty string, which no stored time equals, so
+            // nothing is deleted.
+            SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@Category", category), 
+                                                                new SQLiteParameter("@KeyName", registryProblem.KeyName), 
+                                                                new SQLiteParameter("@ValueName", registryProblem.ValueName),
+                                                                new SQLiteParameter("@RestorationPoint", restorationPoint ?? "") };
+
+            // Inserted is normalised with DATETIME so that it compares with the text of a
+            // restoration point.
+            DB.ExecuteNonQuery("DELETE FROM RegistryProblems WHERE Category=@Category AND KeyName=@KeyName AND ValueName=@ValueName AND DATETIME(Inserted) = @RestorationPoint;", parameters, true);
+        }
+
+        public static void DeleteOldRegistryProblems()
+        {
+            // Rows in the RESTORE category are kept, because they hold the restoration points.
+            DB.ExecuteNonQuery("DELETE FROM RegistryProblems WHERE Category<>'RESTORE';", true);
+        }
+
+        /// <summary>
+        /// A null category matches only rows whose category is an empty string. A null or empty
+        /// inserted value returns every row in the category.
+        /// </summary>
+        public static List<RegistryProblem> LoadRegistryProblems(string category, string inserted)
+        {
+            List<RegistryProblem> result = new List<RegistryProblem>();
+
+            SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@Category", category ?? ""), 
+                                                                new SQLiteParameter("@Inserted", inserted ?? "") };
+
+            string commandText;
+
+            try
+            {
+                // The command text is built here because ExecuteReader accepts no parameters.
+                commandText = Utils.ParseSqlCommand("SELECT * FROM RegistryProblems WHERE Category=@Category" + (string.IsNullOrEmpty(inserted) ? "" : " AND DATETIME(Inserted) = @Inserted"), parameters);
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.LogAndReportException(ex);
+                return result;
+            }
+
+            DB.ExecuteReader(commandText, 
+                (row) => 
+                {
+                    RegistryProblem item = new RegistryProblem();
+
+                    // Enum names are parsed ignoring case, matching the ToString form written by
+                    // AddRegistryProblem. An unknown name throws, which stops loading the
+                    // remaining rows.
+                    item.Action = (RegistryProblem.ActionType)Enum.Parse(typeof(RegistryProblem.ActionType), row["Action"], true);
+                    item.Description = row["Description"];
+                    item.KeyName = row["KeyName"];
+                    item.ValueName = row["ValueName"];
+                    item.ValueKind = (RegistryValueKind)Enum.Parse(typeof(RegistryValueKind), row["ValueKind"], true);
+                    item.Value = row["Value"];
+                    item.OldValue = row["OldValue"];
+
+                    // String kinds stay as text. Other kinds are decoded from their stored text:
+                    // Binary and Unknown from Base64, DWord and QWord from decimal. An empty value
+                    // becomes null.
+                    if (item.ValueKind != RegistryValueKind.String && item.ValueKind != RegistryValueKind.ExpandString && item.ValueKind != RegistryValueKind.MultiString)
+                    {
+                        if (string.IsNullOrEmpty((string)item.Value))
+                        {
+                            item.Value = null;
+                        }
+                        else
+                        {
+                            switch (item.ValueKind)
+                            {
+                                case RegistryValueKind.String:
+                                case RegistryValueKind.ExpandString:
+                                    break;
+                                case RegistryValueKind.Binary:
+                                    item.Value = Convert.FromBase64String((string)item.Value);
+                                    break;
+                                case RegistryValueKind.DWord:
+                                    // For example, a stored "256" becomes the int 256.
+                                    item.Value = Convert.ToInt32((string)item.Value);
+                                    break;
+                                case RegistryValueKind.QWord:
+                                    item.Value = Convert.ToInt64((string)item.Value);
+                                    break;
+                                case RegistryValueKind.Unknown:
+                                    item.Value = Convert.FromBase64String((string)item.Value);
+                                    break;
+                                default:
+                                    break;
+                            }
+                        }
+
+                        if (string.IsNullOrEmpty((string)item.OldValue))
+                        {
+                            item.OldValue = null;
+                        }
+                        else
+                        {
+                            switch (item.ValueKind)
+                            {
+                                case RegistryValueKind.String:
+                                case RegistryValueKind.ExpandString:
+                                    break;
+                                case RegistryValueKind.Binary:
+                                    item.OldValue = Convert.FromBase64String((string)item.OldValue);
+                                    break;
+                                case RegistryValueKind.DWord:
+                                    item.OldValue = Convert.ToInt32((string)item.OldValue);
+                                    break;
+                                case RegistryValueKind.QWord:
+                                    item.OldValue = Convert.ToInt64((string)item.OldValue);
+                                    break;
+                                case RegistryValueKind.Unknown:
+                                    item.OldValue = Convert.FromBase64String((string)item.OldValue);
+                                    break;
+                                default:
+                                    break;
+                            }
+                        }
+                    }
+
+                    result.Add(item);
+
+                });
+
+            return result;
+        }
+
+        public static List<string> LoadRestorationPoints()
+        {
+            List<string> result = new List<string>();
+
+            // One entry is returned per distinct Inserted time, meaning one per restoration point.
+            // The values are the raw stored text.
+            DB.ExecuteReader("SELECT DISTINCT(Inserted) FROM RegistryProblems WHERE Category='RESTORE'",
+                (row) =>
+                {
+                    string restorationPoint = row["Inserted"];
+
+                    result.Add(restorationPoint);
+                });
+
+            return result;
+        }
+
+        // StartupApplications
+        public static long GetBootID(BootDetails bd)
+        {
+            // Retrieving Boot ID
+            SQLiteParameter[] bootParameters = new SQLiteParameter[] {
+                            new SQLiteParameter("@Idle", bd.Idle), 
+                            new SQLiteParameter("@LoginToIdle", bd.LoginToIdle),
+                            new SQLiteParameter("@WinlogonToIdle", bd.WinlogonToIdle),
+                            new SQLiteParameter("@UptimeAtIdle", bd.UptimeAtIdle)
+                        };
+
+            // A boot is matched on all four timings. Idle is UNIQUE, so a boot with the same Idle
+            // but different timings fails to insert and returns -1.
+            string resultID = DB.ExecuteScalar("SELECT ID FROM Boots WHERE Idle=@Idle AND LoginToIdle=@LoginToIdle AND WinlogonToIdle=@WinlogonToIdle AND UptimeAtIdle=@UptimeAtIdle;", bootParameters);
+
+            // If the boot doesn't exist in the database, insert it.
+            if (resultID == null)
+            {
+                resultID = DB.ExecuteScalar("INSERT INTO Boots(Idle, LoginToIdle, WinlogonToIdle, UptimeAtIdle) VALUES(@Idle, @LoginToIdle, @WinlogonToIdle, @UptimeAtIdle); SELECT last_insert_rowid();", bootParameters, true);
+            }
+
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        public static long SaveBootApplication(BootApplicationDetails bad)
+        {
+            // -1 for IDBoot marks a boot that could not be stored.
+            if (bad == null || bad.IDBoot == -1)
+            {
+                return -1;
+            }
+
+            // Saving Boot Application
+            SQLiteParameter[] bootApplicationParameters = new SQLiteParameter[] {
+                            new SQLiteParameter("@IDBoot", bad.IDBoot), 
+                            new SQLiteParameter("@ProcessId", bad.ProcessId),
+                            new SQLiteParameter("@ParentProcessId", bad.ParentProcessId),
+                            new SQLiteParameter("@Name", bad.Name),
+                            new SQLiteParameter("@CommandLine", bad.CommandLine),
+                            new SQLiteParameter("@CreationDate", bad.CreationDate),
+                            new SQLiteParameter("@LoadTime", bad.LoadTime),
+                            new SQLiteParameter("@TotalProcessorTime", bad.TotalProcessorTime),
+                            new SQLiteParameter("@TotalTransferCount", bad.TotalTransferCount),
+                            new SQLiteParameter("@PeakVirtualMemory", bad.PeakVirtualMemory)
+                        };
+
+            string resultID = DB.ExecuteScalar("INSERT INTO BootApplications(IDBoot, ProcessId, ParentProcessId, Name, CommandLine, CreationDate, LoadTime, TotalProcessorTime, TotalTransferCount, PeakVirtualMemory) VALUES(@IDBoot, @ProcessId, @ParentProcessId, @Name, @CommandLine, @CreationDate, @LoadTime, @TotalProcessorTime, @TotalTransferCount, @PeakVirtualMemory); SELECT last_insert_rowid();", bootApplicationParameters, true);
+
+            if (resultID != null)
+            {
+                return Convert.ToInt64(resultID);
+            }
+
+            return -1;
+        }
+
+        public static BootApplicationSummary[] GetBootApplicationsSummary()
+        {
+            var resultList = new List<BootApplicationSummary>();
+
+            // Total list
+            DB.ExecuteReader("SELECT DISTINCT s.ID, ValueName, Path, ValueData, ValueType, Action, q.* FROM Startups s LEFT OUTER JOIN ScanStartupApplications ssa ON (s.ID = ssa.IDStartup) LEFT OUTER JOIN Locations l ON (ssa.IDLocation = l.ID) LEFT OUTER JOIN (SELECT CommandLine, AVG(LoadTime) AS AvgLoadingTime, AVG(TotalProcessorTime) AS AvgTotalProcessorTime, AVG(TotalTransferCount) AS AvgTotalTransferCount, AVG(PeakVirtualMemory) AS AvgPeakVirtualMemory FROM BootApplications GROUP BY CommandLine) q ON q.CommandLine = ValueData"
+                , (row) =>
+                {
+                    BootApplicationSummary app = new BootApplicationSummary();
+
+                    app.ID = row["ID"] == null ? -1 : Convert.ToInt64(row["ID"]);
+                    app.Name = row["ValueName"] == null ? "" : row["ValueName"];
+                    app.Path = row["Path"] == null ? "" : row["Path"];
+                    app.Value = row["ValueData"] == null ? "" : row["ValueData"];
+                    app.Type = row["ValueType"] == null ? "" : row["ValueType"];
+                    // A startup with no recorded action is shown as Running.
+                    app.Action = row["Action"] == null ? BootApplicationSummary.ActionType.Running : (BootApplicationSummary.ActionType)Enum.ToObject(typeof(BootApplicationSummary.ActionType), Convert.ToInt64(row["Action"]));
+                    // -1 marks an entry with no matching boot process, so it has no averages.
+                    app.AverageLoadingTime = row["AvgLoadingTime"] == null ? -1 : Convert.ToDouble(row["AvgLoadingTime"]);
+                    app.AverageTotalProcessorTime = row["AvgTotalProcessorTime"] == null ? -1 : Convert.ToDouble(row["AvgTotalProcessorTime"]);
+                    app.AverageTotalTransferCount = row["AvgTotalTransferCount"] == null ? -1 : Convert.ToDouble(row["AvgTotalTransferCount"]);
+                    app.AveragePeakVirtualMemory = row["AvgPeakVirtualMemory"] == null ? -1 : Convert.ToDouble(row["AvgPeakVirtualMemory"]);
+
+                    resultList.Add(app);
+                });
+
+            return resultList.ToArray();
+        }
+
+
+        public static BootDetails GetLastBootDetails()
+        {
+            BootDetails bd = null;
+
+            // Selects the boot with the latest Idle time. Idle is UNIQUE, so at most one row is
+            // returned. The method returns null when no boot has been stored.
+            DB.ExecuteReader("SELECT * FROM Boots WHERE Idle = (SELECT MAX(Idle) FROM Boots)"
+                , (row) =>
+                {
+                    bd = new BootDetails();
+
+                    bd.ID = row["ID"] == null ? -1 : Convert.ToInt64(row["ID"]);
+                    bd.Idle = row["Idle"] == null ? DateTime.MinValue : Convert.ToDateTime(row["Idle"]);
+                    bd.LoginToIdle = row["LoginToIdle"] == null ? -1 : Convert.ToDouble(row["LoginToIdle"]);
+                    bd.WinlogonToIdle = row["WinlogonToIdle"] == null ? -1 : Convert.ToDouble(row["WinlogonToIdle"]);
+                    bd.UptimeAtIdle = row["UptimeAtIdle"] == null ? -1 : Convert.ToDouble(row["UptimeAtIdle"]);
+                });
+
+            return bd;
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Builds every table and seeds the startup locations. Each statement runs separately, so
+        /// one failure does not stop the later ones.
+        /// </summary>
+        private static void CreateDB()
+        {
+            string sql = @"CREATE TABLE [Applications] (
+                            [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                            [CompanyName] TEXT  NULL,
+                            [ProductName] TEXT  NULL,
+                            [ProductVersion] TEXT  NULL,
+                            [FileLength] INTEGER  NOT NULL,
+                            [FileHash] TEXT  NOT NULL,
+                            [FileVersion] TEXT  NULL,
+                            [FileDescription] TEXT  NULL,
+                            [Language] TEXT  NULL,
+                            [DefaultAction] INTEGER  NULL
+                            )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [ApplicationsActions] (
+                        [FileHash] TEXT  NOT NULL,
+                        [Action] INTEGER  NOT NULL,
+                        [Count] INTEGER  NOT NULL,
+                        PRIMARY KEY ([FileHash],[Action])
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [BootApplications] (
+                        [ID] INTEGER  NOT NULL
+                    PRIMARY KEY AUTOINCREMENT,
+                        [IDBoot] INTEGER  NOT NULL,
+                        [ProcessId] INTEGER  NOT NULL,
+                        [ParentProcessId] INTEGER  NOT NULL,
+                        [Name] TEXT  NOT NULL,
+                        [CommandLine] TEXT  NULL,
+                        [CreationDate] TIMESTAMP  NULL,
+                        [LoadTime] REAL  NULL,
+                        [TotalProcessorTime] REAL  NULL,
+                        [TotalTransferCount] REAL  NULL,
+                        [PeakVirtualMemory] REAL  NULL,
+                        FOREIGN KEY(IDBoot) REFERENCES Boots(ID)
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [Boots] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [Idle] TIMESTAMP  UNIQUE NOT NULL,
+                        [LoginToIdle] REAL  NOT NULL,
+                        [WinlogonToIdle] REAL  NOT NULL,
+                        [UptimeAtIdle] REAL  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [Locations] (
+                        [ID] INTEGER  NOT NULL
+                    PRIMARY KEY AUTOINCREMENT,
+                        [Path] TEXT  UNIQUE NOT NULL,
+                        [Type] INTEGER  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [RegistryProblems] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [Category] TEXT  NOT NULL,
+                        [KeyName] TEXT  NOT NULL,
+                        [ValueName] TEXT  NOT NULL,
+                        [ValueKind] TEXT  NOT NULL,
+                        [Value] TEXT  NULL,
+                        [OldValue] TEXT  NULL,
+                        [Action] TEXT  NOT NULL,
+                        [Description] TEXT  NOT NULL,
+                        [Inserted] TIMESTAMP  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            // IDApplication is part of the key but may be NULL. In SQLite, NULL key values do not
+            // collide with each other.
+            sql = @"CREATE TABLE [ScanServiceApplications] (
+                        [IDScan] INTEGER  NOT NULL,
+                        [IDService] INTEGER  NOT NULL,
+                        [IDApplication] INTEGER  NULL,
+                        PRIMARY KEY ([IDScan],[IDService],[IDApplication]),
+                    FOREIGN KEY(IDScan) REFERENCES Scans(ID)
+                    FOREIGN KEY(IDService) REFERENCES Services(ID)
+                    FOREIGN KEY(IDApplication) REFERENCES Applications(ID)
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [ScanStartupApplications] (
+                        [IDScan] INTEGER  NOT NULL,
+                        [IDLocation] INTEGER  NOT NULL,
+                        [IDStartup] INTEGER  NOT NULL,
+                        [IDApplication] INTEGER  NULL,
+                        PRIMARY KEY ([IDScan],[IDLocation],[IDStartup],[IDApplication]),
+                        FOREIGN KEY(IDScan) REFERENCES Scans(ID),
+                        FOREIGN KEY(IDLocation) REFERENCES Locations(ID),
+                        FOREIGN KEY(IDStartup) REFERENCES Startups(ID),
+                        FOREIGN KEY(IDApplication) REFERENCES Applications(ID)
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [Scans] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [Start] TIMESTAMP DEFAULT CURRENT_TIMESTAMP NOT NULL,
+                        [End] TIMESTAMP  NULL,
+                        [Status] INTEGER  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [SentApplications] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [IDApplication] INTEGER  NOT NULL,
+                        [CommandLine] TEXT  NULL,
+                        [IsService] BOOLEAN  NOT NULL,
+                        [Status] INTEGER  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [Services] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [SubKeyName] TEXT  NOT NULL,
+                        [ImagePath] TEXT  NOT NULL,
+                        [Type] INTEGER  NOT NULL,
+                        [Start] INTEGER  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [Settings] (
+                        [ID] INTEGER  NOT NULL
+                    PRIMARY KEY AUTOINCREMENT,
+                        [Name] TEXT  UNIQUE NOT NULL,
+                        [Value] TEXT  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [StartupLocations] (
+                        [ID] INTEGER  NOT NULL
+                    PRIMARY KEY AUTOINCREMENT,
+                        [Path] TEXT  UNIQUE NOT NULL,
+                        [Type] INTEGER  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [Startups] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [ValueName] TEXT  NOT NULL,
+                        [ValueData] TEXT  NOT NULL,
+                        [ValueType] TEXT  NOT NULL,
+                        [Action] INTEGER  NULL,
+                        [DefaultAction] INTEGER  NULL,
+                        [UseDefaultAction] BOOLEAN  NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            // The IDs are fixed. Registry keys use Type 1 and folder paths use Type 2. The folder
+            // paths keep their environment variables unexpanded.
+            sql = @"INSERT INTO [StartupLocations] SELECT 1, 'HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\RunServicesOnce' AS Path, 1 AS Type
+UNION SELECT 2, 'HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\RunServicesOnce' AS Path, 1 AS Type
+UNION SELECT 3, 'HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\RunServices' AS Path, 1 AS Type
+UNION SELECT 4, 'HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\RunServices' AS Path, 1 AS Type
+UNION SELECT 5, 'HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnce' AS Path, 1 AS Type
+UNION SELECT 6, 'HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\RunOnce' AS Path, 1 AS Type
+UNION SELECT 7, 'HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnce\Setup' AS Path, 1 AS Type
+UNION SELECT 8, 'HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\RunOnce\Setup' AS Path, 1 AS Type
+UNION SELECT 9, 'HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Run' AS Path, 1 AS Type
+UNION SELECT 10, 'HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Run' AS Path, 1 AS Type
+UNION SELECT 11, 'HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\RunOnceEx' AS Path, 1 AS Type
+UNION SELECT 12, 'HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\RunOnceEx' AS Path, 1 AS Type
+UNION SELECT 13, 'HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\RunEx' AS Path, 1 AS Type
+UNION SELECT 14, 'HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\RunEx' AS Path, 1 AS Type
+UNION SELECT 15, 'HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\RunOnce' AS Path, 1 AS Type
+UNION SELECT 16, 'HKEY_CURRENT_USER\Software\Wow6432Node\Microsoft\Windows\CurrentVersion\RunOnce' AS Path, 1 AS Type
+UNION SELECT 17, 'HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\RunOnce\Setup' AS Path, 1 AS Type
+UNION SELECT 18, 'HKEY_CURRENT_USER\Software\Wow6432Node\Microsoft\Windows\CurrentVersion\RunOnce\Setup' AS Path, 1 AS Type
+UNION SELECT 19, 'HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Run' AS Path, 1 AS Type
+UNION SELECT 20, 'HKEY_CURRENT_USER\Software\Wow6432Node\Microsoft\Windows\CurrentVersion\Run' AS Path, 1 AS Type
+UNION SELECT 21, 'HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\RunOnceEx' AS Path, 1 AS Type
+UNION SELECT 22, 'HKEY_CURRENT_USER\Software\Wow6432Node\Microsoft\Windows\CurrentVersion\RunOnceEx' AS Path, 1 AS Type
+UNION SELECT 23, 'HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\RunEx' AS Path, 1 AS Type
+UNION SELECT 24, 'HKEY_CURRENT_USER\Software\Wow6432Node\Microsoft\Windows\CurrentVersion\RunEx' AS Path, 1 AS Type
+UNION SELECT 25, 'HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Policies\Explorer\Run' AS Path, 1 AS Type
+UNION SELECT 26, 'HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Policies\Explorer\Run' AS Path, 1 AS Type
+UNION SELECT 27, 'HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Policies\Explorer\Run' AS Path, 1 AS Type
+UNION SELECT 28, 'HKEY_CURRENT_USER\Software\Wow6432Node\Microsoft\Windows\CurrentVersion\Policies\Explorer\Run' AS Path, 1 AS Type
+UNION SELECT 100, '%ALLUSERSPROFILE%\Start Menu\Programs\Startup' AS Path, 2 AS Type
+UNION SELECT 101, '%USERPROFILE%\Start Menu\Programs\Startup' AS Path, 2 AS Type";
+            DB.ExecuteNonQuery(sql, true);
+        }
+    }
+}

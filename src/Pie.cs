@@ -1,0 +1,111 @@
+using System;
+using System.Windows;
+using System.Windows.Shapes;
+using System.Windows.Media;
+using System.Windows.Controls;
+
+namespace PCSpeedUp
+{
+    internal class Pie : Shape
+    {
+        public static readonly DependencyProperty RadiusProperty = 
+                                DependencyProperty.Register("RadiusProperty",
+                                             typeof (double), typeof(Pie),
+                                             new PropertyMetadata(0.0, RadiusProperty_Changed));
+        /// <summary>
+        /// Every geometry property only invalidates measure, which makes the shape lay itself out
+        /// again and draw with the new value.
+        /// </summary>
+        private static void RadiusProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((FrameworkElement)d).InvalidateMeasure();
+        }
+        public double Radius
+        {
+            set { SetValue(RadiusProperty, value); }
+            get { return (double)GetValue(RadiusProperty); }
+        }
+
+        public static readonly DependencyProperty StartAngleProperty =
+                                DependencyProperty.Register("StartAngleProperty",
+                                             typeof(double), typeof(Pie),
+                                             new PropertyMetadata(0.0, StartAngleProperty_Changed));
+        private static void StartAngleProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((FrameworkElement)d).InvalidateMeasure();
+        }
+        public double StartAngle
+        {
+            set { SetValue(StartAngleProperty, value); }
+            get { return (double)GetValue(StartAngleProperty); }
+        }
+
+        public static readonly DependencyProperty WedgeAngleProperty =
+                                DependencyProperty.Register("WedgeAngleProperty",
+                                             typeof(double), typeof(Pie),
+                                             new PropertyMetadata(0.0, WedgeAngleProperty_Changed));
+        private static void WedgeAngleProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((FrameworkElement)d).InvalidateMeasure();
+        }
+        public double WedgeAngle
+        {
+            set { SetValue(WedgeAngleProperty, value); }
+            get { return (double)GetValue(WedgeAngleProperty); }
+        }
+
+        public static readonly DependencyProperty CenterProperty =
+                                DependencyProperty.Register("CenterProperty",
+                                             typeof(Point), typeof(Pie),
+                                             new PropertyMetadata(new Point(0,0), CenterProperty_Changed));
+        private static void CenterProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((FrameworkElement)d).InvalidateMeasure();
+        }
+        public Point Center
+        {
+            set { SetValue(CenterProperty, value); }
+            get { return (Point)GetValue(CenterProperty); }
+        }
+
+
+
+
+        /// <summary>
+        /// Angles are in degrees measured clockwise from 12 o'clock: subtracting 90 moves 0 to the
+        /// top, and screen y grows downward. For example, angle 90 with radius 10 gives (10, 0),
+        /// which lies to the right of the origin.
+        /// </summary>
+        public static Point GetPoint(double angle, double radius)
+        {
+            // The result is relative to the origin and not to Center, so callers have to add their
+            // own offset.
+            double rad = (angle - 90) * Math.PI / 180;
+            double x = radius * Math.Cos(rad);
+            double y = radius * Math.Sin(rad);
+            return new Point(x, y);
+        }
+
+        protected Geometry DefiningGeometry
+        {
+            get
+            {
+                Geometry geometry = null;
+                // A full circle cannot be drawn as a single arc, so 360 is handled as an ellipse.
+                // Only the exact value 360 matches; every other angle yields null, so no geometry
+                // is produced.
+                if (WedgeAngle == 360)
+                {
+                    geometry = new EllipseGeometry
+                    {
+                        Center = Center,
+                        RadiusX = Radius,
+                        RadiusY = Radius
+                    };
+                }
+                return geometry;
+            }
+        }
+    }
+
+}

@@ -1,0 +1,100 @@
+using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+
+using PCSpeedUp.Misc;
+using PCSpeedUp.Resources;
+
+namespace PCSpeedUp.Scanners
+{
+    public class AppPathsScanner : ScannerBase
+    {
+        private ObservableCollection<RegistryProblem> _collection;
+        BackgroundWorker _worker;
+        DoWorkEventArgs _dwea;
+
+        private string keyName = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\App Paths";
+
+        public AppPathsScanner(BackgroundWorker worker, DoWorkEventArgs dwea, ObservableCollection<RegistryProblem> collection)
+        {
+            _worker = worker;
+            _dwea = dwea;
+            _collection = collection;
+        }
+
+        public int GetTotalItems()
+        {
+            return RegistryHelper.GetSubKeyCount(keyName);
+        }
+
+        public void Scan(ref int currentItem, int totalItems)
+        {
+            try
+            {
+                if (_dwea.Cancel)
+                    return;
+
+                var subKeyNames = RegistryHelper.GetSubKeyNames(keyName);
+
+                foreach (string key in subKeyNames)
+                {
+                    try
+                    {
+                        if (_worker.CancellationPending)
+                        {
+                            _dwea.Cancel = true;
+                            break;
+                        }
+
+                        string fullKeyName = keyName + @"\" + key;
+
+                        int subKeyCount = RegistryHelper.GetSubKeyCount(fullKeyName);
+                        int valueCount = RegistryHelper.GetValueCount(fullKeyName);
+
+                        if (subKeyCount == 0)
+                        {
+                            if (valueCount == 0)
+                            {
+                                ProblemsHelper.AddRegistryProblem(
+                                    _collection,
+                                    "SYSTEM",
+                                    Strings.InvalidRegKey,
+                                    fullKeyName,
+                                    "",
+                                    RegistryValueKind.Unknown,
+                                    null,
+                                    null,
+                                    RegistryProblem.ActionType.DeleteKey);
+                            }
+                            else if (valueCount == 1)
+                            {
+                                object valueData = null;
+                                RegistryValueKind valueType = RegistryValueKind.Unknown;
+                                if (RegistryHelper.GetValueAndKind(fullKeyName, "", RegistryValueOptions.DoNotExpandEnvironmentNames, out valueData, out valueType))
+                                {
+                                    if (!string.IsNullOrEmpty((string)valueData) && Utils.FileExists((string)valueData) == false)
+                                    {
+                                        ProblemsHelper.AddRegistryProblem(_collection, "SYSTEM", Strings.InvalidFile,
+                                            fullKeyName, "", valueType, null, valueData, RegistryProblem.ActionType.DeleteValue);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Instance.LogException(ex);
+                    }
+                    finally
+                    {
+                        _worker.ReportProgress((++currentItem) * 100 / totalItems);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Instance.LogAndReportException(ex);
+            }
+        }
+    }
+}
