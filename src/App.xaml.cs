@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Messaging;
 using PCSpeedUp.Misc;
-using System.Windows.Browser;
 using PCSpeedUp.Database;
 
 namespace PCSpeedUp

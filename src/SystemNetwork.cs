@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using PCSpeedUp.Data;
 using System.Linq;
 using System.ComponentModel;
 using System.Collections.Generic;

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Controls;
 using PCSpeedUp.Database;
 using PCSpeedUp.Misc;
-using PCSpeedUp.PCSUpdater;
 using PCSpeedUp.Properties;
 using PCSpeedUp.Resources;
 using PCSpeedUp.Scanners;

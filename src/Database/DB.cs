@@ -6,7 +6,6 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using Community.CsharpSqlite.SQLiteClient;
 using System.Globalization;
 using PCSpeedUp.Misc;
 using PCSpeedUp.Scanners;

@@ -7,7 +7,6 @@ using System.Threading;
 using System.IO;
 using PCSpeedUp.Resources;
 using PCSpeedUp.Misc;
-using System.Windows.Browser;
 
 namespace PCSpeedUp.Forms
 {

@@ -1,6 +1,5 @@
 using System;
 using Microsoft.Win32;
-using PCSpeedUp.PCSpeedUpSvcReference;
 
 namespace PCSpeedUp.Misc
 {

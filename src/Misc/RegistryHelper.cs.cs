@@ -1,7 +1,6 @@
 using System;
 using System.Text;
 using PCSpeedUp.Scanners;
-using PCSpeedUp.Service.Misc;
 using PCSpeedUp.Resources;
 
 namespace PCSpeedUp.Misc

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using PCSpeedUp.Common;
 using PCSpeedUp.Database;
 using PCSpeedUp.Misc;
 using PCSpeedUp.Resources;

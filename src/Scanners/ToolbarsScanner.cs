@@ -1,10 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using PCSpeedUp.Common;
 using PCSpeedUp.Database;
 using PCSpeedUp.Misc;
-using File = PCSpeedUp.Misc.File;
 
 namespace PCSpeedUp.Scanners
 {
