@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Net;
 using System.Reflection;
@@ -6,6 +7,7 @@ using System.Windows;
 using System.Windows.Messaging;
 using PCSpeedUp.Misc;
 using PCSpeedUp.Database;
+using Environment = System.Environment;
 
 namespace PCSpeedUp
 {
@@ -25,7 +27,22 @@ namespace PCSpeedUp
         public static Object LogExceptionLock = new Object();
         public static Object WebserviceLock = new Object();
         public static int LoadedMainWind = 0;
-
+        public static new MainWindow MainWindow;
+        public static ObservableCollection<JunkFileProblem> JunkFilesCollection = new ObservableCollection<JunkFileProblem>();
+        public static SynchronisedObservableCollection<DiskFragmentationProblem> FragmentedDisksCollection = new SynchronisedObservableCollection<DiskFragmentationProblem>();
+        public static SynchronisedObservableCollection<ServiceProblem> ServicesProblemCollection = new SynchronisedObservableCollection<ServiceProblem>();
+        public static ObservableCollection<RegistryProblem> SystemNetworkCollection = new ObservableCollection<RegistryProblem>();
+        public static ObservableCollection<BrowserExtensionProblem> ToolbarsAddonsCollection = new ObservableCollection<BrowserExtensionProblem>();
+        public static ObservableCollection<BackgroundApplication> BackgroundApplicationsCollection = new ObservableCollection<BackgroundApplication>();
+        public static bool DiskDefragScanned, JunkFilesScanned, SystemNetworkScanned, UsbCacheScanned, UnnecessaryServicesScanned, BackgroundApplicationsScanned, SystemStartupScanned, InfectionScanned, ToolbarsScanned;
+        // Nothing turns these features off: each screen starts enabled.
+        public static bool IsBackgroundEnabled = true, IsToolbarsEnabled = true, IsUSBCacheEnabled = true;
+        public static bool HighLevel, IsWOTDetected, OptimizedStarted, OptimizedFinished, ServiceAnsweredChecker, chbx_chrome_cache, chbx_ff_cache;
+        public static bool ShowUSBCache = true;
+        public static DateTime FirstRun = DateTime.UtcNow;
+        public static string GoogleSite = "";
+        public static string Language = "en";
+        public static WindowsVersion winVersion = WindowsVersion.Unknown;
 
 
         private static string _version = "";
@@ -55,7 +72,7 @@ namespace PCSpeedUp
 
         public App()
         {
-            this.UnhandledException += this.Application_UnhandledException;
+            this.DispatcherUnhandledException += (s, e) => { ApplicationUnhandledExceptionEventArgs a = new ApplicationUnhandledExceptionEventArgs(e.Exception, false); this.Application_UnhandledException(s, a); e.Handled = a.Handled; };
             this.Startup += this.Application_Startup;
             this.Exit += this.Application_Exit;
 
@@ -123,7 +140,7 @@ namespace PCSpeedUp
                     Application.Current.MainWindow.Height = 503;
                     return true;
                 }
-                catch (ArgumentOutOfRangeException) { MessageBox.Show("Your current screen resolution is lower than the minimum supported resolution."); }
+                catch (ArgumentOutOfRangeException) { System.Windows.MessageBox.Show("Your current screen resolution is lower than the minimum supported resolution."); }
             }
             // This is reached only when both sizes were rejected, after the user has been told the
             // resolution is too low.
@@ -132,6 +149,9 @@ namespace PCSpeedUp
 
         private void Application_Startup(object sender, StartupEventArgs e)
         {
+            // The window that stands for the out-of-browser window; the root visual is its content.
+            Application.Current.MainWindow = new Window { WindowStyle = WindowStyle.None, ResizeMode = ResizeMode.NoResize, WindowStartupLocation = WindowStartupLocation.CenterScreen };
+
             // Without a usable window size, startup stops before any UI, ID or logging work is
             // done.
             if (!SetApplicationWindowSize())
@@ -140,7 +160,8 @@ namespace PCSpeedUp
                 return;
             }
 
-            Application.Current.RootVisual = new UserControlContainer();
+            RootVisual = new UserControlContainer();
+            Application.Current.MainWindow.Show();
 
             ((UserControlContainer)RootVisual).SwitchControl(new SplashScreen());
 
@@ -169,6 +190,12 @@ namespace PCSpeedUp
             // Deferring the main initialization through the dispatcher lets the splash screen be
             // shown before the slower service and registry work below runs on the UI thread.
             RootVisual.Dispatcher.BeginInvoke(new Action(this.InitializeMainWindow));
+        }
+
+        private UIElement RootVisual
+        {
+            get { return (UIElement)Application.Current.MainWindow.Content; }
+            set { Application.Current.MainWindow.Content = value; }
         }
 
         public static string MyDocsPath;
@@ -202,7 +229,7 @@ namespace PCSpeedUp
 
             if (!PCSpeedUpSvcProxy.Instance.Connect())
             {
-                MessageBox.Show("Could not connect to the PCSUService.exe service. Please make sure that the service is running or contact our support to help you with this operation.", "ERROR", MessageBoxButton.OK);
+                System.Windows.MessageBox.Show("Could not connect to the PCSUService.exe service. Please make sure that the service is running or contact our support to help you with this operation.", "ERROR", MessageBoxButton.OK);
                 Application.Current.MainWindow.Close();
                 return;
             }
@@ -248,7 +275,13 @@ namespace PCSpeedUp
 
             App.IsRegistered = ProgramSettings.IsRegistered();
 
-            ((UserControlContainer)RootVisual).SwitchControl(new MainWindow());
+            FirstRun = DB.GetSettingValueAsDateTime("FirstRun");
+            if (FirstRun == DateTime.MinValue)
+                DB.SetSettingValue("FirstRun", FirstRun = DateTime.UtcNow);
+            ShowUSBCache = DB.GetSettingValue("ShowUSBCache") != bool.FalseString;
+
+            MainWindow = new MainWindow();
+            ((UserControlContainer)RootVisual).SwitchControl(MainWindow);
         }
 
         private void Application_Exit(object sender, EventArgs e)
@@ -261,7 +294,7 @@ namespace PCSpeedUp
             // The message, the report and the close all run before the exception is marked
             // handled, so the user sees details even though the runtime does not treat the error
             // as fatal.
-            MessageBox.Show(String.Format("An unhandled exception has been caught. This usually means there is a serious problem on your computer. Please make a screenshot of this error and send it to our support team.\n\nThank you.\n\n\nException Details:\n{0}\n\nStackTrace:\n{1}", e.ExceptionObject.Message, e.ExceptionObject.StackTrace), "ERROR", MessageBoxButton.OK);
+            System.Windows.MessageBox.Show(String.Format("An unhandled exception has been caught. This usually means there is a serious problem on your computer. Please make a screenshot of this error and send it to our support team.\n\nThank you.\n\n\nException Details:\n{0}\n\nStackTrace:\n{1}", e.ExceptionObject.Message, e.ExceptionObject.StackTrace), "ERROR", MessageBoxButton.OK);
             Logger.Instance.LogAndReportException(e.ExceptionObject);
             Application.Current.MainWindow.Close();
             // Marking the exception handled suppresses the runtime's default handling. Shutdown is

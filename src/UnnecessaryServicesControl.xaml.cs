@@ -15,7 +15,7 @@ namespace PCSpeedUp
     {
         public List<ServiceProblem> testCollections;
         public Dictionary<ServiceCategory, List<ServiceProblem>> dictServiceProblems;
-        public List<WizardQuery> ListOfQuestions;
+        public List<WizardQuery> ListOfQuestions = new List<WizardQuery>();
         public List<ServiceProblem> answeredServicesCollection;
 
         /// <summary>

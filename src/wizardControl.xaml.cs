@@ -242,7 +242,8 @@ namespace PCSpeedUp
                 if (currentType == WindowType.Optimized)
                 {
                     App.MainWindow.GenerateQuestionsForServices();
-                    if (App.MainWindow.ListOfQuestions.Count > 0)
+                    testQuestion = App.MainWindow.ListOfQuestions;
+                    if (testQuestion.Count > 0)
                     {
                         App.OptimizedStarted = true;
                         DB.SetSettingValue("OptimizedStarted", "True");
