@@ -16,7 +16,7 @@ namespace PCSpeedUp
 {
     public partial class ChartBox : UserControl
     {
-        static public DependencyProperty ChartWidthValueProperty = DependencyProperty.Register("ChartWidthValue", typeof(int), typeof(ChartBox), new PropertyMetadata(null));
+        static public DependencyProperty ChartWidthValueProperty = DependencyProperty.Register("ChartWidthValue", typeof(int), typeof(ChartBox), new PropertyMetadata(0));
         private List<BootGraph> CoordinateData;
 
         private ObservableCollection<BootGraph> usbCoolection;

@@ -14,6 +14,8 @@ namespace PCSpeedUp
 {
     public partial class InfectionControl : ChildWindow
     {
+        private Storyboard ShowRedLine { get { return (Storyboard)Resources["ShowRedLine"]; } }
+
         /// <summary>
         /// Ctor.
         /// </summary>

@@ -86,14 +86,14 @@ namespace PCSpeedUp
             return new Point(x, y);
         }
 
-        protected Geometry DefiningGeometry
+        protected override Geometry DefiningGeometry
         {
             get
             {
                 Geometry geometry = null;
                 // A full circle cannot be drawn as a single arc, so 360 is handled as an ellipse.
-                // Only the exact value 360 matches; every other angle yields null, so no geometry
-                // is produced.
+                // Any other angle is a wedge: from the centre out to the start angle, along the
+                // arc to the end angle, and back.
                 if (WedgeAngle == 360)
                 {
                     geometry = new EllipseGeometry
@@ -102,6 +102,15 @@ namespace PCSpeedUp
                         RadiusX = Radius,
                         RadiusY = Radius
                     };
+                }
+                else
+                {
+                    Point start = GetPoint(StartAngle, Radius);
+                    Point end = GetPoint(StartAngle + WedgeAngle, Radius);
+                    PathFigure figure = new PathFigure { StartPoint = Center, IsClosed = true };
+                    figure.Segments.Add(new LineSegment(new Point(Center.X + start.X, Center.Y + start.Y), true));
+                    figure.Segments.Add(new ArcSegment(new Point(Center.X + end.X, Center.Y + end.Y), new Size(Radius, Radius), 0, WedgeAngle > 180, SweepDirection.Clockwise, true));
+                    geometry = new PathGeometry(new[] { figure });
                 }
                 return geometry;
             }
