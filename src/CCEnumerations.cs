@@ -9,7 +9,8 @@ namespace PCSpeedUp
         NULL,
         TRUE,
         FALSE,
-        NONE
+        NONE,
+        SKIP
     }
 
     public enum BrowserType
@@ -48,7 +49,8 @@ namespace PCSpeedUp
     public enum LevelSafety
     {
         Safe,
-        Not
+        Not,
+        CheckRisk
     }
 
     public enum ServiceCategory
@@ -70,7 +72,8 @@ namespace PCSpeedUp
         SmartCard,
         Network,
         Fax,
-        DiagnosticsTracking
+        DiagnosticsTracking,
+        NONE
     }
 
     /// <summary> Status for Command Center </summary>
@@ -83,7 +86,9 @@ namespace PCSpeedUp
         // Detected infected Items
         DETECTED,
         // Selected infected Items
-        SELECTED
+        SELECTED,
+        // Scanning for browser extensions
+        Scanning
     }
 
 
@@ -111,7 +116,8 @@ namespace PCSpeedUp
     {
         Services,
         StartupManager,
-        Antivirus
+        Antivirus,
+        Optimized
     }
 
 }

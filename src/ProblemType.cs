@@ -10,7 +10,8 @@ namespace PCSpeedUp
         Unknown = 0,
         Registry = 1,
         JunkFile = 2,
-        DiskFragmentation = 3
+        DiskFragmentation = 3,
+        Toolbar = 4
     }
 
     /// <summary>

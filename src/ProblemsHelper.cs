@@ -90,6 +90,8 @@ namespace PCSpeedUp
 
         public ActionType Action { get; set; }
 
+        public string Category { get; set; }
+
         public RegistryProblem()
         {
             Type = ProblemType.Registry;
@@ -110,6 +112,13 @@ namespace PCSpeedUp
 
         public ActionType Action { get; set; }
 
+        public JunkFilesType FileType { get; set; }
+
+        /// <summary>
+        /// In KB.
+        /// </summary>
+        public double Size { get; set; }
+
         public JunkFileProblem()
         {
             Type = ProblemType.JunkFile;
@@ -127,10 +136,91 @@ namespace PCSpeedUp
 
         public string DriveSummary { get; set; }
 
+        public string MediaType { get; set; }
+
         public DiskFragmentationProblem()
         {
             Type = ProblemType.DiskFragmentation;
         }
+    }
+
+    public class ServiceProblem : RegistryProblem
+    {
+        public bool? IsNeeded { get; set; }
+
+        public LevelSafety SafetyLevel { get; set; }
+
+        public ServiceCategory QuestionCategory { get; set; }
+    }
+
+    public class BrowserExtensionProblem : Problem
+    {
+        public string Name { get; set; }
+
+        public string Location { get; set; }
+
+        public BrowserType TypeOfBrowser { get; set; }
+
+        public ExtensionType ExtensionType { get; set; }
+
+        public Status ExtensionStatus { get; set; }
+
+        public string KeyName { get; set; }
+
+        public string ValueName { get; set; }
+
+        public System.Windows.Visibility IeVisibility { get; set; }
+        public System.Windows.Visibility FirefoxVisibility { get; set; }
+        public System.Windows.Visibility ChromeVisibility { get; set; }
+        public System.Windows.Visibility IEFixedVisbility { get; set; }
+        public System.Windows.Visibility IEIgnoredVisbility { get; set; }
+        public System.Windows.Visibility IEFailedVisbility { get; set; }
+        public System.Windows.Visibility FirefoxFixedVisbility { get; set; }
+        public System.Windows.Visibility FirefoxIgnoredVisbility { get; set; }
+        public System.Windows.Visibility FirefoxFailedVisbility { get; set; }
+        public System.Windows.Visibility ChromeFixedVisbility { get; set; }
+        public System.Windows.Visibility ChromeIgnoredVisbility { get; set; }
+        public System.Windows.Visibility ChromeFailedVisbility { get; set; }
+
+        public BrowserExtensionProblem()
+        {
+            Type = ProblemType.Toolbar;
+        }
+    }
+
+    /// <summary>
+    /// One extension is one name, whatever browser or location it was found in.
+    /// </summary>
+    public class BrowserExtensionComparer : IEqualityComparer<BrowserExtensionProblem>
+    {
+        public bool Equals(BrowserExtensionProblem x, BrowserExtensionProblem y)
+        {
+            return x.Name == y.Name;
+        }
+
+        public int GetHashCode(BrowserExtensionProblem obj)
+        {
+            return obj.Name == null ? 0 : obj.Name.GetHashCode();
+        }
+    }
+
+    public class InfectionProblem : Problem
+    {
+        public string Name { get; set; }
+
+        public string Path { get; set; }
+
+        public ThreatType Threat { get; set; }
+    }
+
+    /// <summary>
+    /// A row of the unnecessary services grid.
+    /// </summary>
+    public class PresentationService
+    {
+        public string Name { get; set; }
+
+        public string IsNeeded { get; set; }
     }
      
     #endregion
@@ -151,6 +241,7 @@ namespace PCSpeedUp
             problem.Action = action;
             problem.Value = value;
             problem.OldValue = oldValue;
+            problem.Category = category;
 
             // The problem joins the visible collection before the database call, so it stays
             // listed even if DB.AddRegistryProblem throws.
@@ -159,12 +250,14 @@ namespace PCSpeedUp
             DB.AddRegistryProblem(category, problem);
         }
 
-        public static void AddJunkFileProblem(ObservableCollection<JunkFileProblem> collection, string path, JunkFileProblem.ActionType action)
+        public static void AddJunkFileProblem(ObservableCollection<JunkFileProblem> collection, string path, JunkFileProblem.ActionType action, JunkFilesType fileType = JunkFilesType.Other, double size = 0)
         {
             JunkFileProblem problem = new JunkFileProblem();
             problem.Description = PCSpeedUp.Resources.Strings.JunkFiles;
             problem.Path = path;
             problem.Action = action;
+            problem.FileType = fileType;
+            problem.Size = size;
 
             collection.Add(problem);
         }

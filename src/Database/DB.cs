@@ -319,12 +319,45 @@ namespace PCSpeedUp.Database
             SQLiteParameter[] startupParameters = new SQLiteParameter[] 
                         {
                             new SQLiteParameter("@ID", startupID), 
-                            new SQLiteParameter("@Action", action)
+                            new SQLiteParameter("@Action", (int)action)
                         };
 
             DB.ExecuteNonQuery("UPDATE Startups SET Action=@Action WHERE ID=@ID;", startupParameters, true);
 
             return 1;
+        }
+
+        /// <summary>
+        /// Stores the startup wizard's answer for the startup entries named by the question:
+        /// needed keeps them running, not needed pauses them and unknown delays them. A skipped
+        /// question changes nothing.
+        /// </summary>
+        public static void UpdateStartupAction(string question, Answer answer)
+        {
+            BootApplicationSummary.ActionType action;
+
+            switch (answer)
+            {
+                case Answer.TRUE:
+                    action = BootApplicationSummary.ActionType.Running;
+                    break;
+                case Answer.FALSE:
+                    action = BootApplicationSummary.ActionType.Paused;
+                    break;
+                case Answer.NONE:
+                    action = BootApplicationSummary.ActionType.Delayed;
+                    break;
+                default:
+                    return;
+            }
+
+            SQLiteParameter[] startupParameters = new SQLiteParameter[] 
+                        {
+                            new SQLiteParameter("@ValueName", question), 
+                            new SQLiteParameter("@Action", (int)action)
+                        };
+
+            DB.ExecuteNonQuery("UPDATE Startups SET Action=@Action WHERE ValueName=@ValueName;", startupParameters, true);
         }
 
         public static long GetServiceID(ServiceDetails sd)
@@ -437,7 +470,7 @@ namespace PCSpeedUp.Database
                     sa.fileVersion = row["FileVersion"] == null ? "" : row["FileVersion"];
                     // The install path is not stored, so it is always empty.
                     sa.installPath = "";
-                    sa.isService = Convert.ToBoolean(row["IsService"]);
+                    sa.isService = row["IsService"] == "1";
                     sa.language = row["Language"] == null ? "" : row["Language"];
                     sa.productName = row["ProductName"] == null ? "" : row["ProductName"];
                     sa.productVersion = row["ProductVersion"] == null ? "" : row["ProductVersion"];
@@ -545,6 +578,17 @@ namespace PCSpeedUp.Database
             }
 
             return result;
+        }
+
+        public static string GetSettingValue(string name, string defaultValue)
+        {
+            return GetSettingValue(name) ?? defaultValue;
+        }
+
+        public static void DeleteSettingValue(string name)
+        {
+            SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@Name", name) };
+            DB.ExecuteNonQuery("DELETE FROM Settings WHERE Name=@Name;", parameters, true);
         }
 
         /// <summary>
@@ -665,6 +709,11 @@ namespace PCSpeedUp.Database
             DB.ExecuteNonQuery("DELETE FROM RegistryProblems WHERE Category<>'RESTORE';", true);
         }
 
+        public static List<RegistryProblem> LoadRegistryProblems(string category)
+        {
+            return DB.LoadRegistryProblems(category, null);
+        }
+
         /// <summary>
         /// A null category matches only rows whose category is an empty string. A null or empty
         /// inserted value returns every row in the category.
@@ -698,6 +747,7 @@ namespace PCSpeedUp.Database
                     // AddRegistryProblem. An unknown name throws, which stops loading the
                     // remaining rows.
                     item.Action = (RegistryProblem.ActionType)Enum.Parse(typeof(RegistryProblem.ActionType), row["Action"], true);
+                    item.Category = row["Category"];
                     item.Description = row["Description"];
                     item.KeyName = row["KeyName"];
                     item.ValueName = row["ValueName"];
@@ -904,6 +954,209 @@ namespace PCSpeedUp.Database
             return bd;
         }
 
+        /// <summary>
+        /// The last count boots (every boot for -1), oldest first, for the boot time chart.
+        /// </summary>
+        public static List<BootGraph> GetLastBootDetails(int count, double estimate)
+        {
+            var resultList = new List<BootGraph>();
+
+            DB.ExecuteReader(Utils.ParseSqlCommand("SELECT * FROM (SELECT * FROM Boots ORDER BY Idle DESC LIMIT @Count) ORDER BY Idle", new SQLiteParameter[] { new SQLiteParameter("@Count", count) })
+                , (row) =>
+                {
+                    BootGraph bg = new BootGraph();
+
+                    bg.ID = Convert.ToInt64(row["ID"]);
+                    bg.Idle = Convert.ToDateTime(row["Idle"]);
+                    bg.LoginToIdle = Convert.ToDouble(row["LoginToIdle"], CultureInfo.InvariantCulture);
+                    bg.WinlogonToIdle = Convert.ToDouble(row["WinlogonToIdle"], CultureInfo.InvariantCulture);
+                    bg.UptimeAtIdle = Convert.ToDouble(row["UptimeAtIdle"], CultureInfo.InvariantCulture);
+
+                    resultList.Add(bg);
+                });
+
+            return resultList;
+        }
+
+        /// <summary>
+        /// The scans run after the boot before this one and up to this boot. Scans.Status holds
+        /// the parts fixed, summed by ScanEnded: 1 system startup, 2 background applications,
+        /// 4 services, 8 defrag, 16 system and network, 32 junk files. A scan with an End is
+        /// complete.
+        /// </summary>
+        public static ObservableCollection<FixesGraph> GetFixesDetails(long bootID)
+        {
+            var resultList = new ObservableCollection<FixesGraph>();
+
+            DB.ExecuteReader(Utils.ParseSqlCommand("SELECT s.* FROM Scans s, Boots b WHERE b.ID=@ID AND s.Start <= b.Idle AND s.Start > IFNULL((SELECT MAX(Idle) FROM Boots WHERE Idle < b.Idle), '') ORDER BY s.Start", new SQLiteParameter[] { new SQLiteParameter("@ID", bootID) })
+                , (row) =>
+                {
+                    FixesGraph fix = new FixesGraph();
+                    int status = Convert.ToInt32(row["Status"]);
+
+                    fix.ID = Convert.ToInt64(row["ID"]);
+                    fix.Start = Convert.ToDateTime(row["Start"]);
+                    fix.End = row["End"] == null ? DateTime.MinValue : Convert.ToDateTime(row["End"]);
+                    fix.SystemStartup = (status & 1) != 0;
+                    fix.BackgroundApp = (status & 2) != 0;
+                    fix.Services = (status & 4) != 0;
+                    fix.Defrag = (status & 8) != 0;
+                    fix.System = (status & 16) != 0;
+                    fix.JunkFiles = (status & 32) != 0;
+                    fix.Status = row["End"] != null;
+
+                    resultList.Add(fix);
+                });
+
+            return resultList;
+        }
+
+        // Speed test
+        public static void AddSpeedResult(SpeedTestControl.SpeedTestResult result)
+        {
+            SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@DateResult", result.DateResult),
+                                                                new SQLiteParameter("@PingTime", result.PingTime),
+                                                                new SQLiteParameter("@DownloadResult", result.DownloadResult),
+                                                                new SQLiteParameter("@UploadResult", result.UploadResult),
+                                                                new SQLiteParameter("@ServerName", result.Server.ServerName),
+                                                                new SQLiteParameter("@CountryCode", result.Server.CountryCode),
+                                                                new SQLiteParameter("@Domain", result.Server.Domain) };
+
+            DB.ExecuteNonQuery("INSERT INTO SpeedResults(DateResult, PingTime, DownloadResult, UploadResult, ServerName, CountryCode, Domain) VALUES(@DateResult, @PingTime, @DownloadResult, @UploadResult, @ServerName, @CountryCode, @Domain);", parameters, true);
+        }
+
+        /// <summary>
+        /// Every stored speed test, newest first, or only the newest one.
+        /// </summary>
+        public static ObservableCollection<SpeedTestControl.SpeedTestResult> GetSpeedResults(bool lastOnly)
+        {
+            var resultList = new ObservableCollection<SpeedTestControl.SpeedTestResult>();
+
+            DB.ExecuteReader("SELECT * FROM SpeedResults ORDER BY ID DESC" + (lastOnly ? " LIMIT 1" : ""),
+                (row) =>
+                {
+                    SpeedTestControl.SpeedTestResult result = new SpeedTestControl.SpeedTestResult() { Server = new SpeedTestControl.ServerInfo() };
+
+                    result.DateResult = row["DateResult"];
+                    result.PingTime = row["PingTime"];
+                    result.DownloadResult = Convert.ToDouble(row["DownloadResult"], CultureInfo.InvariantCulture);
+                    result.UploadResult = Convert.ToDouble(row["UploadResult"], CultureInfo.InvariantCulture);
+                    result.Server.ServerName = row["ServerName"];
+                    result.Server.CountryCode = row["CountryCode"];
+                    result.Server.Domain = row["Domain"];
+
+                    resultList.Add(result);
+                });
+
+            return resultList;
+        }
+
+        // Drives, as written by the USB cache helper
+        /// <summary>
+        /// The drives of one Type ("removeable", "fixed"...), or every drive for an empty type.
+        /// </summary>
+        public static List<DBDriveInfo> GetDrivesInfos(string type)
+        {
+            var resultList = new List<DBDriveInfo>();
+
+            DB.ExecuteReader(Utils.ParseSqlCommand("SELECT * FROM Drives" + (string.IsNullOrEmpty(type) ? "" : " WHERE Type=@Type") + " ORDER BY Name", new SQLiteParameter[] { new SQLiteParameter("@Type", type) }),
+                (row) =>
+                {
+                    DBDriveInfo drive = new DBDriveInfo();
+
+                    drive.Name = row["Name"];
+                    drive.TotalSize = Convert.ToInt64(row["TotalSize"]);
+                    drive.FreeSize = Convert.ToInt64(row["FreeSize"]);
+                    drive.FileSystem = row["FileSystem"];
+                    drive.Type = row["Type"];
+                    drive.Speed = Convert.ToInt32(row["Speed"]);
+                    drive.AccessTime = Convert.ToDouble(row["AccessTime"], CultureInfo.InvariantCulture);
+                    drive.CacheInstalled = row["CacheInstalled"] == "1";
+                    drive.CacheSize = Convert.ToInt64(row["CacheSize"]);
+                    drive.CacheUsage = Convert.ToInt64(row["CacheUsage"]);
+                    drive.GUID = row["GUID"];
+
+                    resultList.Add(drive);
+                });
+
+            return resultList;
+        }
+
+        /// <summary>
+        /// Speed (bytes per second) and access time (ms) of the first fixed drive, or null before
+        /// the drives were measured.
+        /// </summary>
+        public static Tuple<long, double> GetHDDSpeed()
+        {
+            Tuple<long, double> result = null;
+
+            DB.ExecuteReader("SELECT Speed, AccessTime FROM Drives WHERE Type='fixed' ORDER BY Name LIMIT 1",
+                (row) =>
+                {
+                    result = new Tuple<long, double>(Convert.ToInt64(row["Speed"]), Convert.ToDouble(row["AccessTime"], CultureInfo.InvariantCulture));
+                });
+
+            return result;
+        }
+
+        // Unnecessary services
+        /// <summary>
+        /// Keeps the wizard's answer for each service as its SERVICE problem, described as
+        /// "ANSWERED;IsNeeded;QuestionCategory;SafetyLevel", replacing the one stored before.
+        /// </summary>
+        public static void UpdateUnnecessaryService(IEnumerable<ServiceProblem> services)
+        {
+            foreach (ServiceProblem service in services)
+            {
+                SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@KeyName", service.KeyName), 
+                                                                    new SQLiteParameter("@ValueName", service.ValueName) };
+
+                DB.ExecuteNonQuery("DELETE FROM RegistryProblems WHERE Category='SERVICE' AND KeyName=@KeyName AND ValueName=@ValueName;", parameters, true);
+
+                service.Description = string.Format("ANSWERED;{0};{1};{2}", service.IsNeeded, service.QuestionCategory, service.SafetyLevel);
+                DB.AddRegistryProblem("SERVICE", service);
+            }
+        }
+
+        public static void SavedAnsweredUnnecessaryService(IEnumerable<ServiceProblem> services)
+        {
+            DB.UpdateUnnecessaryService(services);
+        }
+
+        // Toolbars
+        /// <summary>
+        /// The known toolbars and add-ons that ToolbarsScanner looks for.
+        /// </summary>
+        public static ObservableCollection<BrowserExtensionProblem> GetToolbarList()
+        {
+            var resultList = new ObservableCollection<BrowserExtensionProblem>();
+
+            DB.ExecuteReader("SELECT * FROM Toolbars",
+                (row) =>
+                {
+                    BrowserExtensionProblem toolbar = new BrowserExtensionProblem();
+
+                    toolbar.Name = row["Name"];
+                    toolbar.Location = row["Location"];
+                    toolbar.TypeOfBrowser = (BrowserType)Convert.ToInt32(row["Browser"]);
+
+                    resultList.Add(toolbar);
+                });
+
+            return resultList;
+        }
+
+        public static void AddDetectedToolbar(BrowserExtensionProblem toolbar)
+        {
+            SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@Name", toolbar.Name),
+                                                                new SQLiteParameter("@Location", toolbar.Location),
+                                                                new SQLiteParameter("@Browser", (int)toolbar.TypeOfBrowser),
+                                                                new SQLiteParameter("@ExtensionType", (int)toolbar.ExtensionType),
+                                                                new SQLiteParameter("@Inserted", App.lastActionStart) };
+
+            DB.ExecuteNonQuery("INSERT INTO DetectedToolbars(Name, Location, Browser, ExtensionType, Inserted) VALUES(@Name, @Location, @Browser, @ExtensionType, @Inserted);", parameters, true);
+        }
+
         #endregion
 
         /// <summary>
@@ -1071,6 +1324,56 @@ namespace PCSpeedUp.Database
                         [Action] INTEGER  NULL,
                         [DefaultAction] INTEGER  NULL,
                         [UseDefaultAction] BOOLEAN  NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [SpeedResults] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [DateResult] TEXT  NULL,
+                        [PingTime] TEXT  NULL,
+                        [DownloadResult] REAL  NOT NULL,
+                        [UploadResult] REAL  NOT NULL,
+                        [ServerName] TEXT  NULL,
+                        [CountryCode] TEXT  NULL,
+                        [Domain] TEXT  NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [Drives] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [Name] TEXT  NOT NULL,
+                        [GUID] TEXT  UNIQUE NOT NULL,
+                        [Type] TEXT  NOT NULL,
+                        [FileSystem] TEXT  NULL,
+                        [TotalSize] INTEGER  NOT NULL,
+                        [FreeSize] INTEGER  NOT NULL,
+                        [Speed] INTEGER  NOT NULL,
+                        [AccessTime] REAL  NOT NULL,
+                        [CacheInstalled] BOOLEAN  NOT NULL,
+                        [CacheSize] INTEGER  NOT NULL,
+                        [CacheUsage] INTEGER  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [Toolbars] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [Name] TEXT  NOT NULL,
+                        [Location] TEXT  NOT NULL,
+                        [Browser] INTEGER  NOT NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [DetectedToolbars] (
+                        [ID] INTEGER  PRIMARY KEY AUTOINCREMENT NOT NULL,
+                        [Name] TEXT  NOT NULL,
+                        [Location] TEXT  NOT NULL,
+                        [Browser] INTEGER  NOT NULL,
+                        [ExtensionType] INTEGER  NOT NULL,
+                        [Inserted] TIMESTAMP  NOT NULL
                     )";
             DB.ExecuteNonQuery(sql, true);
 

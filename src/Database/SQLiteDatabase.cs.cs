@@ -6,8 +6,8 @@ using PCSpeedUp.Misc;
 namespace PCSpeedUp.Database
 {
 	/// <summary>
-	/// Holds one bound query argument. A string value is stored already quoted for SQL, while other
-	/// types are stored unchanged.
+	/// Holds one bound query argument. Values are stored unchanged; Utils.ParseSqlCommand quotes
+	/// them when it merges them into the command text.
 	/// </summary>
 	public class SQLiteParameter
 	{
@@ -42,12 +42,6 @@ namespace PCSpeedUp.Database
 			if (value != null)
 			{
 				this.type = this.value.GetType();
-				if (this.type == typeof(string))
-				{
-					// Setting Value later skips this quoting, so only values passed to the
-					// constructor are quoted.
-					this.value = Utils.DoubleQuoteForSql(this.value as string);
-				}
 			}
 		}
 	}

@@ -46,7 +46,7 @@ namespace PCSpeedUp.Scanners
                         return;
                     }
 
-                    if (Utils.CheckIfIsLaptop() && App.winVersion != App.WindowsVersion.WindowsXp)
+                    if (Utils.CheckIfIsLaptop() && App.winVersion != WindowsVersion.WindowsXp)
                     {
                         var processBattery = new Misc.Process();
                         GetFileNameProcess(processBattery);
@@ -140,7 +140,7 @@ namespace PCSpeedUp.Scanners
             finally
             {
                 // This runs on every path, including cancel and failure.
-                problem.Description = "POWER";
+                problem.Category = "POWER";
             }
         }
         
@@ -195,7 +195,7 @@ namespace PCSpeedUp.Scanners
         {
             try
             {
-                if(App.winVersion != App.WindowsVersion.WindowsXp)
+                if(App.winVersion != WindowsVersion.WindowsXp)
                 {
                     Guid scheme;
                     if (Guid.TryParse(Convert.ToString(value), out scheme))

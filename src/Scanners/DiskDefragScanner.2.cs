@@ -251,13 +251,13 @@ namespace PCSpeedUp.Scanners
                             {
                                 p.Stop();
                                 Utils.logUserEvent("DefragCancelled", problem.DriveName);
+                                problem.Status = StringLangs.Cancelled;
                             }
                             else
                             {
                                 Utils.logUserEvent("DefragEnd", problem.DriveName + "|" + p.ExitCode.ToString());
+                                problem.Status = StringLangs.Optimized;
                             }
-
-                            problem.Status = StringLangs.Optimized;
 
                             _worker.ReportProgress(100);
                             Thread.Sleep(250);

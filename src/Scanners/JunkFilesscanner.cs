@@ -232,7 +232,7 @@ namespace PCSpeedUp.Scanners
 
                         if (fileInformation.Extension != null)
                         {
-                            ProblemsHelper.AddJunkFileProblem(_collection, fileInformation.FullName, JunkFileProblem.ActionType.Delete);
+                            ProblemsHelper.AddJunkFileProblem(_collection, fileInformation.FullName, JunkFileProblem.ActionType.Delete, JunkFilesType.Other, fileInformation.Length / 1024.0);
                         }
                     }
                 }
@@ -338,7 +338,7 @@ namespace PCSpeedUp.Scanners
                             return;
                         }
 
-                        ProblemsHelper.AddJunkFileProblem(_collection, fi.FullName, JunkFileProblem.ActionType.Delete);
+                        ProblemsHelper.AddJunkFileProblem(_collection, fi.FullName, JunkFileProblem.ActionType.Delete, JunkFilesType.TemporaryFolders, fi.Length / 1024.0);
 
                         _worker.ReportProgress(++currentItem * 100 / totalItems);
                         // The short sleep gives the UI time to process the flood of progress
@@ -361,7 +361,7 @@ namespace PCSpeedUp.Scanners
                             _dwea.Cancel = true;
                             return;
                         }
-                        ProblemsHelper.AddJunkFileProblem(_collection, d.FullName, JunkFileProblem.ActionType.Delete);
+                        ProblemsHelper.AddJunkFileProblem(_collection, d.FullName, JunkFileProblem.ActionType.Delete, JunkFilesType.TemporaryFolders);
                         _worker.ReportProgress(++currentItem * 100 / totalItems);
                     }
 
@@ -418,7 +418,7 @@ namespace PCSpeedUp.Scanners
                 {
                     foreach (FileInformation fi in kvp.Value)
                     {
-                        ProblemsHelper.AddJunkFileProblem(_collection, fi.FullName, JunkFileProblem.ActionType.Delete);
+                        ProblemsHelper.AddJunkFileProblem(_collection, fi.FullName, JunkFileProblem.ActionType.Delete, JunkFilesType.TemporaryInternetFiles, fi.Length / 1024.0);
                         _worker.ReportProgress(++currentItem * 100 / totalItems);
                         System.Threading.Thread.Sleep(1);
                         if (_worker.CancellationPending)
@@ -434,7 +434,7 @@ namespace PCSpeedUp.Scanners
                 {
                     foreach (DirInfo d in kvp.Value)
                     {
-                        ProblemsHelper.AddJunkFileProblem(_collection, d.FullName, JunkFileProblem.ActionType.Delete);
+                        ProblemsHelper.AddJunkFileProblem(_collection, d.FullName, JunkFileProblem.ActionType.Delete, JunkFilesType.TemporaryInternetFiles);
                     }
                 }
             } catch (Exception ex) { Logger.Instance.LogAndReportException(ex); }
@@ -511,7 +511,7 @@ namespace PCSpeedUp.Scanners
                 {
                     foreach(FileInformation fi in kvp.Value)
                     {
-                        ProblemsHelper.AddJunkFileProblem(_collection, fi.FullName, JunkFileProblem.ActionType.Delete);
+                        ProblemsHelper.AddJunkFileProblem(_collection, fi.FullName, JunkFileProblem.ActionType.Delete, JunkFilesType.JavaFiles, fi.Length / 1024.0);
                         System.Threading.Thread.Sleep(1);
                         _worker.ReportProgress(++currentItem * 100 / totalItems);
                     }
@@ -521,7 +521,7 @@ namespace PCSpeedUp.Scanners
                 {
                     foreach(DirInfo d in kvp.Value)
                     {
-                        ProblemsHelper.AddJunkFileProblem(_collection, d.FullName, JunkFileProblem.ActionType.Delete);
+                        ProblemsHelper.AddJunkFileProblem(_collection, d.FullName, JunkFileProblem.ActionType.Delete, JunkFilesType.JavaFiles);
                         _worker.ReportProgress(++currentItem * 100 / totalItems);
                     }
                 }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using PCSpeedUp.Misc;
 using PCSpeedUp.Resources;
@@ -16,6 +17,40 @@ namespace PCSpeedUp.Scanners
         private ObservableCollection<RegistryProblem> _collection;
         private BackgroundWorker _worker;
         private DoWorkEventArgs _dwea;
+
+        /// <summary>
+        /// The wizard question that decides each service, by service (key) name. A service not
+        /// listed here asks no question (ServiceCategory.NONE).
+        /// </summary>
+        private static readonly Dictionary<string, ServiceCategory> serviceCategories = new Dictionary<string, ServiceCategory>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "TermService", ServiceCategory.RemoteDesktop }, { "SessionEnv", ServiceCategory.RemoteDesktop }, { "UmRdpService", ServiceCategory.RemoteDesktop }, { "RemoteRegistry", ServiceCategory.RemoteDesktop },
+            { "LanmanServer", ServiceCategory.ShareFiles },
+            { "LmHosts", ServiceCategory.LocalArea }, { "Browser", ServiceCategory.LocalArea },
+            { "seclogon", ServiceCategory.UserAccount }, { "FastUserSwitchingCompatibility", ServiceCategory.UserAccount },
+            { "Schedule", ServiceCategory.ScheduledTasks },
+            { "TlntSvr", ServiceCategory.Telnet },
+            { "Spooler", ServiceCategory.Printer },
+            { "WSearch", ServiceCategory.Indexes }, { "cisvc", ServiceCategory.Indexes },
+            { "CscService", ServiceCategory.Offline },
+            { "MpsSvc", ServiceCategory.Firewall }, { "SharedAccess", ServiceCategory.Firewall },
+            { "vmms", ServiceCategory.VMachine },
+            { "HomeGroupListener", ServiceCategory.Home }, { "HomeGroupProvider", ServiceCategory.Home },
+            { "WPCSvc", ServiceCategory.ParentControl },
+            { "SCardSvr", ServiceCategory.SmartCard }, { "SCPolicySvc", ServiceCategory.SmartCard },
+            { "iphlpsvc", ServiceCategory.Network }, { "WebClient", ServiceCategory.Network },
+            { "Fax", ServiceCategory.Fax },
+            { "DiagTrack", ServiceCategory.DiagnosticsTracking }
+        };
+
+        /// <summary>
+        /// Services that programs start on demand: when the user skips or does not know, they are
+        /// set to manual start (3) rather than left alone.
+        /// </summary>
+        private static readonly HashSet<string> checkRiskServices = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            "WSearch", "Spooler", "iphlpsvc", "WebClient", "SCardSvr"
+        };
 
         public WindowsServicesScanner(BackgroundWorker worker, DoWorkEventArgs dwea, ObservableCollection<RegistryProblem> collection)
         {
@@ -54,6 +89,31 @@ namespace PCSpeedUp.Scanners
             {
                 Logger.Instance.LogAndReportException(ex);
             }
+        }
+
+        /// <summary>
+        /// Makes a stored service problem into a ServiceProblem not yet answered, with the
+        /// question category and safety level of its service (the last part of KeyName).
+        /// </summary>
+        public static ServiceProblem CheckCategory(RegistryProblem problem)
+        {
+            string serviceName = problem.KeyName.Substring(problem.KeyName.LastIndexOf(@"\") + 1);
+            ServiceCategory category;
+
+            return new ServiceProblem
+            {
+                Description = problem.Description,
+                KeyName = problem.KeyName,
+                ValueName = problem.ValueName,
+                ValueKind = problem.ValueKind,
+                Action = problem.Action,
+                Value = problem.Value,
+                OldValue = problem.OldValue,
+                Category = problem.Category,
+                IsNeeded = null,
+                SafetyLevel = checkRiskServices.Contains(serviceName) ? LevelSafety.CheckRisk : LevelSafety.Safe,
+                QuestionCategory = serviceCategories.TryGetValue(serviceName, out category) ? category : ServiceCategory.NONE
+            };
         }
 
         private void CheckRegistryKey(string keyName, string valueName, int checkValue, RegistryValueKind valueKind, string description, ref int currentItem, int totalItems)

@@ -1,0 +1,9 @@
+namespace PCSpeedUp.Scanners
+{
+    /// <summary>
+    /// Base class of every scanner.
+    /// </summary>
+    public class ScannerBase
+    {
+    }
+}
