@@ -72,7 +72,7 @@ namespace PCSpeedUp
                 {
                     try
                     {
-                        _osVersion = Environment.OSVersion.ToString();
+                        _osVersion = System.Environment.OSVersion.ToString();
                     }
                     catch (Exception e)
                     {
@@ -179,7 +179,7 @@ namespace PCSpeedUp
 
         private void InitializeMainWindow()
         {
-            MyDocsPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+            MyDocsPath = Misc.Environment.GetFolderPath(Misc.Environment.SpecialFolder.Personal);
             PCSpeedUpPath = Path.Combine(MyDocsPath, "PCSpeedUp");
 
             // The folder is created only when it is missing. Failing to create it aborts

@@ -77,7 +77,7 @@ namespace PCSpeedUp.Properties {
                 string strVal = string.Empty;
 
                 XmlReaderSettings settings = new XmlReaderSettings();
-                settings.XmlResolver = new XmlXapResolver();
+                settings.XmlResolver = new XmlUrlResolver();
 
                 XmlReader xmlFile = XmlReader.Create("Settings.settings");
                 xmlFile.MoveToContent();
