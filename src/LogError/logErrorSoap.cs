@@ -192,7 +192,8 @@ namespace PCSpeedUp.LogError {
             base.InvokeAsync(this.onBeginCloseDelegate, null, this.onEndCloseDelegate, this.onCloseCompletedDelegate, userState);
         }
         
-        public logErrorSoapClient() {
+        public logErrorSoapClient() : 
+                base(PCSpeedUp.Misc.ServiceEndpoint.GetBinding("LogError.logErrorSoap"), PCSpeedUp.Misc.ServiceEndpoint.GetAddress("LogError.logErrorSoap")) {
         }
         
         public logErrorSoapClient(string endpointConfigurationName) : 

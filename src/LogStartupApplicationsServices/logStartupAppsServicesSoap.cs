@@ -28,5 +28,29 @@ namespace PCSpeedUp.LogStartupApplicationsServices {
         System.IAsyncResult BeginGetStartupAppsActionInfos(string[] appHashes, System.AsyncCallback callback, object asyncState);
         
         PCSpeedUp.LogStartupApplicationsServices.StartupAppActionInfo[] EndGetStartupAppsActionInfos(System.IAsyncResult result);
+        
+        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://tempuri.org/logBackgroundAppsToDB", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        System.IAsyncResult BeginlogBackgroundAppsToDB(PCSpeedUp.LogStartupApplicationsServices.BackgroundApp[] apps, System.AsyncCallback callback, object asyncState);
+        
+        PCSpeedUp.LogStartupApplicationsServices.StartupAppResult[] EndlogBackgroundAppsToDB(System.IAsyncResult result);
+        
+        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://tempuri.org/logBackgroundAppsActions", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        System.IAsyncResult BeginlogBackgroundAppsActions(PCSpeedUp.LogStartupApplicationsServices.BackgroundAppAction[] apps, System.AsyncCallback callback, object asyncState);
+        
+        bool EndlogBackgroundAppsActions(System.IAsyncResult result);
+        
+        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://tempuri.org/logPCInfo", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        System.IAsyncResult BeginlogPCInfo(PCSpeedUp.LogStartupApplicationsServices.PCInfo pcInfo, System.AsyncCallback callback, object asyncState);
+        
+        bool EndlogPCInfo(System.IAsyncResult result);
+        
+        [System.ServiceModel.OperationContractAttribute(AsyncPattern=true, Action="http://tempuri.org/logDriveInfos", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        System.IAsyncResult BeginlogDriveInfos(PCSpeedUp.LogStartupApplicationsServices.DriveInfo[] drives, System.AsyncCallback callback, object asyncState);
+        
+        bool EndlogDriveInfos(System.IAsyncResult result);
     }
 }
