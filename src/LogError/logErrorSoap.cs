@@ -196,18 +196,6 @@ namespace PCSpeedUp.LogError {
                 base(PCSpeedUp.Misc.ServiceEndpoint.GetBinding("LogError.logErrorSoap"), PCSpeedUp.Misc.ServiceEndpoint.GetAddress("LogError.logErrorSoap")) {
         }
         
-        public logErrorSoapClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public logErrorSoapClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public logErrorSoapClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
         public logErrorSoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
                 base(binding, remoteAddress) {
         }
