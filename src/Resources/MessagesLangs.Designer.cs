@@ -56,6 +56,15 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to The power saver plan is active and slows down your PC..
+        /// </summary>
+        public static string BatteryDescription {
+            get {
+                return ResourceManager.GetString("BatteryDescription", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to CANCEL.
         /// </summary>
         public static string Cancel {
@@ -92,11 +101,29 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Do you want to send diagnostic and usage data to Microsoft?.
+        /// </summary>
+        public static string DiagnosticsTracking {
+            get {
+                return ResourceManager.GetString("DiagnosticsTracking", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Make sure each installed Anti-Virus has it&apos;s word, try to close all antiviruses, before repair your system, and open it&apos;s back once done.
         /// </summary>
         public static string ExitMessage {
             get {
                 return ResourceManager.GetString("ExitMessage", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you send or receive faxes on this PC?.
+        /// </summary>
+        public static string Fax {
+            get {
+                return ResourceManager.GetString("Fax", resourceCulture);
             }
         }
         
@@ -133,6 +160,15 @@ namespace PCSpeedUp.Resources {
         public static string OpeningPageInBrowserCheck {
             get {
                 return ResourceManager.GetString("OpeningPageInBrowserCheck", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you use parental controls?.
+        /// </summary>
+        public static string ParentalControl {
+            get {
+                return ResourceManager.GetString("ParentalControl", resourceCulture);
             }
         }
         
@@ -295,6 +331,96 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Do you use Windows Firewall?.
+        /// </summary>
+        public static string ServiceFirewall {
+            get {
+                return ResourceManager.GetString("ServiceFirewall", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you use Windows Search to find your files?.
+        /// </summary>
+        public static string ServiceIndexes {
+            get {
+                return ResourceManager.GetString("ServiceIndexes", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Is your PC connected to a local network?.
+        /// </summary>
+        public static string ServiceLocalArea {
+            get {
+                return ResourceManager.GetString("ServiceLocalArea", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you use offline files?.
+        /// </summary>
+        public static string ServiceOffline {
+            get {
+                return ResourceManager.GetString("ServiceOffline", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you use a printer?.
+        /// </summary>
+        public static string ServicePrinter {
+            get {
+                return ResourceManager.GetString("ServicePrinter", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you connect to this PC with Remote Desktop?.
+        /// </summary>
+        public static string ServiceRemoteDesktop {
+            get {
+                return ResourceManager.GetString("ServiceRemoteDesktop", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you use scheduled tasks?.
+        /// </summary>
+        public static string ServiceScheduledTasks {
+            get {
+                return ResourceManager.GetString("ServiceScheduledTasks", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you share files or printers with other computers?.
+        /// </summary>
+        public static string ServiceShareFiles {
+            get {
+                return ResourceManager.GetString("ServiceShareFiles", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you use Telnet?.
+        /// </summary>
+        public static string ServiceTelnet {
+            get {
+                return ResourceManager.GetString("ServiceTelnet", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you use more than one user account on this PC?.
+        /// </summary>
+        public static string ServiceUserAccount {
+            get {
+                return ResourceManager.GetString("ServiceUserAccount", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Settings were restored.
         /// </summary>
         public static string SettingsRestoredMessage {
@@ -313,6 +439,15 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Do you use a smart card reader?.
+        /// </summary>
+        public static string SmartCard {
+            get {
+                return ResourceManager.GetString("SmartCard", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to New version available:  {0}! {1}.
         /// </summary>
         public static string UpdaterNewVersionBody {
@@ -327,6 +462,42 @@ namespace PCSpeedUp.Resources {
         public static string UpdaterNewVersionTitle {
             get {
                 return ResourceManager.GetString("UpdaterNewVersionTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {ProgramName} uses the USB drive as a system cache to speed up your PC. Keep the drive plugged in..
+        /// </summary>
+        public static string USBCacheInfo {
+            get {
+                return ResourceManager.GetString("USBCacheInfo", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Plug in a USB drive and turn on the USB cache to speed up your PC..
+        /// </summary>
+        public static string USBtxtHeader {
+            get {
+                return ResourceManager.GetString("USBtxtHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you run virtual machines on this PC?.
+        /// </summary>
+        public static string VirtualMachine {
+            get {
+                return ResourceManager.GetString("VirtualMachine", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Your 30-day trial has been activated..
+        /// </summary>
+        public static string WOTTrialActivated {
+            get {
+                return ResourceManager.GetString("WOTTrialActivated", resourceCulture);
             }
         }
     }

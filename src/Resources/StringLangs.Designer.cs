@@ -69,6 +69,15 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to All selected.
+        /// </summary>
+        public static string AllSelected {
+            get {
+                return ResourceManager.GetString("AllSelected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Applications stats.
         /// </summary>
         public static string ApplicationsStats {
@@ -87,11 +96,110 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Antivirus protection.
+        /// </summary>
+        public static string AV_ActivationHeader {
+            get {
+                return ResourceManager.GetString("AV_ActivationHeader", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {ProductName} can download and install an antivirus that protects your PC against viruses and malware..
+        /// </summary>
+        public static string AV_ActivationWP {
+            get {
+                return ResourceManager.GetString("AV_ActivationWP", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The download failed. Please try again..
+        /// </summary>
+        public static string AV_DownloadFailed {
+            get {
+                return ResourceManager.GetString("AV_DownloadFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No infections were found. {WPA} keeps your PC protected..
+        /// </summary>
+        public static string AV_InfectionControlEmpty {
+            get {
+                return ResourceManager.GetString("AV_InfectionControlEmpty", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Your license includes {WPA}. Install it to remove the infections found..
+        /// </summary>
+        public static string AV_InfectionControlPaidPCSU {
+            get {
+                return ResourceManager.GetString("AV_InfectionControlPaidPCSU", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {WPA} is installed. Run it to remove the infections found..
+        /// </summary>
+        public static string AV_InfectionControlPaidWP {
+            get {
+                return ResourceManager.GetString("AV_InfectionControlPaidWP", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The installation failed. Please try again..
+        /// </summary>
+        public static string AV_InstallationFailed {
+            get {
+                return ResourceManager.GetString("AV_InstallationFailed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Do you want {ProductName} to protect your PC with an antivirus?.
+        /// </summary>
+        public static string AV_WizardQuestion {
+            get {
+                return ResourceManager.GetString("AV_WizardQuestion", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Background applications.
+        /// </summary>
+        public static string BackgroundApplications {
+            get {
+                return ResourceManager.GetString("BackgroundApplications", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Back to scan results.
         /// </summary>
         public static string BackToScanResults {
             get {
                 return ResourceManager.GetString("BackToScanResults", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Lifetime license with bonus pack.
+        /// </summary>
+        public static string BonusPackText {
+            get {
+                return ResourceManager.GetString("BonusPackText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to {PROBLEMS} SELECTED.
+        /// </summary>
+        public static string btnSelected {
+            get {
+                return ResourceManager.GetString("btnSelected", resourceCulture);
             }
         }
         
@@ -110,6 +218,33 @@ namespace PCSpeedUp.Resources {
         public static string Cancelled {
             get {
                 return ResourceManager.GetString("Cancelled", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to USB cache.
+        /// </summary>
+        public static string ChartCacheLegend {
+            get {
+                return ResourceManager.GetString("ChartCacheLegend", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Completed.
+        /// </summary>
+        public static string Completed {
+            get {
+                return ResourceManager.GetString("Completed", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Continue.
+        /// </summary>
+        public static string Continue {
+            get {
+                return ResourceManager.GetString("Continue", resourceCulture);
             }
         }
         
@@ -150,6 +285,15 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Your license is active..
+        /// </summary>
+        public static string DateLicenseText {
+            get {
+                return ResourceManager.GetString("DateLicenseText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Description.
         /// </summary>
         public static string DescriptionHeaderLabel {
@@ -159,11 +303,65 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Disabling USB cache....
+        /// </summary>
+        public static string DisablingUSB {
+            get {
+                return ResourceManager.GetString("DisablingUSB", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Defragmentation.
         /// </summary>
         public static string DiskDefrag {
             get {
                 return ResourceManager.GetString("DiskDefrag", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Downloading the antivirus....
+        /// </summary>
+        public static string DownloadWP {
+            get {
+                return ResourceManager.GetString("DownloadWP", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enable {0}.
+        /// </summary>
+        public static string EnableUsbSystemCache {
+            get {
+                return ResourceManager.GetString("EnableUsbSystemCache", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Enabling USB cache....
+        /// </summary>
+        public static string EnablingUSB {
+            get {
+                return ResourceManager.GetString("EnablingUSB", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Estimated speed-up: {0}.
+        /// </summary>
+        public static string EstimateText {
+            get {
+                return ResourceManager.GetString("EstimateText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Your license expired on {date}. Renew it to keep your PC optimized..
+        /// </summary>
+        public static string ExpiredLicenseInfo {
+            get {
+                return ResourceManager.GetString("ExpiredLicenseInfo", resourceCulture);
             }
         }
         
@@ -191,6 +389,15 @@ namespace PCSpeedUp.Resources {
         public static string FileHeaderLabel {
             get {
                 return ResourceManager.GetString("FileHeaderLabel", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Filling USB cache....
+        /// </summary>
+        public static string FillingUSB {
+            get {
+                return ResourceManager.GetString("FillingUSB", resourceCulture);
             }
         }
         
@@ -258,6 +465,33 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Free lifetime product updates.
+        /// </summary>
+        public static string FreeLifetimeProductUpdates {
+            get {
+                return ResourceManager.GetString("FreeLifetimeProductUpdates", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Free product updates until {0}.
+        /// </summary>
+        public static string FreeUpdatesText {
+            get {
+                return ResourceManager.GetString("FreeUpdatesText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to High.
+        /// </summary>
+        public static string High {
+            get {
+                return ResourceManager.GetString("High", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to if already purchased.
         /// </summary>
         public static string IfAlreadyPurchased {
@@ -272,6 +506,24 @@ namespace PCSpeedUp.Resources {
         public static string Ignored {
             get {
                 return ResourceManager.GetString("Ignored", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Installing the antivirus....
+        /// </summary>
+        public static string InstallWP {
+            get {
+                return ResourceManager.GetString("InstallWP", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Items.
+        /// </summary>
+        public static string Items {
+            get {
+                return ResourceManager.GetString("Items", resourceCulture);
             }
         }
         
@@ -339,6 +591,15 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Low.
+        /// </summary>
+        public static string Low {
+            get {
+                return ResourceManager.GetString("Low", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to PC Speedup.
         /// </summary>
         public static string MainForm_Title {
@@ -353,6 +614,15 @@ namespace PCSpeedUp.Resources {
         public static string MeasureBootTime {
             get {
                 return ResourceManager.GetString("MeasureBootTime", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Medium.
+        /// </summary>
+        public static string Medium {
+            get {
+                return ResourceManager.GetString("Medium", resourceCulture);
             }
         }
         
@@ -384,6 +654,15 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Network settings.
+        /// </summary>
+        public static string NetworkSettings {
+            get {
+                return ResourceManager.GetString("NetworkSettings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to No.
         /// </summary>
         public static string NoBtnText {
@@ -393,11 +672,83 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to None.
+        /// </summary>
+        public static string None {
+            get {
+                return ResourceManager.GetString("None", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Not completed.
+        /// </summary>
+        public static string NotCompleted {
+            get {
+                return ResourceManager.GetString("NotCompleted", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to There is not enough free space on the USB drive..
+        /// </summary>
+        public static string NotEnoughSpace {
+            get {
+                return ResourceManager.GetString("NotEnoughSpace", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Off.
+        /// </summary>
+        public static string Off {
+            get {
+                return ResourceManager.GetString("Off", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to OK.
         /// </summary>
         public static string OKBtnText {
             get {
                 return ResourceManager.GetString("OKBtnText", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to On.
+        /// </summary>
+        public static string On {
+            get {
+                return ResourceManager.GetString("On", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Optimize drives.
+        /// </summary>
+        public static string OptimiseDrives {
+            get {
+                return ResourceManager.GetString("OptimiseDrives", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Optimization.
+        /// </summary>
+        public static string Optimization {
+            get {
+                return ResourceManager.GetString("Optimization", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Optimization wizard.
+        /// </summary>
+        public static string OptimizationWizard {
+            get {
+                return ResourceManager.GetString("OptimizationWizard", resourceCulture);
             }
         }
         
@@ -434,6 +785,24 @@ namespace PCSpeedUp.Resources {
         public static string PleaseRegister {
             get {
                 return ResourceManager.GetString("PleaseRegister", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Power settings.
+        /// </summary>
+        public static string PowerSettings {
+            get {
+                return ResourceManager.GetString("PowerSettings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to of.
+        /// </summary>
+        public static string PrepositionOf {
+            get {
+                return ResourceManager.GetString("PrepositionOf", resourceCulture);
             }
         }
         
@@ -546,6 +915,15 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Registry problems.
+        /// </summary>
+        public static string RegistryProblems {
+            get {
+                return ResourceManager.GetString("RegistryProblems", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to RESTORE SELECTED SETTINGS.
         /// </summary>
         public static string RESTORE_SELECTED_SETTINGS {
@@ -627,6 +1005,24 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to selected.
+        /// </summary>
+        public static string Selected {
+            get {
+                return ResourceManager.GetString("Selected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Selected.
+        /// </summary>
+        public static string SelectedItems {
+            get {
+                return ResourceManager.GetString("SelectedItems", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Settings.
         /// </summary>
         public static string SettingsSection {
@@ -641,6 +1037,105 @@ namespace PCSpeedUp.Resources {
         public static string ShowOnStartupCheckbox {
             get {
                 return ResourceManager.GetString("ShowOnStartupCheckbox", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Skip.
+        /// </summary>
+        public static string Skip {
+            get {
+                return ResourceManager.GetString("Skip", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Skip this step.
+        /// </summary>
+        public static string SkipStep {
+            get {
+                return ResourceManager.GetString("SkipStep", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to This USB drive is too slow to speed up your PC. Please use a faster drive..
+        /// </summary>
+        public static string SlowUsbInfo {
+            get {
+                return ResourceManager.GetString("SlowUsbInfo", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Testing download....
+        /// </summary>
+        public static string ST_DownloadInProgress {
+            get {
+                return ResourceManager.GetString("ST_DownloadInProgress", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Finding the best server....
+        /// </summary>
+        public static string ST_GettingServer {
+            get {
+                return ResourceManager.GetString("ST_GettingServer", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The speed test is not available now. Please try again later..
+        /// </summary>
+        public static string ST_MessageErrorBox {
+            get {
+                return ResourceManager.GetString("ST_MessageErrorBox", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Testing ping....
+        /// </summary>
+        public static string ST_PingInProgress {
+            get {
+                return ResourceManager.GetString("ST_PingInProgress", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Server.
+        /// </summary>
+        public static string ST_Server {
+            get {
+                return ResourceManager.GetString("ST_Server", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Speed test in progress....
+        /// </summary>
+        public static string ST_SpeedTestInProgress {
+            get {
+                return ResourceManager.GetString("ST_SpeedTestInProgress", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to START TEST.
+        /// </summary>
+        public static string ST_StartTest {
+            get {
+                return ResourceManager.GetString("ST_StartTest", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Testing upload....
+        /// </summary>
+        public static string ST_UploadInProgress {
+            get {
+                return ResourceManager.GetString("ST_UploadInProgress", resourceCulture);
             }
         }
         
@@ -663,6 +1158,15 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Step.
+        /// </summary>
+        public static string Step {
+            get {
+                return ResourceManager.GetString("Step", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Suggestions.
         /// </summary>
         public static string Suggestions {
@@ -681,6 +1185,24 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to System and network settings.
+        /// </summary>
+        public static string SystemNetworkSettings {
+            get {
+                return ResourceManager.GetString("SystemNetworkSettings", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to System startup.
+        /// </summary>
+        public static string SystemStartup {
+            get {
+                return ResourceManager.GetString("SystemStartup", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to To number.
         /// </summary>
         public static string ToNumber {
@@ -690,11 +1212,29 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Try again.
+        /// </summary>
+        public static string TryAgain {
+            get {
+                return ResourceManager.GetString("TryAgain", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to SELECTED TWEAKS.
         /// </summary>
         public static string TweaksSelected {
             get {
                 return ResourceManager.GetString("TweaksSelected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Unnecessary services.
+        /// </summary>
+        public static string UnnecessaryServices {
+            get {
+                return ResourceManager.GetString("UnnecessaryServices", resourceCulture);
             }
         }
         
@@ -713,6 +1253,60 @@ namespace PCSpeedUp.Resources {
         public static string UNREGISTERED_Message {
             get {
                 return ResourceManager.GetString("UNREGISTERED_Message", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to The USB drive is too slow..
+        /// </summary>
+        public static string UsbDataSlow {
+            get {
+                return ResourceManager.GetString("UsbDataSlow", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to USB drive detected.
+        /// </summary>
+        public static string UsbDetected {
+            get {
+                return ResourceManager.GetString("UsbDetected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to No USB drive was found. Plug in a USB drive and try again..
+        /// </summary>
+        public static string UsbMsgError {
+            get {
+                return ResourceManager.GetString("UsbMsgError", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Connect a USB drive.
+        /// </summary>
+        public static string UsbMsgTitle {
+            get {
+                return ResourceManager.GetString("UsbMsgTitle", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to USB drive not detected.
+        /// </summary>
+        public static string UsbNotDetected {
+            get {
+                return ResourceManager.GetString("UsbNotDetected", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to USB system cache.
+        /// </summary>
+        public static string UsbSystemCache {
+            get {
+                return ResourceManager.GetString("UsbSystemCache", resourceCulture);
             }
         }
         
@@ -762,11 +1356,38 @@ namespace PCSpeedUp.Resources {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Threats were found on your PC. Upgrade {ProgramName} to remove them..
+        /// </summary>
+        public static string VirusUpgradeInfo1 {
+            get {
+                return ResourceManager.GetString("VirusUpgradeInfo1", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Wifi Protector Antivirus.
+        /// </summary>
+        public static string WifiProtectorAntivirus {
+            get {
+                return ResourceManager.GetString("WifiProtectorAntivirus", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Windows Tweaks.
         /// </summary>
         public static string Windows_Tweaks {
             get {
                 return ResourceManager.GetString("Windows_Tweaks", resourceCulture);
+            }
+        }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Trial ends on {date}.
+        /// </summary>
+        public static string WOTTrialExpiration {
+            get {
+                return ResourceManager.GetString("WOTTrialExpiration", resourceCulture);
             }
         }
         
