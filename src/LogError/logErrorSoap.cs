@@ -192,19 +192,8 @@ namespace PCSpeedUp.LogError {
             base.InvokeAsync(this.onBeginCloseDelegate, null, this.onEndCloseDelegate, this.onCloseCompletedDelegate, userState);
         }
         
-        public logErrorSoapClient() {
-        }
-        
-        public logErrorSoapClient(string endpointConfigurationName) : 
-                base(endpointConfigurationName) {
-        }
-        
-        public logErrorSoapClient(string endpointConfigurationName, string remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
-        }
-        
-        public logErrorSoapClient(string endpointConfigurationName, System.ServiceModel.EndpointAddress remoteAddress) : 
-                base(endpointConfigurationName, remoteAddress) {
+        public logErrorSoapClient() : 
+                base(PCSpeedUp.Misc.ServiceEndpoint.GetBinding("LogError.logErrorSoap"), PCSpeedUp.Misc.ServiceEndpoint.GetAddress("LogError.logErrorSoap")) {
         }
         
         public logErrorSoapClient(System.ServiceModel.Channels.Binding binding, System.ServiceModel.EndpointAddress remoteAddress) : 
