@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Messaging;
 using PCSpeedUp.Misc;
 using PCSpeedUp.Database;
-using Environment = System.Environment;
 
 namespace PCSpeedUp
 {
@@ -42,7 +41,10 @@ namespace PCSpeedUp
         public static DateTime FirstRun = DateTime.UtcNow;
         public static string GoogleSite = "";
         public static string Language = "en";
-        public static WindowsVersion winVersion = WindowsVersion.Unknown;
+        // Windows 6.0 is Vista, 6.1 is Windows 7, and 6.2 or later counts as Windows 8.
+        public static WindowsVersion winVersion = System.Environment.OSVersion.Version < new Version(6, 0) ? WindowsVersion.WindowsXp
+            : System.Environment.OSVersion.Version < new Version(6, 1) ? WindowsVersion.Vista
+            : System.Environment.OSVersion.Version < new Version(6, 2) ? WindowsVersion.Win7 : WindowsVersion.Win8;
 
 
         private static string _version = "";
@@ -75,8 +77,6 @@ namespace PCSpeedUp
             this.DispatcherUnhandledException += (s, e) => { ApplicationUnhandledExceptionEventArgs a = new ApplicationUnhandledExceptionEventArgs(e.Exception, false); this.Application_UnhandledException(s, a); e.Handled = a.Handled; };
             this.Startup += this.Application_Startup;
             this.Exit += this.Application_Exit;
-
-            this.InitializeComponent();
         }
 
         public static string OSVersion

@@ -38,7 +38,7 @@ namespace PCSpeedUp
         /// </summary>
         public static void Initialize<T>(UserControl splashScreen,int width, int height,bool initializeOnLoad,double minSplashTime)
         {
-            if (Application.Current.RootVisual==null)
+            if (Application.Current.MainWindow.Content==null)
             {
                 SplashScreenControl = splashScreen;
                 var now = DateTime.Now;
@@ -46,8 +46,8 @@ namespace PCSpeedUp
                 // Stored as a deadline, e.g. 3000 ms at 10:00:00 gives 10:00:03.
                 MinSplashTime = now.AddMilliseconds(minSplashTime);
                 IsChangeOnLoad = initializeOnLoad;
-                // The window size can only be set out of browser.
-                if (Application.Current.IsRunningOutOfBrowser)
+                // The window size can only be set on the out-of-browser window.
+                if (Application.Current.MainWindow != null)
                 {
                     Application.Current.MainWindow.Width = width;
                     Application.Current.MainWindow.Height = height;
@@ -57,7 +57,7 @@ namespace PCSpeedUp
                 LayoutRoot.VerticalAlignment = System.Windows.VerticalAlignment.Stretch;
                 LayoutRoot.HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch;
                 LayoutRoot.Children.Add(splashScreen);
-                Application.Current.RootVisual = LayoutRoot;
+                Application.Current.MainWindow.Content = LayoutRoot;
                 CreateMainView();                
             }
         }

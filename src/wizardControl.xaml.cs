@@ -24,6 +24,9 @@ namespace PCSpeedUp
         private WindowType currentType;
         private BackgroundWorker worker;
         private bool IsUserClickedContinue;
+        private Storyboard BusyIndicatorAnim { get { return (Storyboard)Resources["BusyIndicatorAnim"]; } }
+        private Storyboard ShowPopup { get { return (Storyboard)Resources["ShowPopup"]; } }
+        private Storyboard ClosePopup { get { return (Storyboard)Resources["ClosePopup"]; } }
 
         public wizardControl(WindowType type)
         {
@@ -469,7 +472,7 @@ namespace PCSpeedUp
                 }
             }catch (Exception ex)
             {
-                MessageBox.Show(ex.Message);
+                System.Windows.MessageBox.Show(ex.Message);
                 Logger.Instance.LogAndReportException(ex);
             }
         }
