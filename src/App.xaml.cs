@@ -252,6 +252,9 @@ namespace PCSpeedUp
             if (Result != 1)
                 throw new Exception("ERROR: Initialize: returned: " + Result);
 
+            ProgramSettings.CheckApplicationFolders();
+            ProgramSettings.CheckApplicationUpdated();
+
             // Reconcile the install ID between configuration and the database. A non-empty ID from
             // Application_Startup wins: a different stored value is logged as "oldUniqueID" and
             // then overwritten. The stored value is used only when startup left UniqueID empty,

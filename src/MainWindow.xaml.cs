@@ -353,6 +353,8 @@ namespace PCSpeedUp
                 App.UnnecessaryServicesScanned = App.DiskDefragScanned = App.UsbCacheScanned = true;
 
                 txtScanStatus.Text = e.Cancelled || e.Error != null ? StringLangs.ScanIncomplete : StringLangs.Problems_Detected;
+                foreach (string category in new[] { "Windows", "Startup", "Network", "JunkFiles" })
+                    SelectCategory(category, true);
                 UpdateResult();
                 ShowPage(grdResultTabPage);
             }
@@ -374,16 +376,53 @@ namespace PCSpeedUp
         #region Results
 
         /// <summary>
-        /// Fills one category's row: its count, its share of all problems found, and its check box.
+        /// Fills one category's row: its count, its share of all problems found, and its check box,
+        /// checked while any of its problems is selected.
         /// </summary>
-        private void SetResultRow(int count, int total, TextBlock countText, ImportanceControl importance, CheckBox check, Button selected)
+        private void SetResultRow(int count, bool anySelected, int total, TextBlock countText, ImportanceControl importance, CheckBox check, Button selected)
         {
             countText.Text = count.ToString();
-            if (importance != null)
-                importance.ImportanceValue = (total == 0 ? 0 : count * 100 / total).ToString();
-            check.IsChecked = count > 0;
+            importance.ImportanceValue = (total == 0 ? 0 : count * 100 / total).ToString();
+            if (check != null)
+                check.IsChecked = anySelected;
             if (selected != null)
                 selected.Content = StringLangs.btnSelected.Replace("{PROBLEMS}", count.ToString());
+        }
+
+        private void chbxCategory_Click(object sender, RoutedEventArgs e)
+        {
+            CheckBox check = (CheckBox)sender;
+            SelectCategory(check.Tag.ToString(), check.IsChecked == true);
+        }
+
+        /// <summary>
+        /// A category checked on the results tab has all its problems selected for the fix.
+        /// </summary>
+        public void SelectCategory(string tag, bool selected)
+        {
+            IEnumerable<IProblem> problems;
+            switch (tag)
+            {
+                case "Windows":
+                    problems = RegistryProblemsCollection;
+                    break;
+                case "Startup":
+                    problems = StartupProgramsCollection;
+                    break;
+                case "Network":
+                    problems = NetworkTweaksCollection;
+                    break;
+                case "JunkFiles":
+                    problems = JunkFilesCollection;
+                    break;
+                case "DiskDefrag":
+                    problems = FragmentedDisksCollection;
+                    break;
+                default:
+                    return;
+            }
+            foreach (IProblem problem in problems)
+                problem.IsSelected = selected;
         }
 
         public void UpdateResult()
@@ -397,12 +436,13 @@ namespace PCSpeedUp
             {
                 int total = RegistryProblemsCollection.Count + StartupProgramsCollection.Count + NetworkTweaksCollection.Count + JunkFilesCollection.Count
                     + App.ToolbarsAddonsCollection.Count + FragmentedDisksCollection.Count + selectedServices;
-                SetResultRow(RegistryProblemsCollection.Count + selectedServices, total, countErrorRegistry, impRegistry, chbxRegistry, null);
-                SetResultRow(StartupProgramsCollection.Count, total, countErrorStartup, null, chbxStartup, null);
-                SetResultRow(NetworkTweaksCollection.Count, total, countErrorSystemNetwork, impSystemNetwork, chbxSystemNetwork, btnSystemNetworkSelected);
-                SetResultRow(JunkFilesCollection.Count, total, countErrorJunkFiles, impJunkFiles, chbxJunkFiles, btnJunkFilesSelected);
-                SetResultRow(App.ToolbarsAddonsCollection.Count, total, countErrorToolbar, impToolbar, chbxToolbar, btnToolbarSelected);
-                SetResultRow(FragmentedDisksCollection.Count(disk => disk.IsSelected), total, countErrorDiskDefrag, impDiskDefrag, chbxDiskDefrag, btnDiskDefragSelected);
+                SetResultRow(RegistryProblemsCollection.Count, RegistryProblemsCollection.Any(p => p.IsSelected), total, countErrorRegistry, impRegistry, chbxRegistry, null);
+                SetResultRow(StartupProgramsCollection.Count, StartupProgramsCollection.Any(p => p.IsSelected), total, countErrorStartup, impStartup, chbxStartup, null);
+                SetResultRow(NetworkTweaksCollection.Count, NetworkTweaksCollection.Any(p => p.IsSelected), total, countErrorSystemNetwork, impSystemNetwork, chbxSystemNetwork, btnSystemNetworkSelected);
+                SetResultRow(JunkFilesCollection.Count, JunkFilesCollection.Any(p => p.IsSelected), total, countErrorJunkFiles, impJunkFiles, chbxJunkFiles, btnJunkFilesSelected);
+                SetResultRow(App.ToolbarsAddonsCollection.Count, App.ToolbarsAddonsCollection.Any(p => p.IsSelected), total, countErrorToolbar, impToolbar, chbxToolbar, btnToolbarSelected);
+                SetResultRow(FragmentedDisksCollection.Count, FragmentedDisksCollection.Any(p => p.IsSelected), total, countErrorDiskDefrag, impDiskDefrag, chbxDiskDefrag, btnDiskDefragSelected);
+                SetResultRow(selectedServices, false, total, countErrorServices, impServices, null, null);
             }
             catch (Exception ex)
             {
