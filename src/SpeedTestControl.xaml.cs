@@ -47,6 +47,10 @@ namespace PCSpeedUp
 
         private DateTime dtWOTTrial;
 
+        private Storyboard StartLoading { get { return (Storyboard)Resources["StartLoading"]; } }
+        private Storyboard SpeedInProgress { get { return (Storyboard)Resources["SpeedInProgress"]; } }
+        private Storyboard ShowHistoryToolTip { get { return (Storyboard)Resources["ShowHistoryToolTip"]; } }
+
         /// <summary>
         /// Loads the stored speed result when the database call returns exactly one. A held
         /// DateResult then makes an idle status show that result, and the history button becomes

@@ -37,6 +37,9 @@ namespace PCSpeedUp
         /// </summary>
         public static UsbState currentState;
         private BackgroundWorker commandWorker;
+        private Storyboard BusyIndicatorAnim { get { return (Storyboard)Resources["BusyIndicatorAnim"]; } }
+        private Storyboard ShowToolTip { get { return (Storyboard)Resources["ShowToolTip"]; } }
+        private Storyboard ShowErrorUsb { get { return (Storyboard)Resources["ShowErrorUsb"]; } }
 
         #endregion Fields
 

@@ -500,5 +500,14 @@ namespace PCSpeedUp.Resources {
                 return ResourceManager.GetString("WOTTrialActivated", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized string similar to Start a free 30-day trial to choose the speed test server?.
+        /// </summary>
+        public static string WOTTrialOffer {
+            get {
+                return ResourceManager.GetString("WOTTrialOffer", resourceCulture);
+            }
+        }
     }
 }
