@@ -255,6 +255,7 @@ namespace PCSpeedUp
         private double size;
 
         public int OptimizationCounter { get; set; }
+        public int USBCacheActive { get; set; }
         public ObservableCollection<FixesGraph> FixesGraphStats { get; set; }
 
         /// <summary>

@@ -1099,6 +1099,149 @@ namespace PCSpeedUp.Database
             return result;
         }
 
+        /// <summary>
+        /// What is sent about this PC: the Windows version and the speed of its hard disk, or null
+        /// before the disk was measured.
+        /// </summary>
+        public static PCInfo GetPCInfo()
+        {
+            Tuple<long, double> hddSpeed = DB.GetHDDSpeed();
+
+            if (hddSpeed == null)
+            {
+                return null;
+            }
+
+            return new PCInfo { OSVersion = App.OSVersion, HDDSpeed = hddSpeed.Item1, HDDAccessTime = hddSpeed.Item2 };
+        }
+
+        public static string PCInfoToString(PCInfo pcInfo)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "OS={0};HDDSpeed={1};HDDAccessTime={2}", pcInfo.OSVersion, pcInfo.HDDSpeed, pcInfo.HDDAccessTime);
+        }
+
+        /// <summary>
+        /// True when this info differs from the one last sent ("PCInfo").
+        /// </summary>
+        public static bool SendPCInfo(PCInfo pcInfo)
+        {
+            return DB.PCInfoToString(pcInfo) != DB.GetSettingValue("PCInfo");
+        }
+
+        /// <summary>
+        /// The drives not sent yet: those whose GUID is not in the '|'-joined "DriveInfos".
+        /// </summary>
+        public static List<LogStartupApplicationsServices.DriveInfo> SendDriveInfos(List<DBDriveInfo> drives)
+        {
+            var resultList = new List<LogStartupApplicationsServices.DriveInfo>();
+            var sent = new List<string>(DB.GetSettingValue("DriveInfos", "").Split('|'));
+
+            foreach (DBDriveInfo drive in drives)
+            {
+                if (!sent.Contains(drive.GUID))
+                {
+                    resultList.Add(new LogStartupApplicationsServices.DriveInfo { DriveID = drive.GUID });
+                }
+            }
+
+            return resultList;
+        }
+
+        // Background applications
+        /// <summary>
+        /// The hashes of the applications the scans found, for asking what other users do with
+        /// them.
+        /// </summary>
+        public static string[] GetBackgroundAppsHashes()
+        {
+            var resultList = new List<string>();
+
+            DB.ExecuteReader("SELECT DISTINCT FileHash FROM Applications a, SentApplications sa WHERE a.ID = sa.IDApplication",
+                (row) =>
+                {
+                    resultList.Add(row["FileHash"]);
+                });
+
+            return resultList.ToArray();
+        }
+
+        /// <summary>
+        /// The applications the scans found, one per hash, with the services they run, whether
+        /// those are disabled (Start 4), the action the user chose (ALLOW until one is chosen), the
+        /// default action the web service gave, and how many users allow them, in percent. With
+        /// decidedOnly, only those with a chosen or a default action.
+        /// </summary>
+        public static BackgroundApplication[] GetBackgroundApplications(bool decidedOnly)
+        {
+            var resultList = new List<BackgroundApplication>();
+
+            DB.ExecuteReader("SELECT a.ID, a.FileHash, a.ProductName, a.CompanyName, a.DefaultAction, ba.Action, ba.UseDefaultAction, " +
+                "(SELECT group_concat(s.SubKeyName, ', ') FROM ScanServiceApplications ssa, Services s WHERE ssa.IDApplication = a.ID AND s.ID = ssa.IDService) AS Services, " +
+                "(SELECT COUNT(*) FROM ScanServiceApplications ssa, Services s WHERE ssa.IDApplication = a.ID AND s.ID = ssa.IDService AND s.Start = 4) AS DisabledServices, " +
+                "(SELECT SUM(CASE WHEN Action = " + (int)Utils.ApplicationAction.ALLOW + " THEN Count ELSE 0 END) * 100 / SUM(Count) FROM ApplicationsActions aa WHERE aa.FileHash = a.FileHash) AS Importance " +
+                "FROM Applications a LEFT OUTER JOIN BackgroundApplications ba ON (ba.FileHash = a.FileHash) " +
+                "WHERE a.ID IN (SELECT IDApplication FROM SentApplications)" + (decidedOnly ? " AND (ba.Action IS NOT NULL OR a.DefaultAction IS NOT NULL)" : "") + " GROUP BY a.FileHash",
+                (row) =>
+                {
+                    BackgroundApplication app = new BackgroundApplication();
+
+                    app.ID = Convert.ToInt64(row["ID"]);
+                    app.Hash = row["FileHash"];
+                    app.Name = row["ProductName"] ?? "";
+                    app.Publisher = row["CompanyName"] ?? "";
+                    app.Services = row["Services"] ?? "";
+                    app.Disabled = row["DisabledServices"] != "0";
+                    app.DefaultAction = row["DefaultAction"] == null ? (int)Utils.ApplicationAction.ALLOW : Convert.ToInt32(row["DefaultAction"]);
+                    app.Action = row["Action"] == null ? (int)Utils.ApplicationAction.ALLOW : Convert.ToInt32(row["Action"]);
+                    app.UseDefaultAction = row["UseDefaultAction"] == null || row["UseDefaultAction"] == "1";
+                    app.ImportanceValue = row["Importance"] == null ? 0 : Convert.ToInt32(row["Importance"]);
+
+                    resultList.Add(app);
+                });
+
+            return resultList.ToArray();
+        }
+
+        /// <summary>
+        /// Keeps the action the user chose for an application. Returns -1 for an unknown hash.
+        /// </summary>
+        public static int UpdateBackgroundApplicationAction(string hash, int action, bool useDefaultAction)
+        {
+            SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@FileHash", hash),
+                                                                new SQLiteParameter("@Action", action),
+                                                                new SQLiteParameter("@UseDefaultAction", useDefaultAction ? 1 : 0) };
+
+            if (DB.ExecuteScalar("SELECT ID FROM Applications WHERE FileHash=@FileHash;", parameters) == null)
+            {
+                return -1;
+            }
+
+            DB.ExecuteNonQuery("INSERT OR REPLACE INTO BackgroundApplications(FileHash, Action, UseDefaultAction) VALUES(@FileHash, @Action, @UseDefaultAction);", parameters, true);
+
+            return 1;
+        }
+
+        /// <summary>
+        /// The hash of each sent application in this state; the web service answers with the
+        /// default actions that UpdateSentBackgroundApplications keeps.
+        /// </summary>
+        public static BackgroundApp[] GetSentBackgroundApplications(int status)
+        {
+            var resultList = new List<BackgroundApp>();
+
+            foreach (StartupApp app in DB.GetSentApplications(status))
+            {
+                resultList.Add(new BackgroundApp { fileHash = app.fileHash });
+            }
+
+            return resultList.ToArray();
+        }
+
+        public static void UpdateSentBackgroundApplications(StartupAppResult[] results)
+        {
+            DB.UpdateSentApplications(results);
+        }
+
         // Unnecessary services
         /// <summary>
         /// Keeps the wizard's answer for each service as its SERVICE problem, described as
@@ -1324,6 +1467,14 @@ namespace PCSpeedUp.Database
                         [Action] INTEGER  NULL,
                         [DefaultAction] INTEGER  NULL,
                         [UseDefaultAction] BOOLEAN  NULL
+                    )";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            sql = @"CREATE TABLE [BackgroundApplications] (
+                        [FileHash] TEXT  PRIMARY KEY NOT NULL,
+                        [Action] INTEGER  NOT NULL,
+                        [UseDefaultAction] BOOLEAN  NOT NULL
                     )";
             DB.ExecuteNonQuery(sql, true);
 

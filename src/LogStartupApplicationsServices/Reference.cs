@@ -54,6 +54,8 @@ namespace PCSpeedUp.LogStartupApplicationsServices {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34234")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://tempuri.org/")]
     public class BackgroundApp {
+        
+        public string fileHash;
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34234")]
@@ -64,6 +66,12 @@ namespace PCSpeedUp.LogStartupApplicationsServices {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34234")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://tempuri.org/")]
     public class PCInfo {
+        
+        public string OSVersion;
+        
+        public long HDDSpeed;
+        
+        public double HDDAccessTime;
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34234")]

@@ -16,7 +16,8 @@ namespace PCSpeedUp.MessageBox
         {
             Information,
             Warning,
-            Error
+            Error,
+            InfoUSB
         }
 
         public MsgBox()

@@ -18,5 +18,13 @@ namespace PCSpeedUp.Misc
         {
             get { return System.IO.Path.GetExtension(FullName); }
         }
+
+        /// <summary>
+        /// In bytes.
+        /// </summary>
+        public long Length
+        {
+            get { return Convert.ToInt64(COMHelper.SysUtils.GetFileSize(FullName)); }
+        }
     }
 }
