@@ -72,7 +72,11 @@ namespace PCSpeedUp.Misc
                 socketEventArg.Completed += new EventHandler<SocketAsyncEventArgs>(OnSocketConnectCompleted);
 
                 connectCompleted = false;
-                clientSocket.ConnectAsync(socketEventArg);
+                // A false return means the connect completed at once and Completed will not fire.
+                if (!clientSocket.ConnectAsync(socketEventArg))
+                {
+                    OnSocketConnectCompleted(null, socketEventArg);
+                }
 
                 // 1000 polls of 10 ms each, so the wait lasts at most about 10 seconds.
                 for (int i = 0; i < 1000; i++)
@@ -167,8 +171,9 @@ namespace PCSpeedUp.Misc
                             throw new Exception("ERROR: Receive: TotalSize (" + totalSize + ") < received size (" + size + ")");
                         }
                         // The payload index is the bytes received so far minus the header. For
-                        // example, bufferOffset 516 copies to index 512.
-                        System.Buffer.BlockCopy(e.Buffer, 0, returnedValue, bufferOffset - 4, e.BytesTransferred);
+                        // example, bufferOffset 516 copies to index 512. The chunk starts at e.Offset,
+                        // which a split header has moved past 0.
+                        System.Buffer.BlockCopy(e.Buffer, e.Offset, returnedValue, bufferOffset - 4, e.BytesTransferred);
                     }
 
                     // Only an exact match completes the reply. Any excess over the declared total

@@ -467,6 +467,15 @@ namespace PCSpeedUp.Misc
 			return false;
 		}
 
+		/// <summary>
+		/// The form SpeedTestControl calls, with false: a missing value is not thrown for, and
+		/// DeleteValue above never throws.
+		/// </summary>
+		public static bool DeleteValue(string keyName, string valueName, bool throwOnMissingValue)
+		{
+			return DeleteValue(keyName, valueName);
+		}
+
 		public static void DeleteValue(RegistryProblem problem)
 		{
 			if (!String.IsNullOrEmpty(problem.KeyName))
