@@ -24,6 +24,9 @@ namespace PCSpeedUp
         private WindowType currentType;
         private BackgroundWorker worker;
         private bool IsUserClickedContinue;
+        private Storyboard BusyIndicatorAnim { get { return (Storyboard)Resources["BusyIndicatorAnim"]; } }
+        private Storyboard ShowPopup { get { return (Storyboard)Resources["ShowPopup"]; } }
+        private Storyboard ClosePopup { get { return (Storyboard)Resources["ClosePopup"]; } }
 
         public wizardControl(WindowType type)
         {
@@ -242,7 +245,8 @@ namespace PCSpeedUp
                 if (currentType == WindowType.Optimized)
                 {
                     App.MainWindow.GenerateQuestionsForServices();
-                    if (App.MainWindow.ListOfQuestions.Count > 0)
+                    testQuestion = App.MainWindow.ListOfQuestions;
+                    if (testQuestion.Count > 0)
                     {
                         App.OptimizedStarted = true;
                         DB.SetSettingValue("OptimizedStarted", "True");
@@ -468,7 +472,7 @@ namespace PCSpeedUp
                 }
             }catch (Exception ex)
             {
-                MessageBox.Show(ex.Message);
+                System.Windows.MessageBox.Show(ex.Message);
                 Logger.Instance.LogAndReportException(ex);
             }
         }
