@@ -49,6 +49,12 @@ namespace PCSpeedUp.LogStartupApplicationsServices {
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34234")]
     [System.Xml.Serialization.XmlTypeAttribute(Namespace="http://tempuri.org/")]
     public class StartupAppActionInfo {
+        
+        public string FileHash;
+        
+        public int Action;
+        
+        public int Count;
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Xml", "4.0.30319.34234")]

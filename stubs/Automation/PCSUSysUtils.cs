@@ -267,5 +267,11 @@ namespace PCSU
             File.WriteAllText(local, text);
             return true;
         }
+
+        /// <summary>The whole text of a file, the counterpart of WriteAllLines.</summary>
+        public string ReadAllLines(string file)
+        {
+            return File.ReadAllText(DrivePaths.ToLocal(file));
+        }
     }
 }
