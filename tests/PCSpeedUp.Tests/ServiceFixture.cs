@@ -34,7 +34,19 @@ namespace PCSpeedUp.Tests
             System.Environment.SetEnvironmentVariable("PCSU_REGISTRY_STORE", StorePath);
             System.Environment.SetEnvironmentVariable("PCSU_DRIVES", DrivesPath);
             System.Environment.SetEnvironmentVariable("PCSU_DB", DbPath);
-            PCSUService.Service.Start();
+            // Another test run on this machine may hold the port for a while: wait for it.
+            for (int i = 0; ; i++)
+            {
+                try
+                {
+                    PCSUService.Service.Start();
+                    break;
+                }
+                catch (System.Net.Sockets.SocketException) when (i < 600)
+                {
+                    System.Threading.Thread.Sleep(500);
+                }
+            }
         }
 
         /// <summary>
