@@ -114,12 +114,13 @@ namespace PCSpeedUp.Misc
 			}
 
 			// These positions are the argument order the service expects for
-			// "RegistryHelper.SetValue". The data goes across as base64 text.
+			// "RegistryHelper.SetValue". The data goes across as base64 text, and a null value
+			// name (the key's default value) as the empty name, since Execute takes no null.
 			object[] input = new object[]
 			{
 				/*0*/ baseKeyName,
 				/*1*/ subKeyName,
-				/*2*/ valueName,
+				/*2*/ valueName ?? "",
 				/*3*/ (int)valueKind,
 				/*4*/ Convert.ToBase64String(valueData)
 			};
@@ -313,14 +314,14 @@ namespace PCSpeedUp.Misc
 											// Registry strings usually carry one terminating null.
 											// Only the last one is removed, so a MultiString keeps
 											// its inner separators.
-											if (((string)value).EndsWith("\0"))
+											if (((string)value).EndsWith("\0", StringComparison.Ordinal))
 											{
 												value = ((string)value).Substring(0, ((string)value).Length - 1);
 											}
 											break;
 										case RegistryValueKind.ExpandString:
 											value = Encoding.Unicode.GetString(valueData, 0, valueData.Length);
-											if (((string)value).EndsWith("\0"))
+											if (((string)value).EndsWith("\0", StringComparison.Ordinal))
 											{
 												value = ((string)value).Substring(0, ((string)value).Length - 1);
 											}

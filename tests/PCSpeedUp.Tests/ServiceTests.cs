@@ -1,0 +1,157 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using Community.CsharpSqlite;
+using PCSpeedUp.Database;
+using PCSpeedUp.Misc;
+using Xunit;
+
+namespace PCSpeedUp.Tests
+{
+    /// <summary>
+    /// The program's registry writes, database calls and service proxy against the PCSUService
+    /// replacement, and its registry reads through the PCSU.Registry helper.
+    /// </summary>
+    [Collection("Service")]
+    public class ServiceTests
+    {
+        private const string Key = @"HKEY_CURRENT_USER\Software\ServiceTests";
+
+        private readonly ServiceFixture fixture;
+
+        public ServiceTests(ServiceFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void StartUp_InitializesWithTheRegistryFoldersAndStoresTheUniqueId()
+        {
+            fixture.SetValue(@"HKEY_CURRENT_USER\Volatile Environment", "HOMEPATH", @"\Users\tester");
+            fixture.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "Personal", @"C:\Users\tester\Documents");
+
+            // As App.InitializeMainWindow does.
+            Assert.True(PCSpeedUpSvcProxy.Instance.Connect());
+            string homePath = (String)RegistryHelper.GetValue(@"HKEY_CURRENT_USER\Volatile Environment", "HOMEPATH", "", RegistryValueOptions.DoNotExpandEnvironmentNames);
+            string personalPath = (String)RegistryHelper.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "Personal", "", RegistryValueOptions.DoNotExpandEnvironmentNames);
+            byte[] output;
+            Assert.True(PCSpeedUpSvcProxy.Instance.Execute("Initialize", out output, homePath, personalPath));
+            Assert.Equal(1, BitConverter.ToInt32(output, 0));
+
+            string uniqueId = Guid.NewGuid().ToString();
+            DB.SetSettingValue("UniqueID", uniqueId);
+            Assert.Equal(uniqueId, DB.GetSettingValue("UniqueID"));
+        }
+
+        [Fact]
+        public void RegistryHelper_ValuesWrittenThroughTheServiceReadBackByKind()
+        {
+            fixture.SetValue(@"HKEY_CURRENT_USER\Environment", "TOOLS", @"C:\Tools");
+
+            RegistryHelper.SetValue(Key, "Text", "abc", RegistryValueKind.String);
+            RegistryHelper.SetValue(Key, "Number", 42, RegistryValueKind.DWord);
+            RegistryHelper.SetValue(Key, "Big", 1L << 40, RegistryValueKind.QWord);
+            RegistryHelper.SetValue(Key, "Path", @"%TOOLS%\x.exe", RegistryValueKind.ExpandString);
+
+            Assert.Equal("abc", RegistryHelper.GetValue(Key, "Text"));
+            Assert.Equal(42, RegistryHelper.GetValue(Key, "Number"));
+            Assert.Equal(1L << 40, RegistryHelper.GetValue(Key, "Big"));
+            Assert.Equal(RegistryValueKind.QWord, RegistryHelper.GetValueKind(Key, "Big"));
+            // Expanded unless the caller asks for the text as written.
+            Assert.Equal(@"C:\Tools\x.exe", RegistryHelper.GetValue(Key, "Path"));
+            Assert.Equal(@"%TOOLS%\x.exe", RegistryHelper.GetValue(Key, "Path", null, RegistryValueOptions.DoNotExpandEnvironmentNames));
+            Assert.Equal(new[] { "Big", "Number", "Path", "Text" }, RegistryHelper.GetValueNames(Key).OrderBy(n => n));
+            Assert.Equal(4, RegistryHelper.GetValueCount(Key));
+
+            Assert.True(RegistryHelper.DeleteValue(Key, "Text"));
+            Assert.Null(RegistryHelper.GetValue(Key, "Text"));
+            Assert.False(RegistryHelper.DeleteValue(Key, "Text"));
+        }
+
+        [Fact]
+        public void RegistryHelper_DeletedKeyIsCreatedAgainWithItsDefaultValue()
+        {
+            string key = Key + @"\Removed";
+            RegistryHelper.CreateKey(new RegistryProblem { KeyName = key + @"\Child" });
+            RegistryHelper.SetValue(key, "", "default", RegistryValueKind.String);
+            Assert.Equal(new[] { "Child" }, RegistryHelper.GetSubKeyNames(key));
+            Assert.Equal(1, RegistryHelper.GetSubKeyCount(key));
+
+            // As the fixer deletes the key and the restorer puts it back.
+            RegistryProblem problem = new RegistryProblem { KeyName = key };
+            RegistryHelper.DeleteKey(problem);
+            Assert.Equal("default", problem.OldValue);
+            Assert.Empty(RegistryHelper.GetSubKeyNames(Key));
+
+            problem.Value = problem.OldValue;
+            RegistryHelper.CreateKey(problem);
+            Assert.Equal("default", RegistryHelper.GetValue(key, ""));
+        }
+
+        [Fact]
+        public void SQLiteDatabase_RowsNullsAndErrorsComeBackAsTheServiceSendsThem()
+        {
+            SQLiteDatabase db = new SQLiteDatabase();
+            db.ExecuteNonQuery("CREATE TABLE ServiceTestsRows (Id INTEGER PRIMARY KEY, Name TEXT);");
+            Assert.Equal("1", db.ExecuteScalar("INSERT INTO ServiceTestsRows (Name) VALUES ('a'); SELECT last_insert_rowid();"));
+            db.ExecuteNonQuery("INSERT INTO ServiceTestsRows (Name) VALUES (NULL);");
+
+            SQLiteResultSet rows = db.ExecuteReader("SELECT Id, Name FROM ServiceTestsRows ORDER BY Id;");
+            Assert.Equal(2, rows.RowCount);
+            Assert.Equal("a", rows.GetRow(0)["Name"]);
+            Assert.Null(rows.GetRow(1)["Name"]);
+            Assert.Equal("2", rows.GetRow(1)["Id"]);
+            Assert.Equal(0, db.ExecuteReader("SELECT Id FROM ServiceTestsRows WHERE Id = 3;").RowCount);
+
+            Exception error = Assert.Throws<Exception>(() => db.ExecuteNonQuery("INSERT INTO NoSuchTable VALUES (1);"));
+            Assert.Contains("no such table", error.Message);
+        }
+
+        /// <summary>
+        /// A peer that sends the reply's 4-byte header in two parts and the payload after it: the
+        /// proxy must still put the payload together.
+        /// </summary>
+        [Fact]
+        public void Proxy_ReadsAReplyWhoseHeaderArrivesSplit()
+        {
+            PCSUService.Service.Stop();
+            TcpListener peer = new TcpListener(IPAddress.Loopback, 4522);
+            peer.Start();
+            try
+            {
+                Thread server = new Thread(() =>
+                {
+                    using (TcpClient client = peer.AcceptTcpClient())
+                    {
+                        client.NoDelay = true;
+                        NetworkStream stream = client.GetStream();
+                        byte[] header = new byte[4];
+                        stream.ReadExactly(header);
+                        stream.ReadExactly(new byte[BitConverter.ToInt32(header, 0)]);
+                        byte[] reply = BitConverter.GetBytes(4 + 8).Concat(BitConverter.GetBytes(7L)).ToArray();
+                        foreach (var part in new[] { reply.Take(2), reply.Skip(2).Take(2), reply.Skip(4) })
+                        {
+                            stream.Write(part.ToArray());
+                            Thread.Sleep(200);
+                        }
+                    }
+                });
+                server.Start();
+
+                Assert.True(PCSpeedUpSvcProxy.Instance.Connect());
+                long sequence;
+                Assert.True(SystemRestore.BeginRestore("split", out sequence));
+                Assert.Equal(7, sequence);
+                server.Join();
+            }
+            finally
+            {
+                PCSpeedUpSvcProxy.Instance.Disconnect();
+                peer.Stop();
+                PCSUService.Service.Start();
+            }
+        }
+    }
+}
