@@ -13,6 +13,8 @@ namespace PCSU
 {
     public class SysUtils : IDisposable
     {
+        private const int ErrorAccessDenied = 5;
+
         private static readonly string[] environmentKeys = new[]
         {
             @"HKEY_CURRENT_USER\Volatile Environment",
@@ -179,6 +181,12 @@ namespace PCSU
             return DirectoryExists(PathStripToRoot(root)) ? 3 : 1;
         }
 
+        /// <summary>The size of a file in bytes.</summary>
+        public long GetFileSize(string path)
+        {
+            return new FileInfo(DrivePaths.ToLocal(path)).Length;
+        }
+
         public bool DirectoryOrFileMove(string from, string to)
         {
             string source = DrivePaths.ToLocal(from);
@@ -200,7 +208,7 @@ namespace PCSU
             return false;
         }
 
-        /// <summary>0 when deleted, 2 when there is no such file or folder.</summary>
+        /// <summary>0 when deleted, 2 when there is no such file or folder, 5 when it cannot be deleted.</summary>
         public int DirectoryOrFileDelete(string path)
         {
             return Delete(path);
@@ -209,15 +217,22 @@ namespace PCSU
         public static int Delete(string path)
         {
             string local = DrivePaths.ToLocal(path);
-            if (local != null && Directory.Exists(local))
+            try
             {
-                Directory.Delete(local, true);
-                return 0;
+                if (local != null && Directory.Exists(local))
+                {
+                    Directory.Delete(local, true);
+                    return 0;
+                }
+                if (local != null && File.Exists(local))
+                {
+                    File.Delete(local);
+                    return 0;
+                }
             }
-            if (local != null && File.Exists(local))
+            catch (Exception)
             {
-                File.Delete(local);
-                return 0;
+                return ErrorAccessDenied;
             }
             return RegistryStore.ErrorFileNotFound;
         }

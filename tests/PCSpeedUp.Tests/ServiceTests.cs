@@ -1,4 +1,7 @@
 using System;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -6,6 +9,7 @@ using System.Threading;
 using Community.CsharpSqlite;
 using PCSpeedUp.Database;
 using PCSpeedUp.Misc;
+using PCSpeedUp.Scanners;
 using Xunit;
 
 namespace PCSpeedUp.Tests
@@ -88,6 +92,35 @@ namespace PCSpeedUp.Tests
             problem.Value = problem.OldValue;
             RegistryHelper.CreateKey(problem);
             Assert.Equal("default", RegistryHelper.GetValue(key, ""));
+        }
+
+        [Fact]
+        public void JunkFiles_ScanFindsPatternAndTempFilesAndTheFixDeletesThem()
+        {
+            fixture.SetValue(@"HKEY_CURRENT_USER\Volatile Environment", "USERPROFILE", @"C:\Users\tester");
+            fixture.SetExpandValue(@"HKEY_CURRENT_USER\Environment", "TEMP", @"%USERPROFILE%\AppData\Local\Temp");
+            string junk = fixture.WriteFile(@"C:\Data\Old\report.tmp", "x");
+            string kept = fixture.WriteFile(@"C:\Data\Old\report.txt", "x");
+            fixture.WriteFile(@"C:\Windows\system.tmp", "x");
+            string temp = fixture.WriteFile(@"C:\Users\tester\AppData\Local\Temp\setup.log", "x");
+
+            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+            ObservableCollection<JunkFileProblem> found = new ObservableCollection<JunkFileProblem>();
+            Assert.True(new JunkFilesScanner(worker, new DoWorkEventArgs(null), found).Scan());
+            string[] paths = found.Select(p => p.Path).ToArray();
+            Assert.Contains(@"C:\Data\Old\report.tmp", paths);
+            Assert.Contains(@"C:\Users\tester\AppData\Local\Temp\setup.log", paths);
+            Assert.DoesNotContain(@"C:\Data\Old\report.txt", paths);
+            Assert.DoesNotContain(@"C:\Windows\system.tmp", paths);
+
+            foreach (JunkFileProblem problem in found)
+            {
+                problem.IsSelected = problem.Path.EndsWith("report.tmp") || problem.Path.EndsWith("setup.log");
+            }
+            new ProblemsFixer(worker, new DoWorkEventArgs(null)).FixProblems(found);
+            Assert.False(File.Exists(junk));
+            Assert.False(File.Exists(temp));
+            Assert.True(File.Exists(kept));
         }
 
         [Fact]
