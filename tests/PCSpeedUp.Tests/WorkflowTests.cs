@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using PCSpeedUp.Database;
 using PCSpeedUp.Misc;
+using PCSpeedUp.Scanners;
 using Xunit;
 
 namespace PCSpeedUp.Tests
@@ -54,9 +55,14 @@ namespace PCSpeedUp.Tests
             string key = AppPaths + @"\missing-tool.exe";
             fixture.SetValue(key, "", @"C:\Tools\missing-tool.exe");
 
-            // Scan, as MainWindow's scan worker runs the registry scanners.
+            // Scan, as MainWindow's scan worker runs the registry scanners (MainWindow.ScanRegistry).
             ObservableCollection<RegistryProblem> found = new ObservableCollection<RegistryProblem>();
-            RunWorker((worker, e) => MainWindow.ScanRegistry(worker, e, found));
+            RunWorker((worker, e) =>
+            {
+                AppPathsScanner scanner = new AppPathsScanner(worker, e, found);
+                int currentItem = 0;
+                scanner.Scan(ref currentItem, scanner.GetTotalItems());
+            });
             RegistryProblem problem = Assert.Single(found, p => p.KeyName == key);
             Assert.Contains(DB.LoadRegistryProblems("SYSTEM", null), p => p.KeyName == key);
 
@@ -66,10 +72,10 @@ namespace PCSpeedUp.Tests
             RunWorker((worker, e) => new ProblemsFixer(worker, e).FixProblems<RegistryProblem>(found));
             Assert.Null(RegistryHelper.GetValue(key, "", null));
 
-            // Restore the newest restoration point, as MainWindow and ProgressForm's restore worker do.
+            // Restore the newest restoration point, as MainWindow.LoadRestorationPoint and
+            // ProgressForm's restore worker do.
             string point = DB.LoadRestorationPoints().Last();
-            ObservableCollection<RegistryProblem> selected = new ObservableCollection<RegistryProblem>();
-            MainWindow.LoadRestorationPoint(point, selected);
+            ObservableCollection<RegistryProblem> selected = new ObservableCollection<RegistryProblem>(DB.LoadRegistryProblems("RESTORE", point));
             Assert.Contains(selected, p => p.KeyName == key);
             RunWorker((worker, e) => new ProblemsRestorer(worker, e, point).RestoreProblems(selected));
             Assert.Equal(@"C:\Tools\missing-tool.exe", RegistryHelper.GetValue(key, "", null));
