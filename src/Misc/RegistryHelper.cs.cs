@@ -313,14 +313,14 @@ namespace PCSpeedUp.Misc
 											// Registry strings usually carry one terminating null.
 											// Only the last one is removed, so a MultiString keeps
 											// its inner separators.
-											if (((string)value).EndsWith("\0"))
+											if (((string)value).EndsWith("\0", StringComparison.Ordinal))
 											{
 												value = ((string)value).Substring(0, ((string)value).Length - 1);
 											}
 											break;
 										case RegistryValueKind.ExpandString:
 											value = Encoding.Unicode.GetString(valueData, 0, valueData.Length);
-											if (((string)value).EndsWith("\0"))
+											if (((string)value).EndsWith("\0", StringComparison.Ordinal))
 											{
 												value = ((string)value).Substring(0, ((string)value).Length - 1);
 											}
