@@ -630,15 +630,27 @@ namespace PCSpeedUp
 
         #region Antivirus
 
-        public void InactiveAV(bool active)
+        private const string WifiProtectorKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\Optimal Software sro\WiFi Protector";
+
+        /// <summary>
+        /// Kept as the InactiveAV setting that AboutControl adds to its links.
+        /// </summary>
+        public void InactiveAV(bool inactive)
         {
+            DB.SetSettingValue("InactiveAV", inactive.ToString());
         }
 
+        /// <summary>
+        /// The installer writes its values under the product's key.
+        /// </summary>
         public bool WifiProtectorAntivirusInstalled()
         {
-            return false;
+            return RegistryHelper.GetValueCount(WifiProtectorKey) > 0;
         }
 
+        /// <summary>
+        /// Nothing in the program tells where the antivirus is installed; its installer starts it.
+        /// </summary>
         public void StartWifiProtectorAntivirus()
         {
         }
