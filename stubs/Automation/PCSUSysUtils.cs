@@ -52,6 +52,13 @@ namespace PCSU
             return local != null && File.Exists(local);
         }
 
+        /// <summary>The length of a file in bytes, or 0 when it does not exist.</summary>
+        public long GetFileSize(string path)
+        {
+            string local = DrivePaths.ToLocal(path);
+            return local != null && File.Exists(local) ? new FileInfo(local).Length : 0;
+        }
+
         /// <summary>%NAME% as the user's, then the machine's environment keys give it; unknown names stay.</summary>
         public string ExpandEnvironmentVariables(string text)
         {

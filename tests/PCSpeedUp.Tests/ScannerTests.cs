@@ -1,0 +1,145 @@
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using PCSpeedUp.Database;
+using PCSpeedUp.Scanners;
+using Xunit;
+
+namespace PCSpeedUp.Tests
+{
+    [Collection("Service")]
+    public class ScannerTests
+    {
+        private readonly ServiceFixture fixture;
+        private readonly BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+        private readonly DoWorkEventArgs dwea = new DoWorkEventArgs(null);
+
+        public ScannerTests(ServiceFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void SystemDriversScannerFlagsMissingFilesOnly()
+        {
+            string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows NT\CurrentVersion\Drivers32";
+            fixture.WriteFile(@"C:\Windows\System32\here.drv");
+            fixture.SetValue(key, "here", @"C:\Windows\System32\here.drv");
+            fixture.SetValue(key, "gone", @"C:\Windows\System32\gone.drv");
+            var collection = new ObservableCollection<RegistryProblem>();
+            var scanner = new SystemDriversScanner(worker, dwea, collection);
+            int current = 0;
+
+            scanner.Scan(ref current, scanner.GetTotalItems());
+
+            RegistryProblem problem = Assert.Single(collection);
+            Assert.Equal("gone", problem.ValueName);
+            Assert.Equal(RegistryProblem.ActionType.DeleteValue, problem.Action);
+            Assert.Equal(@"C:\Windows\System32\gone.drv", problem.OldValue);
+            Assert.Contains(DB.LoadRegistryProblems("SYSTEM"), p => p.KeyName == key && p.ValueName == "gone" && p.Category == "SYSTEM");
+        }
+
+        [Fact]
+        public void TweakScannersFindMissingAndLowValues()
+        {
+            fixture.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\FileSystem", "NtfsDisableLastAccessUpdate", 0);
+            fixture.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\Dnscache\Parameters", "CacheHashTableSize", 100);
+            fixture.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\Dnscache\Parameters", "CacheHashTableBucketSize", 1);
+            var system = new ObservableCollection<RegistryProblem>();
+            var network = new ObservableCollection<RegistryProblem>();
+            var systemScanner = new SystemTweaksScanner(worker, dwea, system);
+            int current = 0;
+
+            systemScanner.Scan(ref current, systemScanner.GetTotalItems());
+            new NetworkTweaksScanner(worker, dwea, network).Scan();
+
+            RegistryProblem lastAccess = system.Single(p => p.ValueName == "NtfsDisableLastAccessUpdate");
+            Assert.Equal(RegistryProblem.ActionType.ChangeValue, lastAccess.Action);
+            Assert.Equal(1, lastAccess.Value);
+            Assert.Equal(0, lastAccess.OldValue);
+            Assert.Equal(RegistryProblem.ActionType.CreateValue, system.Single(p => p.ValueName == "DiskPercent").Action);
+            Assert.Equal(384, network.Single(p => p.ValueName == "CacheHashTableSize").Value);
+            Assert.DoesNotContain(network, p => p.ValueName == "CacheHashTableBucketSize");
+            Assert.All(network, p => Assert.Equal("NETWORK", p.Category));
+        }
+
+        [Fact]
+        public void WindowsServicesScannerAsksManualStartAndCategorises()
+        {
+            string key = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\RemoteRegistry";
+            fixture.SetValue(key, "Start", 2);
+            fixture.SetValue(@"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\WSearch", "Start", 3);
+            var collection = new ObservableCollection<RegistryProblem>();
+            var scanner = new WindowsServicesScanner(worker, dwea, collection);
+            int current = 0;
+
+            scanner.Scan(ref current, scanner.GetTotalItems());
+
+            RegistryProblem problem = Assert.Single(collection);
+            Assert.Equal(key, problem.KeyName);
+            Assert.Equal(3, problem.Value);
+            Assert.Equal(2, problem.OldValue);
+            ServiceProblem service = WindowsServicesScanner.CheckCategory(problem);
+            Assert.Equal(ServiceCategory.RemoteDesktop, service.QuestionCategory);
+            Assert.Null(service.IsNeeded);
+            Assert.Equal(ServiceCategory.NONE, WindowsServicesScanner.CheckCategory(new RegistryProblem { KeyName = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\Unknown" }).QuestionCategory);
+        }
+
+        [Fact]
+        public void JunkFilesScannerTellsTypeAndSize()
+        {
+            fixture.SetValue(@"HKEY_CURRENT_USER\Environment", "TEMP", @"C:\UserTemp");
+            fixture.WriteFile(@"C:\UserTemp\cache.bin", new string('x', 2048));
+            fixture.WriteFile(@"C:\Data\old.tmp", new string('x', 1024));
+            fixture.WriteFile(@"C:\Data\keep.txt");
+            var collection = new ObservableCollection<JunkFileProblem>();
+
+            Assert.True(new JunkFilesScanner(worker, dwea, collection).Scan());
+
+            JunkFileProblem temp = collection.Single(p => p.Path == @"C:\UserTemp\cache.bin");
+            Assert.Equal(JunkFilesType.TemporaryFolders, temp.FileType);
+            Assert.Equal(2.0, temp.Size);
+            JunkFileProblem other = collection.Single(p => p.Path == @"C:\Data\old.tmp");
+            Assert.Equal(JunkFilesType.Other, other.FileType);
+            Assert.Equal(1.0, other.Size);
+            Assert.DoesNotContain(collection, p => p.Path == @"C:\Data\keep.txt");
+        }
+
+        [Fact]
+        public void ToolbarsScannerFindsListedToolbarsAndStoresThem()
+        {
+            DB.ExecuteNonQuery(@"INSERT INTO Toolbars(Name, Location, Browser) VALUES('Ask Bar', 'HKEY_CURRENT_USER\Software\AskBar;Installed', 1), ('Absent Bar', 'HKEY_CURRENT_USER\Software\Absent;Installed', 1)", true);
+            fixture.SetValue(@"HKEY_CURRENT_USER\Software\AskBar", "Installed", 1);
+            var collection = new ObservableCollection<BrowserExtensionProblem>();
+
+            Assert.True(new ToolbarsScanner(worker, dwea, collection).Scan());
+
+            BrowserExtensionProblem toolbar = Assert.Single(collection);
+            Assert.Equal("Ask Bar", toolbar.Name);
+            Assert.Equal(@"HKEY_CURRENT_USER\Software\AskBar", toolbar.KeyName);
+            Assert.Equal("Installed", toolbar.ValueName);
+            Assert.Equal(ProblemType.Toolbar, toolbar.Type);
+            Assert.Equal("1", DB.ExecuteScalar("SELECT COUNT(*) FROM DetectedToolbars WHERE Name='Ask Bar' AND Browser=1 AND ExtensionType=3"));
+        }
+
+        [Fact]
+        public void FixedValueIsRestoredAsItWas()
+        {
+            string key = @"HKEY_CURRENT_USER\Software\Names";
+            fixture.SetValue(key, "Owner", "O'Neil");
+            var problems = new ObservableCollection<RegistryProblem>();
+            ProblemsHelper.AddRegistryProblem(problems, "SYSTEM", "owner", key, "Owner", Misc.RegistryValueKind.String, "Smith", "O'Neil", RegistryProblem.ActionType.ChangeValue);
+            problems[0].IsSelected = true;
+            App.lastActionStart = new System.DateTime(2026, 1, 2, 3, 4, 5);
+
+            new ProblemsFixer(worker, dwea).FixProblems(problems);
+            Assert.Equal("Smith", Misc.RegistryHelper.GetValue(key, "Owner"));
+            string point = DB.LoadRestorationPoints().Single(p => p.StartsWith("2026-01-02"));
+            new ProblemsRestorer(worker, dwea, point).RestoreProblems(ProblemsHelper.LoadRegistryProblems("RESTORE", point));
+
+            Assert.Equal("O'Neil", Misc.RegistryHelper.GetValue(key, "Owner"));
+            Assert.Empty(DB.LoadRegistryProblems("RESTORE", point));
+        }
+    }
+}
