@@ -979,31 +979,26 @@ namespace PCSpeedUp.Database
         }
 
         /// <summary>
-        /// The scans run after the boot before this one and up to this boot. Scans.Status holds
-        /// the parts fixed, summed by ScanEnded: 1 system startup, 2 background applications,
-        /// 4 services, 8 defrag, 16 system and network, 32 junk files. A scan with an End is
-        /// complete.
+        /// The fixes made after the boot before this one and up to this boot: one per restoration
+        /// point (the RESTORE rows of one fix run), telling whether it changed services, startup
+        /// entries or other system settings.
         /// </summary>
         public static ObservableCollection<FixesGraph> GetFixesDetails(long bootID)
         {
             var resultList = new ObservableCollection<FixesGraph>();
 
-            DB.ExecuteReader(Utils.ParseSqlCommand("SELECT s.* FROM Scans s, Boots b WHERE b.ID=@ID AND s.Start <= b.Idle AND s.Start > IFNULL((SELECT MAX(Idle) FROM Boots WHERE Idle < b.Idle), '') ORDER BY s.Start", new SQLiteParameter[] { new SQLiteParameter("@ID", bootID) })
+            DB.ExecuteReader(Utils.ParseSqlCommand(@"SELECT MIN(r.ID) AS ID, r.Inserted, MAX(r.KeyName LIKE '%\Services\%') AS Services, MAX(r.KeyName LIKE '%\CurrentVersion\Run%') AS SystemStartup, MAX(r.KeyName NOT LIKE '%\Services\%' AND r.KeyName NOT LIKE '%\CurrentVersion\Run%') AS System FROM RegistryProblems r, Boots b WHERE r.Category='RESTORE' AND b.ID=@ID AND r.Inserted <= b.Idle AND r.Inserted > IFNULL((SELECT MAX(Idle) FROM Boots WHERE Idle < b.Idle), '') GROUP BY r.Inserted ORDER BY r.Inserted", new SQLiteParameter[] { new SQLiteParameter("@ID", bootID) })
                 , (row) =>
                 {
                     FixesGraph fix = new FixesGraph();
-                    int status = Convert.ToInt32(row["Status"]);
 
                     fix.ID = Convert.ToInt64(row["ID"]);
-                    fix.Start = Convert.ToDateTime(row["Start"]);
-                    fix.End = row["End"] == null ? DateTime.MinValue : Convert.ToDateTime(row["End"]);
-                    fix.SystemStartup = (status & 1) != 0;
-                    fix.BackgroundApp = (status & 2) != 0;
-                    fix.Services = (status & 4) != 0;
-                    fix.Defrag = (status & 8) != 0;
-                    fix.System = (status & 16) != 0;
-                    fix.JunkFiles = (status & 32) != 0;
-                    fix.Status = row["End"] != null;
+                    fix.Start = Convert.ToDateTime(row["Inserted"]);
+                    fix.End = fix.Start;
+                    fix.Services = row["Services"] == "1";
+                    fix.SystemStartup = row["SystemStartup"] == "1";
+                    fix.System = row["System"] == "1";
+                    fix.Status = true;
 
                     resultList.Add(fix);
                 });

@@ -136,11 +136,12 @@ namespace PCSpeedUp.Tests
         [Fact]
         public void BootsAndTheFixesBeforeThem()
         {
-            DateTime now = DateTime.UtcNow;
+            DateTime now = DateTime.Now;
             DB.GetBootID(new BootDetails { Idle = now.AddDays(-1), LoginToIdle = 10, WinlogonToIdle = 20, UptimeAtIdle = 30.5 });
             long boot = DB.GetBootID(new BootDetails { Idle = now.AddDays(1), LoginToIdle = 11, WinlogonToIdle = 21, UptimeAtIdle = 31.5 });
-            long scan = DB.ScanStarted();
-            DB.ScanEnded(scan, 1 + 32);
+            App.lastActionStart = now;
+            DB.AddRegistryProblem("RESTORE", new RegistryProblem { KeyName = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\Fax", ValueName = "Start", ValueKind = RegistryValueKind.DWord, Value = "4", OldValue = "3", Description = "fax", Action = RegistryProblem.ActionType.ChangeValue });
+            DB.AddRegistryProblem("RESTORE", new RegistryProblem { KeyName = @"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Run", ValueName = "Pad", ValueKind = RegistryValueKind.String, OldValue = "pad.exe", Description = "pad", Action = RegistryProblem.ActionType.DeleteValue });
 
             List<BootGraph> boots = DB.GetLastBootDetails(-1, 0.2);
             Assert.Equal(boot, boots.Last().ID);
@@ -148,9 +149,8 @@ namespace PCSpeedUp.Tests
             Assert.Equal(boot, Assert.Single(DB.GetLastBootDetails(1, 0.2)).ID);
 
             FixesGraph fix = Assert.Single(DB.GetFixesDetails(boot));
-            Assert.Equal(scan, fix.ID);
-            Assert.True(fix.SystemStartup && fix.JunkFiles && fix.Status);
-            Assert.False(fix.Defrag || fix.Services);
+            Assert.True(fix.Services && fix.SystemStartup && fix.Status);
+            Assert.False(fix.System || fix.Defrag || fix.JunkFiles);
             Assert.Empty(DB.GetFixesDetails(boots.First().ID));
         }
     }
