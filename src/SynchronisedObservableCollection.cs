@@ -1,39 +1,42 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
-using System.Threading;
+using System.Windows;
+using System.Windows.Threading;
 
 namespace PCSpeedUp
 {
     /// <summary>
     /// An ObservableCollection that scanners fill from worker threads while a grid is bound to it:
-    /// change notices are raised on the thread that created the collection.
+    /// change notices are raised on the application's UI thread.
     /// </summary>
     public class SynchronisedObservableCollection<T> : ObservableCollection<T>
     {
-        private readonly SynchronizationContext context = SynchronizationContext.Current;
-
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
-            if (context == null || context == SynchronizationContext.Current)
+            Dispatcher dispatcher = Application.Current == null ? null : Application.Current.Dispatcher;
+
+            if (dispatcher == null || dispatcher.CheckAccess())
             {
                 base.OnCollectionChanged(e);
             }
             else
             {
-                context.Send(state => base.OnCollectionChanged(e), null);
+                dispatcher.Invoke(() => base.OnCollectionChanged(e));
             }
         }
 
         protected override void OnPropertyChanged(PropertyChangedEventArgs e)
         {
-            if (context == null || context == SynchronizationContext.Current)
+            Dispatcher dispatcher = Application.Current == null ? null : Application.Current.Dispatcher;
+
+            if (dispatcher == null || dispatcher.CheckAccess())
             {
                 base.OnPropertyChanged(e);
             }
             else
             {
-                context.Send(state => base.OnPropertyChanged(e), null);
+                dispatcher.Invoke(() => base.OnPropertyChanged(e));
             }
         }
     }
