@@ -114,12 +114,13 @@ namespace PCSpeedUp.Misc
 			}
 
 			// These positions are the argument order the service expects for
-			// "RegistryHelper.SetValue". The data goes across as base64 text.
+			// "RegistryHelper.SetValue". The data goes across as base64 text, and a null value
+			// name (the key's default value) as the empty name, since Execute takes no null.
 			object[] input = new object[]
 			{
 				/*0*/ baseKeyName,
 				/*1*/ subKeyName,
-				/*2*/ valueName,
+				/*2*/ valueName ?? "",
 				/*3*/ (int)valueKind,
 				/*4*/ Convert.ToBase64String(valueData)
 			};
