@@ -54,6 +54,13 @@ namespace PCSU
             return local != null && File.Exists(local);
         }
 
+        /// <summary>The length of a file in bytes, or 0 when it does not exist.</summary>
+        public long GetFileSize(string path)
+        {
+            string local = DrivePaths.ToLocal(path);
+            return local != null && File.Exists(local) ? new FileInfo(local).Length : 0;
+        }
+
         /// <summary>%NAME% as the user's, then the machine's environment keys give it; unknown names stay.</summary>
         public string ExpandEnvironmentVariables(string text)
         {
@@ -179,12 +186,6 @@ namespace PCSU
                 return 4;
             }
             return DirectoryExists(PathStripToRoot(root)) ? 3 : 1;
-        }
-
-        /// <summary>The size of a file in bytes.</summary>
-        public long GetFileSize(string path)
-        {
-            return new FileInfo(DrivePaths.ToLocal(path)).Length;
         }
 
         public bool DirectoryOrFileMove(string from, string to)
