@@ -100,7 +100,7 @@ namespace PCSUService
             }
         }
 
-        public static byte[] Handle(string[] args)
+        private static byte[] Handle(string[] args)
         {
             try
             {
