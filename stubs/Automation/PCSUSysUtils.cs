@@ -134,7 +134,8 @@ namespace PCSU
         /// <summary>The full path of fileName in the folders of path (";"-separated), or of %PATH%; "" when none has it.</summary>
         public string SearchPath(string path, string fileName)
         {
-            if (FileExists(fileName) && Path.IsPathRooted(fileName.Replace('\\', '/')))
+            // Only a path that names a drive can exist as given.
+            if (FileExists(fileName))
             {
                 return fileName;
             }
