@@ -18,22 +18,14 @@ namespace PCSpeedUp.Tests
 
     public class ServiceFixture : IDisposable
     {
-        public string Root { get; private set; }
-        public string StorePath { get; private set; }
-        public string DrivesPath { get; private set; }
-        public string DbPath { get; private set; }
+        private readonly string root = Path.Combine(Path.GetTempPath(), "pcsu-tests-" + Guid.NewGuid().ToString("N"));
 
         public ServiceFixture()
         {
-            Root = Path.Combine(Path.GetTempPath(), "pcsu-tests-" + Guid.NewGuid().ToString("N"));
-            StorePath = Path.Combine(Root, "registry.txt");
-            DrivesPath = Path.Combine(Root, "drives");
-            DbPath = Path.Combine(Root, "PCSpeedUp.db");
-            Directory.CreateDirectory(Path.Combine(DrivesPath, "C"));
-            File.WriteAllText(StorePath, "");
-            System.Environment.SetEnvironmentVariable("PCSU_REGISTRY_STORE", StorePath);
-            System.Environment.SetEnvironmentVariable("PCSU_DRIVES", DrivesPath);
-            System.Environment.SetEnvironmentVariable("PCSU_DB", DbPath);
+            Directory.CreateDirectory(Path.Combine(root, "drives", "C"));
+            System.Environment.SetEnvironmentVariable("PCSU_REGISTRY_STORE", Path.Combine(root, "registry.txt"));
+            System.Environment.SetEnvironmentVariable("PCSU_DRIVES", Path.Combine(root, "drives"));
+            System.Environment.SetEnvironmentVariable("PCSU_DB", Path.Combine(root, "PCSpeedUp.db"));
             // Another test run on this machine may hold the port for a while: wait for it.
             for (int i = 0; ; i++)
             {
@@ -50,50 +42,25 @@ namespace PCSpeedUp.Tests
         }
 
         /// <summary>
-        /// Writes a value into the store: a string as String, int as DWord, long as QWord, string[]
-        /// as MultiString, byte[] as Binary. key is the full name ("HKEY_CURRENT_USER\Software\X").
+        /// Writes a value into the store: a string as String, an int as DWord. key is the full name
+        /// ("HKEY_CURRENT_USER\Software\X").
         /// </summary>
         public void SetValue(string key, string name, object value)
         {
-            int kind;
-            byte[] data;
-            if (value is string)
+            if (value is int)
             {
-                kind = 1;
-                data = Encoding.Unicode.GetBytes((string)value);
-            }
-            else if (value is int)
-            {
-                kind = 4;
-                data = BitConverter.GetBytes((int)value);
-            }
-            else if (value is long)
-            {
-                kind = 11;
-                data = BitConverter.GetBytes((long)value);
-            }
-            else if (value is string[])
-            {
-                kind = 7;
-                data = Encoding.Unicode.GetBytes(string.Join("\0", (string[])value) + "\0\0");
+                RegistryStore.SetValue(key, name, 4, BitConverter.GetBytes((int)value));
             }
             else
             {
-                kind = 3;
-                data = (byte[])value;
+                RegistryStore.SetValue(key, name, 1, Encoding.Unicode.GetBytes((string)value));
             }
-            RegistryStore.SetValue(key, name, kind, data);
         }
 
         /// <summary>Writes a REG_EXPAND_SZ value ("%SystemRoot%\x").</summary>
         public void SetExpandValue(string key, string name, string value)
         {
             RegistryStore.SetValue(key, name, 2, Encoding.Unicode.GetBytes(value));
-        }
-
-        public void CreateKey(string key)
-        {
-            RegistryStore.CreateKey(key);
         }
 
         /// <summary>The local path that stands for a Windows path (C:\x is &lt;drives&gt;/C/x).</summary>
@@ -124,7 +91,7 @@ namespace PCSpeedUp.Tests
             PCSUService.Service.Stop();
             try
             {
-                Directory.Delete(Root, true);
+                Directory.Delete(root, true);
             }
             catch (IOException)
             {
