@@ -30,10 +30,10 @@ namespace PCSpeedUp
         Tuple<long, double> hddSpeed = null;
         public bool LogCacheUsage = false;
         bool LogEstimatedSpeedup = false;
-        Storyboard StartLoading { get { return (Storyboard)Resources["StartLoading"]; } }
-        Storyboard DriverInstallProgress { get { return (Storyboard)Resources["DriverInstallProgress"]; } }
-        Storyboard ProgressAnim { get { return (Storyboard)Resources["ProgressAnim"]; } }
-        Storyboard UsbProgresAnim { get { return (Storyboard)Resources["UsbProgresAnim"]; } }
+        Storyboard StartLoading { get { return Misc.Utils.GetStoryboard(this, Resources, "StartLoading"); } }
+        Storyboard DriverInstallProgress { get { return Misc.Utils.GetStoryboard(this, Resources, "DriverInstallProgress"); } }
+        Storyboard ProgressAnim { get { return Misc.Utils.GetStoryboard(this, Resources, "ProgressAnim"); } }
+        Storyboard UsbProgresAnim { get { return Misc.Utils.GetStoryboard(this, Resources, "UsbProgresAnim"); } }
         public USBControl()
         {
             InitializeComponent();

@@ -24,9 +24,9 @@ namespace PCSpeedUp
         private WindowType currentType;
         private BackgroundWorker worker;
         private bool IsUserClickedContinue;
-        private Storyboard BusyIndicatorAnim { get { return (Storyboard)Resources["BusyIndicatorAnim"]; } }
-        private Storyboard ShowPopup { get { return (Storyboard)Resources["ShowPopup"]; } }
-        private Storyboard ClosePopup { get { return (Storyboard)Resources["ClosePopup"]; } }
+        private Storyboard BusyIndicatorAnim { get { return Utils.GetStoryboard(this, Resources, "BusyIndicatorAnim"); } }
+        private Storyboard ShowPopup { get { return Utils.GetStoryboard(this, Resources, "ShowPopup"); } }
+        private Storyboard ClosePopup { get { return Utils.GetStoryboard(this, Resources, "ClosePopup"); } }
 
         public wizardControl(WindowType type)
         {

@@ -14,7 +14,7 @@ namespace PCSpeedUp.Forms
     public partial class RegistrationFormWindow : ChildWindow
     {
         public event EventHandler finishActivation;
-        private Storyboard HideRegisterBorder { get { return (Storyboard)LayoutRoot.Resources["HideRegisterBorder"]; } }
+        private Storyboard HideRegisterBorder { get { return Utils.GetStoryboard(this, LayoutRoot.Resources, "HideRegisterBorder"); } }
 
         public RegistrationFormWindow()
         {

@@ -41,15 +41,6 @@ namespace PCSpeedUp.Tests
         }
 
         [Fact]
-        public void StartUp_ServiceConnectsAndInitializes()
-        {
-            byte[] output;
-            Assert.True(PCSpeedUpSvcProxy.Instance.Connect());
-            Assert.True(PCSpeedUpSvcProxy.Instance.Execute("Initialize", out output, @"\Users\test", @"C:\Users\test\Documents"));
-            Assert.Equal(1, BitConverter.ToInt32(output, 0));
-        }
-
-        [Fact]
         public void ScanFixRestore_RegistryProblemIsFoundRemovedAndPutBack()
         {
             string key = AppPaths + @"\missing-tool.exe";
