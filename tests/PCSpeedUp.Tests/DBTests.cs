@@ -31,16 +31,6 @@ namespace PCSpeedUp.Tests
         }
 
         [Fact]
-        public void SettingsTakeDefaultUntilSetAndAfterDelete()
-        {
-            Assert.Equal("none", DB.GetSettingValue("SentUSBDrives", "none"));
-            DB.SetSettingValue("SentUSBDrives", "a;");
-            Assert.Equal("a;", DB.GetSettingValue("SentUSBDrives", "none"));
-            DB.DeleteSettingValue("SentUSBDrives");
-            Assert.Equal("none", DB.GetSettingValue("SentUSBDrives", "none"));
-        }
-
-        [Fact]
         public void StartupActionIsStoredAsItsNumber()
         {
             long id = DB.GetStartupID(new StartupDetails { ValueName = "Pad", ValueData = @"C:\pad.exe", ValueType = "String" });

@@ -87,26 +87,6 @@ namespace PCSpeedUp.Tests
         }
 
         [Fact]
-        public void JunkFilesScannerTellsTypeAndSize()
-        {
-            fixture.SetValue(@"HKEY_CURRENT_USER\Environment", "TEMP", @"C:\UserTemp");
-            fixture.WriteFile(@"C:\UserTemp\cache.bin", new string('x', 2048));
-            fixture.WriteFile(@"C:\Data\old.tmp", new string('x', 1024));
-            fixture.WriteFile(@"C:\Data\keep.txt");
-            var collection = new ObservableCollection<JunkFileProblem>();
-
-            Assert.True(new JunkFilesScanner(worker, dwea, collection).Scan());
-
-            JunkFileProblem temp = collection.Single(p => p.Path == @"C:\UserTemp\cache.bin");
-            Assert.Equal(JunkFilesType.TemporaryFolders, temp.FileType);
-            Assert.Equal(2.0, temp.Size);
-            JunkFileProblem other = collection.Single(p => p.Path == @"C:\Data\old.tmp");
-            Assert.Equal(JunkFilesType.Other, other.FileType);
-            Assert.Equal(1.0, other.Size);
-            Assert.DoesNotContain(collection, p => p.Path == @"C:\Data\keep.txt");
-        }
-
-        [Fact]
         public void ToolbarsScannerFindsListedToolbarsAndStoresThem()
         {
             DB.ExecuteNonQuery(@"INSERT INTO Toolbars(Name, Location, Browser) VALUES('Ask Bar', 'HKEY_CURRENT_USER\Software\AskBar;Installed', 1), ('Absent Bar', 'HKEY_CURRENT_USER\Software\Absent;Installed', 1)", true);

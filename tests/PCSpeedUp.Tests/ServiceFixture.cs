@@ -34,7 +34,7 @@ namespace PCSpeedUp.Tests
                     PCSUService.Service.Start();
                     break;
                 }
-                catch (System.Net.Sockets.SocketException) when (i < 600)
+                catch (System.Net.Sockets.SocketException e) when (e.SocketErrorCode == System.Net.Sockets.SocketError.AddressAlreadyInUse && i < 600)
                 {
                     System.Threading.Thread.Sleep(500);
                 }
@@ -63,26 +63,12 @@ namespace PCSpeedUp.Tests
             RegistryStore.SetValue(key, name, 2, Encoding.Unicode.GetBytes(value));
         }
 
-        /// <summary>The local path that stands for a Windows path (C:\x is &lt;drives&gt;/C/x).</summary>
-        public string LocalPath(string windowsPath)
-        {
-            return DrivePaths.ToLocal(windowsPath);
-        }
-
-        /// <summary>Creates the file (and its folders) that stands for a Windows path; returns its local path.</summary>
+        /// <summary>Creates the file (and its folders) that stands for a Windows path (C:\x is &lt;drives&gt;/C/x); returns its local path.</summary>
         public string WriteFile(string windowsPath, string text = "")
         {
-            string local = LocalPath(windowsPath);
+            string local = DrivePaths.ToLocal(windowsPath);
             Directory.CreateDirectory(Path.GetDirectoryName(local));
             File.WriteAllText(local, text);
-            return local;
-        }
-
-        /// <summary>Creates the folder that stands for a Windows path; returns its local path.</summary>
-        public string CreateDirectory(string windowsPath)
-        {
-            string local = LocalPath(windowsPath);
-            Directory.CreateDirectory(local);
             return local;
         }
 

@@ -99,17 +99,21 @@ namespace PCSpeedUp.Tests
         {
             fixture.SetValue(@"HKEY_CURRENT_USER\Volatile Environment", "USERPROFILE", @"C:\Users\tester");
             fixture.SetExpandValue(@"HKEY_CURRENT_USER\Environment", "TEMP", @"%USERPROFILE%\AppData\Local\Temp");
-            string junk = fixture.WriteFile(@"C:\Data\Old\report.tmp", "x");
+            string junk = fixture.WriteFile(@"C:\Data\Old\report.tmp", new string('x', 1024));
             string kept = fixture.WriteFile(@"C:\Data\Old\report.txt", "x");
             fixture.WriteFile(@"C:\Windows\system.tmp", "x");
-            string temp = fixture.WriteFile(@"C:\Users\tester\AppData\Local\Temp\setup.log", "x");
+            string temp = fixture.WriteFile(@"C:\Users\tester\AppData\Local\Temp\setup.log", new string('x', 2048));
 
             BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             ObservableCollection<JunkFileProblem> found = new ObservableCollection<JunkFileProblem>();
             Assert.True(new JunkFilesScanner(worker, new DoWorkEventArgs(null), found).Scan());
             string[] paths = found.Select(p => p.Path).ToArray();
-            Assert.Contains(@"C:\Data\Old\report.tmp", paths);
-            Assert.Contains(@"C:\Users\tester\AppData\Local\Temp\setup.log", paths);
+            JunkFileProblem other = found.Single(p => p.Path == @"C:\Data\Old\report.tmp");
+            Assert.Equal(JunkFilesType.Other, other.FileType);
+            Assert.Equal(1.0, other.Size);
+            JunkFileProblem inTemp = found.Single(p => p.Path == @"C:\Users\tester\AppData\Local\Temp\setup.log");
+            Assert.Equal(JunkFilesType.TemporaryFolders, inTemp.FileType);
+            Assert.Equal(2.0, inTemp.Size);
             Assert.DoesNotContain(@"C:\Data\Old\report.txt", paths);
             Assert.DoesNotContain(@"C:\Windows\system.tmp", paths);
 
