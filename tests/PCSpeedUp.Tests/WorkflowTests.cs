@@ -59,13 +59,13 @@ namespace PCSpeedUp.Tests
 
             // Fix, as ProgressForm's fix worker runs it on the selected problems.
             problem.IsSelected = true;
-            App.lastActionStart = DateTime.Now;
+            App.lastActionStart = new DateTime(2020, 5, 6, 7, 8, 9);
             RunWorker((worker, e) => new ProblemsFixer(worker, e).FixProblems<RegistryProblem>(found));
             Assert.Null(RegistryHelper.GetValue(key, "", null));
 
-            // Restore the newest restoration point, as MainWindow.LoadRestorationPoint and
+            // Restore the fix's restoration point, as MainWindow.LoadRestorationPoint and
             // ProgressForm's restore worker do.
-            string point = DB.LoadRestorationPoints().Last();
+            string point = DB.LoadRestorationPoints().Single(p => p.StartsWith("2020-05-06"));
             ObservableCollection<RegistryProblem> selected = new ObservableCollection<RegistryProblem>(DB.LoadRegistryProblems("RESTORE", point));
             Assert.Contains(selected, p => p.KeyName == key);
             RunWorker((worker, e) => new ProblemsRestorer(worker, e, point).RestoreProblems(selected));
