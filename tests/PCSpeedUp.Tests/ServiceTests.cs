@@ -37,12 +37,15 @@ namespace PCSpeedUp.Tests
             fixture.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "Personal", @"C:\Users\tester\Documents");
 
             // As App.InitializeMainWindow does.
+            App.PCSpeedUpPath = Path.Combine(Misc.Environment.GetFolderPath(Misc.Environment.SpecialFolder.Personal), "PCSpeedUp");
             Assert.True(PCSpeedUpSvcProxy.Instance.Connect());
             string homePath = (String)RegistryHelper.GetValue(@"HKEY_CURRENT_USER\Volatile Environment", "HOMEPATH", "", RegistryValueOptions.DoNotExpandEnvironmentNames);
             string personalPath = (String)RegistryHelper.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "Personal", "", RegistryValueOptions.DoNotExpandEnvironmentNames);
             byte[] output;
             Assert.True(PCSpeedUpSvcProxy.Instance.Execute("Initialize", out output, homePath, personalPath));
             Assert.Equal(1, BitConverter.ToInt32(output, 0));
+            Assert.True(ProgramSettings.CheckApplicationFolders());
+            Assert.True(Utils.DirectoryExists(@"C:\Users\tester\Documents\PCSpeedUp\ScanResults"));
 
             string uniqueId = Guid.NewGuid().ToString();
             DB.SetSettingValue("UniqueID", uniqueId);
