@@ -6,4 +6,3 @@ using System.Windows.Controls;
 [assembly: TypeForwardedTo(typeof(DataGrid))]
 [assembly: TypeForwardedTo(typeof(DataGridTemplateColumn))]
 [assembly: TypeForwardedTo(typeof(DataGridTextColumn))]
-[assembly: TypeForwardedTo(typeof(DataGridCheckBoxColumn))]

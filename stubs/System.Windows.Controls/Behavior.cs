@@ -1,22 +1,10 @@
-// Stand-in for the Blend SDK's System.Windows.Interactivity.Behavior<T>: a DependencyObject that
-// attaches to one element and calls OnAttached/OnDetaching.
+// Stand-in for the Blend SDK's System.Windows.Interactivity.Behavior<T>: a DependencyObject with the
+// element it is attached to and the OnAttached/OnDetaching overrides. Nothing attaches one here.
 namespace System.Windows.Interactivity
 {
     public abstract class Behavior<T> : DependencyObject where T : DependencyObject
     {
         protected T AssociatedObject { get; private set; }
-
-        public void Attach(DependencyObject dependencyObject)
-        {
-            AssociatedObject = (T)dependencyObject;
-            OnAttached();
-        }
-
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObject = null;
-        }
 
         protected virtual void OnAttached()
         {
