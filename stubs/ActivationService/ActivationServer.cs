@@ -80,8 +80,8 @@ namespace ActivationService
             using (ActivationServer server = new ActivationServer(prefix))
             {
                 server.Start();
-                Console.WriteLine("Activation stand-in listening on " + prefix + " (refuses every activation); Enter stops it.");
-                Console.ReadLine();
+                Console.WriteLine("Activation stand-in listening on " + prefix + " (refuses every activation) until it is stopped (Ctrl+C).");
+                System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
             }
         }
     }
