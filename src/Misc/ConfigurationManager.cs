@@ -8,7 +8,6 @@ namespace PCSpeedUp.Misc
     public static class ConfigurationManager
     {
         private static Dictionary<string, string> appSettings;
-        private static string appSettingsFile;
 
         /// <summary>
         /// The install folder: it holds the program, PCSUUCC.exe and PCSpeedUp.config
@@ -25,12 +24,12 @@ namespace PCSpeedUp.Misc
         {
             get
             {
-                string file = System.Environment.GetEnvironmentVariable("PCSU_SETTINGS");
-                if (String.IsNullOrEmpty(file))
-                    file = Path.Combine(ApplicationPath, "PCSpeedUp.config");
-
-                if (appSettings == null || file != appSettingsFile)
+                if (appSettings == null)
                 {
+                    string file = System.Environment.GetEnvironmentVariable("PCSU_SETTINGS");
+                    if (String.IsNullOrEmpty(file))
+                        file = Path.Combine(ApplicationPath, "PCSpeedUp.config");
+
                     Dictionary<string, string> settings = new Dictionary<string, string>();
                     try
                     {
@@ -42,7 +41,6 @@ namespace PCSpeedUp.Misc
                         Logger.Instance.LogException(ex);
                     }
                     appSettings = settings;
-                    appSettingsFile = file;
                 }
                 return appSettings;
             }
