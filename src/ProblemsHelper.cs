@@ -206,11 +206,6 @@ namespace PCSpeedUp
 
     public class InfectionProblem : Problem
     {
-        public string Name { get; set; }
-
-        public string Path { get; set; }
-
-        public ThreatType Threat { get; set; }
     }
 
     /// <summary>
