@@ -921,10 +921,10 @@ namespace PCSpeedUp.Database
                     // A startup with no recorded action is shown as Running.
                     app.Action = row["Action"] == null ? BootApplicationSummary.ActionType.Running : (BootApplicationSummary.ActionType)Enum.ToObject(typeof(BootApplicationSummary.ActionType), Convert.ToInt64(row["Action"]));
                     // -1 marks an entry with no matching boot process, so it has no averages.
-                    app.AverageLoadingTime = row["AvgLoadingTime"] == null ? -1 : Convert.ToDouble(row["AvgLoadingTime"]);
-                    app.AverageTotalProcessorTime = row["AvgTotalProcessorTime"] == null ? -1 : Convert.ToDouble(row["AvgTotalProcessorTime"]);
-                    app.AverageTotalTransferCount = row["AvgTotalTransferCount"] == null ? -1 : Convert.ToDouble(row["AvgTotalTransferCount"]);
-                    app.AveragePeakVirtualMemory = row["AvgPeakVirtualMemory"] == null ? -1 : Convert.ToDouble(row["AvgPeakVirtualMemory"]);
+                    app.AverageLoadingTime = row["AvgLoadingTime"] == null ? -1 : Convert.ToDouble(row["AvgLoadingTime"], CultureInfo.InvariantCulture);
+                    app.AverageTotalProcessorTime = row["AvgTotalProcessorTime"] == null ? -1 : Convert.ToDouble(row["AvgTotalProcessorTime"], CultureInfo.InvariantCulture);
+                    app.AverageTotalTransferCount = row["AvgTotalTransferCount"] == null ? -1 : Convert.ToDouble(row["AvgTotalTransferCount"], CultureInfo.InvariantCulture);
+                    app.AveragePeakVirtualMemory = row["AvgPeakVirtualMemory"] == null ? -1 : Convert.ToDouble(row["AvgPeakVirtualMemory"], CultureInfo.InvariantCulture);
 
                     resultList.Add(app);
                 });
@@ -946,9 +946,9 @@ namespace PCSpeedUp.Database
 
                     bd.ID = row["ID"] == null ? -1 : Convert.ToInt64(row["ID"]);
                     bd.Idle = row["Idle"] == null ? DateTime.MinValue : Convert.ToDateTime(row["Idle"]);
-                    bd.LoginToIdle = row["LoginToIdle"] == null ? -1 : Convert.ToDouble(row["LoginToIdle"]);
-                    bd.WinlogonToIdle = row["WinlogonToIdle"] == null ? -1 : Convert.ToDouble(row["WinlogonToIdle"]);
-                    bd.UptimeAtIdle = row["UptimeAtIdle"] == null ? -1 : Convert.ToDouble(row["UptimeAtIdle"]);
+                    bd.LoginToIdle = row["LoginToIdle"] == null ? -1 : Convert.ToDouble(row["LoginToIdle"], CultureInfo.InvariantCulture);
+                    bd.WinlogonToIdle = row["WinlogonToIdle"] == null ? -1 : Convert.ToDouble(row["WinlogonToIdle"], CultureInfo.InvariantCulture);
+                    bd.UptimeAtIdle = row["UptimeAtIdle"] == null ? -1 : Convert.ToDouble(row["UptimeAtIdle"], CultureInfo.InvariantCulture);
                 });
 
             return bd;

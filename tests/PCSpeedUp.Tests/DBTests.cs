@@ -152,6 +152,21 @@ namespace PCSpeedUp.Tests
             Assert.True(fix.Services && fix.SystemStartup && fix.Status);
             Assert.False(fix.System || fix.Defrag || fix.JunkFiles);
             Assert.Empty(DB.GetFixesDetails(boots.First().ID));
+
+            // Stored figures read back the same on a comma-decimal culture.
+            long startup = DB.GetStartupID(new StartupDetails { ValueName = "Boot", ValueData = "boot.exe", ValueType = "String" });
+            DB.SaveBootApplication(new BootApplicationDetails { IDBoot = boot, Name = "boot.exe", CommandLine = "boot.exe", LoadTime = 1.5 });
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(31.5, DB.GetLastBootDetails().UptimeAtIdle);
+                Assert.Equal(1.5, DB.GetBootApplicationsSummary().Single(a => a.ID == startup).AverageLoadingTime);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
     }
 }
