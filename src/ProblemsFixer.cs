@@ -91,6 +91,10 @@ namespace PCSpeedUp
                     case RegistryProblem.ActionType.DeleteKey:
                         Misc.RegistryHelper.DeleteKey(problem);
                         break;
+                    case RegistryProblem.ActionType.Unknown:
+                        // The power plan (BatterySaver) is set through powercfg.
+                        Scanners.BatterySaver.Fix(problem, _worker, _dwea);
+                        break;
                 }
 
                 // Status and the restore record are set only after the registry change returns

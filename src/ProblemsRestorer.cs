@@ -82,6 +82,11 @@ namespace PCSpeedUp
                     case RegistryProblem.ActionType.DeleteKey:
                         Misc.RegistryHelper.CreateKey(problem);
                         break;
+                    case RegistryProblem.ActionType.Unknown:
+                        // The power plan goes back through powercfg, which also drops the record
+                        // or marks the problem Failed.
+                        Scanners.BatterySaver.Restore(problem, _worker, _dwea, _restorationPoint);
+                        return;
                 }                               
                                 
                 problem.Status = PCSpeedUp.Resources.StringLangs.Fixed;

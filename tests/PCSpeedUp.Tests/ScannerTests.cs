@@ -141,5 +141,25 @@ namespace PCSpeedUp.Tests
             Assert.Equal("O'Neil", Misc.RegistryHelper.GetValue(key, "Owner"));
             Assert.Empty(DB.LoadRegistryProblems("RESTORE", point));
         }
+
+        [Fact]
+        public void PowerPlanIsRestoredThroughPowercfgOnly()
+        {
+            var problems = new ObservableCollection<RegistryProblem>();
+            ProblemsHelper.AddRegistryProblem(problems, "POWER", "power", @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Control\Power\User\Default\PowerSchemes", "ActivePowerScheme", Misc.RegistryValueKind.String,
+                "381B4222-F694-41F0-9685-FF5BB260DF2E", "A1841308-3541-4FAB-BC81-F71556F20B4A", RegistryProblem.ActionType.Unknown);
+            problems[0].IsSelected = true;
+            App.lastActionStart = new System.DateTime(2026, 1, 3, 4, 5, 6);
+
+            new ProblemsFixer(worker, dwea).FixProblems(problems);
+            string point = DB.LoadRestorationPoints().Single(p => p.StartsWith("2026-01-03"));
+            ObservableCollection<RegistryProblem> restore = ProblemsHelper.LoadRegistryProblems("RESTORE", point);
+            new ProblemsRestorer(worker, dwea, point).RestoreProblems(restore);
+
+            // powercfg does not run here: the restore fails and its record stays for another try.
+            Assert.Equal(Resources.StringLangs.Failed, restore[0].Status);
+            Assert.Single(DB.LoadRegistryProblems("RESTORE", point));
+            DB.DeleteRegistryProblem("RESTORE", restore[0], point);
+        }
     }
 }
