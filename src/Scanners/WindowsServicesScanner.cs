@@ -19,28 +19,16 @@ namespace PCSpeedUp.Scanners
         private DoWorkEventArgs _dwea;
 
         /// <summary>
-        /// The wizard question that decides each service, by service (key) name. A service not
-        /// listed here asks no question (ServiceCategory.NONE).
+        /// The wizard question that decides each service that Scan checks, by service (key) name.
+        /// A service not listed here asks no question (ServiceCategory.NONE).
         /// </summary>
         private static readonly Dictionary<string, ServiceCategory> serviceCategories = new Dictionary<string, ServiceCategory>(StringComparer.OrdinalIgnoreCase)
         {
-            { "TermService", ServiceCategory.RemoteDesktop }, { "SessionEnv", ServiceCategory.RemoteDesktop }, { "UmRdpService", ServiceCategory.RemoteDesktop }, { "RemoteRegistry", ServiceCategory.RemoteDesktop },
-            { "LanmanServer", ServiceCategory.ShareFiles },
-            { "LmHosts", ServiceCategory.LocalArea }, { "Browser", ServiceCategory.LocalArea },
+            { "RemoteRegistry", ServiceCategory.RemoteDesktop },
+            { "LmHosts", ServiceCategory.LocalArea },
             { "seclogon", ServiceCategory.UserAccount }, { "FastUserSwitchingCompatibility", ServiceCategory.UserAccount },
-            { "Schedule", ServiceCategory.ScheduledTasks },
-            { "TlntSvr", ServiceCategory.Telnet },
-            { "Spooler", ServiceCategory.Printer },
-            { "WSearch", ServiceCategory.Indexes }, { "cisvc", ServiceCategory.Indexes },
-            { "CscService", ServiceCategory.Offline },
-            { "MpsSvc", ServiceCategory.Firewall }, { "SharedAccess", ServiceCategory.Firewall },
-            { "vmms", ServiceCategory.VMachine },
-            { "HomeGroupListener", ServiceCategory.Home }, { "HomeGroupProvider", ServiceCategory.Home },
-            { "WPCSvc", ServiceCategory.ParentControl },
-            { "SCardSvr", ServiceCategory.SmartCard }, { "SCPolicySvc", ServiceCategory.SmartCard },
-            { "iphlpsvc", ServiceCategory.Network }, { "WebClient", ServiceCategory.Network },
-            { "Fax", ServiceCategory.Fax },
-            { "DiagTrack", ServiceCategory.DiagnosticsTracking }
+            { "WSearch", ServiceCategory.Indexes },
+            { "iphlpsvc", ServiceCategory.Network }, { "WebClient", ServiceCategory.Network }
         };
 
         /// <summary>
@@ -49,7 +37,7 @@ namespace PCSpeedUp.Scanners
         /// </summary>
         private static readonly HashSet<string> checkRiskServices = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "WSearch", "Spooler", "iphlpsvc", "WebClient", "SCardSvr"
+            "WSearch", "iphlpsvc", "WebClient"
         };
 
         public WindowsServicesScanner(BackgroundWorker worker, DoWorkEventArgs dwea, ObservableCollection<RegistryProblem> collection)
