@@ -232,7 +232,7 @@ namespace PCSpeedUp
             {
                 if (e.Result != null)
                 {
-                    DB.UpdateSentBackgroundApplications(e.Result);
+                    DB.UpdateSentApplications(e.Result);
                     App.BackgroundApplicationsCollection.Clear();
                     BackgroundApplication[] background = DB.GetBackgroundApplications(true);
                     foreach (var ru in background)

@@ -392,7 +392,7 @@ namespace PCSpeedUp
             try
             {
                 List<DBDriveInfo> drives = DB.GetDrivesInfos("removeable");
-                string guids = DB.GetSettingValue("SentUSBDrives", "");
+                string guids = DB.GetSettingValue("SentUSBDrives") ?? "";
                 int currentDriveIndex = 0;
                 cbxUsbSelect.Items.Clear();
 

@@ -102,7 +102,7 @@ namespace PCSpeedUp
                     // This flag routes every later click to the saved-answers branch.
                     App.ServiceAnsweredChecker = true;
                     var listAnsweredQuestion =
-                        DB.LoadRegistryProblems("SERVICE")
+                        DB.LoadRegistryProblems("SERVICE", null)
                         .Where(serviceItem => serviceItem.Description.Contains("ANSWERED")).ToList();
                     // The shared collection is emptied here because controlSaved_Closed refills it
                     // only with services whose answer changed.
@@ -306,7 +306,7 @@ namespace PCSpeedUp
                     // total number listed.
                     App.MainWindow.UpdateResultAfterWizard(App.ServicesProblemCollection.Count(service => service.IsSelected));
                     // Only the services changed in this session are saved through this call.
-                    DB.SavedAnsweredUnnecessaryService(App.ServicesProblemCollection);
+                    DB.UpdateUnnecessaryService(App.ServicesProblemCollection);
                 }
 
             }

@@ -169,7 +169,7 @@ namespace PCSpeedUp
                 List<DBDriveInfo> drivesInfos = DB.GetDrivesInfos("removeable");
                 // SentUSBDrives is a ';'-joined list of GUIDs that have already been logged. This
                 // makes each drive's details go to the user-event log once across runs.
-                var sentDrives = DB.GetSettingValue("SentUSBDrives", "");
+                var sentDrives = DB.GetSettingValue("SentUSBDrives") ?? "";
 
                 this.cbxUsbSelect.Items.Clear();
                 foreach (DBDriveInfo drive in drivesInfos)

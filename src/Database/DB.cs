@@ -580,11 +580,6 @@ namespace PCSpeedUp.Database
             return result;
         }
 
-        public static string GetSettingValue(string name, string defaultValue)
-        {
-            return GetSettingValue(name) ?? defaultValue;
-        }
-
         public static void DeleteSettingValue(string name)
         {
             SQLiteParameter[] parameters = new SQLiteParameter[] { new SQLiteParameter("@Name", name) };
@@ -707,11 +702,6 @@ namespace PCSpeedUp.Database
         {
             // Rows in the RESTORE category are kept, because they hold the restoration points.
             DB.ExecuteNonQuery("DELETE FROM RegistryProblems WHERE Category<>'RESTORE';", true);
-        }
-
-        public static List<RegistryProblem> LoadRegistryProblems(string category)
-        {
-            return DB.LoadRegistryProblems(category, null);
         }
 
         /// <summary>
@@ -1129,7 +1119,7 @@ namespace PCSpeedUp.Database
         public static List<LogStartupApplicationsServices.DriveInfo> SendDriveInfos(List<DBDriveInfo> drives)
         {
             var resultList = new List<LogStartupApplicationsServices.DriveInfo>();
-            var sent = new List<string>(DB.GetSettingValue("DriveInfos", "").Split('|'));
+            var sent = new List<string>((DB.GetSettingValue("DriveInfos") ?? "").Split('|'));
 
             foreach (DBDriveInfo drive in drives)
             {
@@ -1218,7 +1208,7 @@ namespace PCSpeedUp.Database
 
         /// <summary>
         /// The hash of each sent application in this state; the web service answers with the
-        /// default actions that UpdateSentBackgroundApplications keeps.
+        /// default actions that UpdateSentApplications keeps.
         /// </summary>
         public static BackgroundApp[] GetSentBackgroundApplications(int status)
         {
@@ -1230,11 +1220,6 @@ namespace PCSpeedUp.Database
             }
 
             return resultList.ToArray();
-        }
-
-        public static void UpdateSentBackgroundApplications(StartupAppResult[] results)
-        {
-            DB.UpdateSentApplications(results);
         }
 
         // Unnecessary services
@@ -1254,11 +1239,6 @@ namespace PCSpeedUp.Database
                 service.Description = string.Format("ANSWERED;{0};{1};{2}", service.IsNeeded, service.QuestionCategory, service.SafetyLevel);
                 DB.AddRegistryProblem("SERVICE", service);
             }
-        }
-
-        public static void SavedAnsweredUnnecessaryService(IEnumerable<ServiceProblem> services)
-        {
-            DB.UpdateUnnecessaryService(services);
         }
 
         // Toolbars

@@ -23,7 +23,7 @@ namespace PCSpeedUp.Tests
         {
             DB.AddRegistryProblem("QUOTES", new RegistryProblem { KeyName = @"HKEY_CURRENT_USER\Software\O'Neil", ValueName = "Name", ValueKind = RegistryValueKind.String, Value = "O'Neil", Description = "it's", Action = RegistryProblem.ActionType.CreateValue });
 
-            RegistryProblem problem = Assert.Single(DB.LoadRegistryProblems("QUOTES"));
+            RegistryProblem problem = Assert.Single(DB.LoadRegistryProblems("QUOTES", null));
             Assert.Equal(@"HKEY_CURRENT_USER\Software\O'Neil", problem.KeyName);
             Assert.Equal("O'Neil", problem.Value);
             Assert.Equal("it's", problem.Description);
@@ -31,13 +31,12 @@ namespace PCSpeedUp.Tests
         }
 
         [Fact]
-        public void SettingsTakeDefaultUntilSetAndAfterDelete()
+        public void DeletedSettingIsGone()
         {
-            Assert.Equal("none", DB.GetSettingValue("SentUSBDrives", "none"));
-            DB.SetSettingValue("SentUSBDrives", "a;");
-            Assert.Equal("a;", DB.GetSettingValue("SentUSBDrives", "none"));
-            DB.DeleteSettingValue("SentUSBDrives");
-            Assert.Equal("none", DB.GetSettingValue("SentUSBDrives", "none"));
+            DB.SetSettingValue("USBCacheDriverInstalled", "G-E");
+            Assert.Equal("G-E", DB.GetSettingValue("USBCacheDriverInstalled"));
+            DB.DeleteSettingValue("USBCacheDriverInstalled");
+            Assert.Null(DB.GetSettingValue("USBCacheDriverInstalled"));
         }
 
         [Fact]
@@ -67,7 +66,7 @@ namespace PCSpeedUp.Tests
 
             Assert.Equal(-1, DB.UpdateBackgroundApplicationAction("unknown", 1, false));
             Assert.Equal(1, DB.UpdateBackgroundApplicationAction("H1", (int)Utils.ApplicationAction.REMOVE_FROM_STARTUP, false));
-            DB.UpdateSentBackgroundApplications(new[] { new StartupAppResult { FileHash = "H1", DefaultAction = (int)Utils.ApplicationAction.ALLOW } });
+            DB.UpdateSentApplications(new[] { new StartupAppResult { FileHash = "H1", DefaultAction = (int)Utils.ApplicationAction.ALLOW } });
 
             BackgroundApplication app = DB.GetBackgroundApplications(true).Single(a => a.Hash == "H1");
             Assert.Equal("Updater", app.Name);
@@ -106,9 +105,9 @@ namespace PCSpeedUp.Tests
 
             DB.UpdateUnnecessaryService(new[] { service });
             service.IsNeeded = false;
-            DB.SavedAnsweredUnnecessaryService(new[] { service });
+            DB.UpdateUnnecessaryService(new[] { service });
 
-            RegistryProblem stored = Assert.Single(DB.LoadRegistryProblems("SERVICE"), p => p.KeyName == service.KeyName);
+            RegistryProblem stored = Assert.Single(DB.LoadRegistryProblems("SERVICE", null), p => p.KeyName == service.KeyName);
             Assert.Equal("ANSWERED;False;Fax;Safe", stored.Description);
             Assert.Equal(4, stored.Value);
         }

@@ -37,7 +37,7 @@ namespace PCSpeedUp.Tests
             Assert.Equal("gone", problem.ValueName);
             Assert.Equal(RegistryProblem.ActionType.DeleteValue, problem.Action);
             Assert.Equal(@"C:\Windows\System32\gone.drv", problem.OldValue);
-            Assert.Contains(DB.LoadRegistryProblems("SYSTEM"), p => p.KeyName == key && p.ValueName == "gone" && p.Category == "SYSTEM");
+            Assert.Contains(DB.LoadRegistryProblems("SYSTEM", null), p => p.KeyName == key && p.ValueName == "gone" && p.Category == "SYSTEM");
         }
 
         [Fact]
