@@ -144,7 +144,7 @@ namespace PCSpeedUp
 
         public void ShowChartGraph()
         {
-            ShowPage(ctrlChart);
+            ctrlChart.Visibility = Visibility.Visible;
             ctrlChart.LoadData();
         }
 
