@@ -216,6 +216,8 @@ namespace PCSpeedUp
                 scanWorker.RunWorkerCompleted += ScanWorker_RunWorkerCompleted;
 
                 MenuContentControl.IsEnabled = false;
+                // The USB step of the last scan hid one of these two by its width.
+                rectDiskDefrag.Width = rectUsbCache.Width = double.NaN;
                 btnStartScan.Visibility = Visibility.Collapsed;
                 btnCancelScan.Visibility = Visibility.Visible;
                 tbProgressDetails.Text = MessagesLangs.Scanning_For_Problems;
