@@ -70,8 +70,6 @@ namespace PCSpeedUp
 
                 if (ConfigurationManager.AppSettings.ContainsKey("UpdateCheckURL") && !String.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["UpdateCheckURL"]))
                     VersionChecker.CheckForNewVersion(ConfigurationManager.AppSettings["UpdateCheckURL"]);
-
-                App.LoadedMainWind = 1;
             }
             catch (Exception ex)
             {
