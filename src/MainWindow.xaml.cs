@@ -70,8 +70,6 @@ namespace PCSpeedUp
 
                 if (ConfigurationManager.AppSettings.ContainsKey("UpdateCheckURL") && !String.IsNullOrWhiteSpace(ConfigurationManager.AppSettings["UpdateCheckURL"]))
                     VersionChecker.CheckForNewVersion(ConfigurationManager.AppSettings["UpdateCheckURL"]);
-
-                App.LoadedMainWind = 1;
             }
             catch (Exception ex)
             {
@@ -144,7 +142,7 @@ namespace PCSpeedUp
 
         public void ShowChartGraph()
         {
-            ShowPage(ctrlChart);
+            ctrlChart.Visibility = Visibility.Visible;
             ctrlChart.LoadData();
         }
 
@@ -216,6 +214,8 @@ namespace PCSpeedUp
                 scanWorker.RunWorkerCompleted += ScanWorker_RunWorkerCompleted;
 
                 MenuContentControl.IsEnabled = false;
+                // The USB step of the last scan hid one of these two by its width.
+                rectDiskDefrag.Width = rectUsbCache.Width = double.NaN;
                 btnStartScan.Visibility = Visibility.Collapsed;
                 btnCancelScan.Visibility = Visibility.Visible;
                 tbProgressDetails.Text = MessagesLangs.Scanning_For_Problems;
