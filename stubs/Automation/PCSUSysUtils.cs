@@ -61,6 +61,12 @@ namespace PCSU
             return local != null && File.Exists(local) ? new FileInfo(local).Length : 0;
         }
 
+        /// <summary>The full path under which this machine's file functions open the file: its local path.</summary>
+        public string GetFullPathName(string path)
+        {
+            return DrivePaths.ToLocal(path);
+        }
+
         /// <summary>%NAME% as the user's, then the machine's environment keys give it; unknown names stay.</summary>
         public string ExpandEnvironmentVariables(string text)
         {
