@@ -31,6 +31,7 @@ namespace PCSpeedUp
         public wizardControl(WindowType type)
         {
             InitializeComponent();
+            ClosePopup.Completed += ClosePopup_Completed;
             currentType = type;
             if (type != WindowType.Antivirus)
             {
@@ -482,7 +483,6 @@ namespace PCSpeedUp
             try
             {
                 ClosePopup.Begin();
-                ClosePopup.Completed += ClosePopup_Completed;
             }
             catch (Exception ex)
             {
