@@ -114,6 +114,8 @@ namespace PCSpeedUp
             ShowPage(page);
             if (page == ctrlBackground)
                 ctrlBackground.LoadData();
+            else if (page == ctrlSpeedTest)
+                ctrlSpeedTest.LoadSpeedGUI();
         }
 
         private void PurchaseMenuItem_Click(object sender, RoutedEventArgs e)
