@@ -413,9 +413,8 @@ namespace PCSpeedUp.Forms
                 }
                 else
                 {
-                    // Cancellation also lands here and still reports true, since e.Cancelled is
-                    // not checked in fix mode.
-                    DialogResult = true;
+                    // A cancelled fix reports false, as Cancel means no results are shown.
+                    DialogResult = !e.Cancelled;
                 }
             }
             catch (Exception ex)
@@ -567,18 +566,11 @@ namespace PCSpeedUp.Forms
             // Only fix mode can be cancelled; in restore mode Escape and the button do nothing.
             if (Mode.Equals(MainWindow.ProgressMode.Fix))
             {
+                // The worker stops at its next check and its completion ends the form.
                 if (worker.WorkerSupportsCancellation.Equals(true))
                 {
                     worker.CancelAsync();
                 }
-                // Blocks the UI thread until the worker stops.
-                while (worker.IsBusy)
-                {
-                    Thread.Sleep(250);
-                }
-                // Raises a false done event here; the completed handler may then raise a second
-                // one.
-                DialogResult = false;
             }
         }
 
