@@ -1,5 +1,6 @@
-// Stand-in for the COM object "WScript.Shell" (Windows Script Host). Run would start a program or open
-// a page with its default handler; nothing is started here, and it answers 0 as a started command does.
+// Stand-in for the COM object "WScript.Shell" (Windows Script Host). Run hands the command to the
+// system, which starts the program or opens the page with its default handler, and answers 0 as a
+// started command does; a command that can't be started throws, as Run raises an error then.
 using System;
 
 namespace WScript
@@ -8,6 +9,7 @@ namespace WScript
     {
         public int Run(string command)
         {
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(command) { UseShellExecute = true });
             return 0;
         }
 
