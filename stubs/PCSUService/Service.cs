@@ -86,8 +86,8 @@ namespace PCSUService
                     byte[] body = new byte[BitConverter.ToInt32(header, 0)];
                     stream.ReadExactly(body);
                     byte[] reply = Handle(Encoding.Unicode.GetString(body).Split("^^^"));
-                    stream.Write(BitConverter.GetBytes(reply.Length + 4));
-                    stream.Write(reply);
+                    // One write: the program reads a reply whose header comes alone as incomplete.
+                    stream.Write([.. BitConverter.GetBytes(reply.Length + 4), .. reply]);
                 }
             }
             catch (Exception)
