@@ -48,6 +48,9 @@ namespace PCSpeedUp
                                 case ProblemType.JunkFile:
                                     FixJunkFileProblem((JunkFileProblem)problem);
                                     break;
+                                case ProblemType.Toolbar:
+                                    FixToolbarProblem((BrowserExtensionProblem)problem);
+                                    break;
                             }
                         }
                     }
@@ -103,6 +106,39 @@ namespace PCSpeedUp
 
                 // Records the applied fix under "RESTORE" so the restorer can undo it later.
                 Database.DB.AddRegistryProblem("RESTORE", problem);
+            }
+            catch (Exception ex)
+            {
+                Misc.Logger.Instance.LogException(ex);
+                problem.Status = PCSpeedUp.Resources.StringLangs.Failed;
+            }
+        }
+
+        /// <summary>
+        /// Removes what the toolbar scan found: a registry value ("key;value") or key, a file or
+        /// a folder. An uninstaller command is not run, so it keeps its status.
+        /// </summary>
+        private void FixToolbarProblem(BrowserExtensionProblem problem)
+        {
+            try
+            {
+                switch (problem.ExtensionType)
+                {
+                    case ExtensionType.REGISTRY:
+                        RegistryProblem registryProblem = new RegistryProblem { KeyName = problem.KeyName, ValueName = problem.ValueName };
+                        if (problem.ValueName != null)
+                            Misc.RegistryHelper.DeleteValue(registryProblem);
+                        else
+                            Misc.RegistryHelper.DeleteKey(registryProblem);
+                        problem.Status = PCSpeedUp.Resources.StringLangs.Fixed;
+                        break;
+                    case ExtensionType.FILE:
+                    case ExtensionType.FOLDER:
+                        JunkFileProblem fileProblem = new JunkFileProblem { Path = problem.Location };
+                        FixJunkFileProblem(fileProblem);
+                        problem.Status = fileProblem.Status;
+                        break;
+                }
             }
             catch (Exception ex)
             {

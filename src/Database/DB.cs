@@ -1278,8 +1278,8 @@ namespace PCSpeedUp.Database
         #endregion
 
         /// <summary>
-        /// Builds every table and seeds the startup locations. Each statement runs separately, so
-        /// one failure does not stop the later ones.
+        /// Builds every table and seeds the startup locations and the toolbar list. Each statement
+        /// runs separately, so one failure does not stop the later ones.
         /// </summary>
         private static void CreateDB()
         {
@@ -1536,6 +1536,15 @@ UNION SELECT 27, 'HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Po
 UNION SELECT 28, 'HKEY_CURRENT_USER\Software\Wow6432Node\Microsoft\Windows\CurrentVersion\Policies\Explorer\Run' AS Path, 1 AS Type
 UNION SELECT 100, '%ALLUSERSPROFILE%\Start Menu\Programs\Startup' AS Path, 2 AS Type
 UNION SELECT 101, '%USERPROFILE%\Start Menu\Programs\Startup' AS Path, 2 AS Type";
+            DB.ExecuteNonQuery(sql, true);
+
+
+            // Browser is the BrowserType number (1 IE, 2 Firefox). An IE toolbar is its CLSID key,
+            // {0} taking the scanner's Wow6432Node prefix; a Firefox one is its extension folder
+            // name under each profile's extensions folder.
+            sql = @"INSERT INTO [Toolbars] SELECT 1, 'Google Toolbar' AS Name, 'HKEY_LOCAL_MACHINE\SOFTWARE\{0}Classes\CLSID\{2318C2B1-4965-11d4-9B18-009027A5CD4F}' AS Location, 1 AS Browser
+UNION SELECT 2, 'Yahoo! Toolbar' AS Name, 'HKEY_LOCAL_MACHINE\SOFTWARE\{0}Classes\CLSID\{EF99BD32-C1FB-11D2-892F-0090271D4F88}' AS Location, 1 AS Browser
+UNION SELECT 3, 'Google Toolbar' AS Name, '{3112ca9c-de6d-4884-a869-9855de68056c}' AS Location, 2 AS Browser";
             DB.ExecuteNonQuery(sql, true);
         }
     }

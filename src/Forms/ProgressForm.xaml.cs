@@ -228,6 +228,7 @@ namespace PCSpeedUp.Forms
         bool checkStartupFixedCheckBox;
         bool checkJunkFilesFixedCheckBox;
         bool checkDiskDefragFixedCheckBox;
+        bool checkToolbarFixedCheckBox;
 
         private void CheckAllFixedCheckBoxes(MainWindow owner)
         {
@@ -259,6 +260,10 @@ namespace PCSpeedUp.Forms
 
                         case "DiskDefrag":
                             this.checkDiskDefragFixedCheckBox = cb.IsChecked != null ? (bool)cb.IsChecked : false;
+                            break;
+
+                        case "Toolbar":
+                            this.checkToolbarFixedCheckBox = cb.IsChecked != null ? (bool)cb.IsChecked : false;
                             break;
 
                         default:
@@ -367,6 +372,18 @@ namespace PCSpeedUp.Forms
                             return;
                         }
                         fixer.FixProblems<JunkFileProblem>(mainWindow.JunkFilesCollection);
+                        Thread.Sleep(250);
+                    }
+                    if (checkToolbarFixedCheckBox.Equals(true))
+                    {
+                        base.Dispatcher.BeginInvoke((Action)(() => { tbProgressDetails.Text = PCSpeedUp.Resources.StringLangs.Items; }));
+
+                        if (worker.CancellationPending)
+                        {
+                            e.Cancel = true;
+                            return;
+                        }
+                        fixer.FixProblems<BrowserExtensionProblem>(App.ToolbarsAddonsCollection);
                         Thread.Sleep(250);
                     }
                 }

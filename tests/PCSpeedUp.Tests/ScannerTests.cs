@@ -95,7 +95,8 @@ namespace PCSpeedUp.Tests
 
             Assert.True(new ToolbarsScanner(worker, dwea, collection).Scan());
 
-            BrowserExtensionProblem toolbar = Assert.Single(collection);
+            // The seeded toolbars may be in the store too (FixSelectedTests): only the two rows above count.
+            BrowserExtensionProblem toolbar = Assert.Single(collection, t => t.Name.EndsWith(" Bar"));
             Assert.Equal("Ask Bar", toolbar.Name);
             Assert.Equal(@"HKEY_CURRENT_USER\Software\AskBar", toolbar.KeyName);
             Assert.Equal("Installed", toolbar.ValueName);

@@ -28,7 +28,7 @@ namespace PCSpeedUp.Tests
         /// <summary>
         /// Runs the job on a BackgroundWorker set up as the program's workers are, and waits for it.
         /// </summary>
-        private static void RunWorker(Action<BackgroundWorker, DoWorkEventArgs> job)
+        internal static void RunWorker(Action<BackgroundWorker, DoWorkEventArgs> job)
         {
             BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
             Exception error = null;

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using PCSpeedUp.Database;
+using PCSpeedUp.Misc;
+using PCSpeedUp.Resources;
+using PCSpeedUp.Scanners;
+using Xunit;
+
+namespace PCSpeedUp.Tests
+{
+    /// <summary>
+    /// What the user selected in the toolbars and services categories, fixed as ProgressForm's fix
+    /// worker runs it; and the uninstall entries MainWindow's registry scan finds.
+    /// </summary>
+    [Collection("Service")]
+    public class FixSelectedTests
+    {
+        private readonly ServiceFixture fixture;
+
+        public FixSelectedTests(ServiceFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        [Fact]
+        public void SelectedToolbarIsRemovedAndUnselectedOneStays()
+        {
+            // Two toolbars of the seeded list, as their installers register them.
+            string google = @"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\CLSID\{2318C2B1-4965-11d4-9B18-009027A5CD4F}";
+            string yahoo = @"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\CLSID\{EF99BD32-C1FB-11D2-892F-0090271D4F88}";
+            string ieToolbars = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Internet Explorer\Toolbar";
+            fixture.SetValue(google, "", "Google Toolbar");
+            fixture.SetValue(ieToolbars, "{2318C2B1-4965-11d4-9B18-009027A5CD4F}", "");
+            fixture.SetValue(yahoo, "", "Yahoo! Toolbar");
+            App.ToolbarsAddonsCollection.Clear();
+
+            WorkflowTests.RunWorker((worker, e) => new ToolbarsScanner(worker, e, App.ToolbarsAddonsCollection).Scan());
+            BrowserExtensionProblem[] found = App.ToolbarsAddonsCollection.Where(t => t.Name == "Google Toolbar").ToArray();
+            Assert.Contains(found, t => t.KeyName == google && t.ValueName == null);
+            Assert.Contains(found, t => t.KeyName == ieToolbars && t.ValueName == "{2318C2B1-4965-11d4-9B18-009027A5CD4F}");
+            // Unselected, as ToolbarControl's check box leaves every entry of that name.
+            foreach (BrowserExtensionProblem toolbar in App.ToolbarsAddonsCollection.Where(t => t.Name == "Yahoo! Toolbar"))
+                toolbar.IsSelected = false;
+
+            WorkflowTests.RunWorker((worker, e) => new ProblemsFixer(worker, e).FixProblems<BrowserExtensionProblem>(App.ToolbarsAddonsCollection));
+
+            Assert.DoesNotContain("{2318C2B1-4965-11d4-9B18-009027A5CD4F}", RegistryHelper.GetSubKeyNames(@"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\CLSID"));
+            Assert.Null(RegistryHelper.GetValue(ieToolbars, "{2318C2B1-4965-11d4-9B18-009027A5CD4F}"));
+            Assert.All(found, t => Assert.Equal(StringLangs.Fixed, t.Status));
+            Assert.Equal("Yahoo! Toolbar", RegistryHelper.GetValue(yahoo, ""));
+            Assert.All(App.ToolbarsAddonsCollection.Where(t => t.Name == "Yahoo! Toolbar"), t => Assert.Equal(StringLangs.Ignored, t.Status));
+            App.ToolbarsAddonsCollection.Clear();
+        }
+    }
+}
