@@ -386,6 +386,17 @@ namespace PCSpeedUp.Forms
                         fixer.FixProblems<BrowserExtensionProblem>(App.ToolbarsAddonsCollection);
                         Thread.Sleep(250);
                     }
+                    // The services row has no check box: the services the wizard selected are
+                    // fixed.
+                    base.Dispatcher.BeginInvoke((Action)(() => { tbProgressDetails.Text = PCSpeedUp.Resources.StringLangs.UnnecessaryServices; }));
+
+                    if (worker.CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
+                    fixer.FixProblems<ServiceProblem>(App.ServicesProblemCollection);
+                    Thread.Sleep(250);
                 }
                 catch (Exception ex)
                 {

@@ -28,7 +28,7 @@ namespace PCSpeedUp.Scanners
             { "LmHosts", ServiceCategory.LocalArea },
             { "seclogon", ServiceCategory.UserAccount }, { "FastUserSwitchingCompatibility", ServiceCategory.UserAccount },
             { "WSearch", ServiceCategory.Indexes },
-            { "iphlpsvc", ServiceCategory.Network }, { "WebClient", ServiceCategory.Network }
+            { "iphlpsvc", ServiceCategory.LocalArea }, { "WebClient", ServiceCategory.LocalArea }
         };
 
         /// <summary>

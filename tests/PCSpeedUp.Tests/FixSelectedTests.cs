@@ -52,5 +52,40 @@ namespace PCSpeedUp.Tests
             Assert.All(App.ToolbarsAddonsCollection.Where(t => t.Name == "Yahoo! Toolbar"), t => Assert.Equal(StringLangs.Ignored, t.Status));
             App.ToolbarsAddonsCollection.Clear();
         }
+
+        [Fact]
+        public void ServiceTheWizardMarkedUnneededIsChangedAndRestored()
+        {
+            string key = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\services\WebClient";
+            fixture.SetValue(key, "Start", 2);
+            // App.ServicesProblemCollection raises its change notices through WPF's Application,
+            // which does not start here: a plain collection of the same items stands for it.
+            ObservableCollection<ServiceProblem> wizard = new ObservableCollection<ServiceProblem>();
+
+            // As MainWindow.ScanServices fills the wizard's collection.
+            WorkflowTests.RunWorker((worker, e) =>
+            {
+                ObservableCollection<RegistryProblem> services = new ObservableCollection<RegistryProblem>();
+                WindowsServicesScanner scanner = new WindowsServicesScanner(worker, e, services);
+                int currentItem = 0;
+                scanner.Scan(ref currentItem, scanner.GetTotalItems());
+                foreach (RegistryProblem problem in services)
+                    wizard.Add(WindowsServicesScanner.CheckCategory(problem));
+            });
+            // "No" to the local network question, as UnnecessaryServicesControl applies it.
+            ServiceProblem service = Assert.Single(wizard, s => s.KeyName == key);
+            Assert.Equal(ServiceCategory.LocalArea, service.QuestionCategory);
+            service.IsSelected = true;
+            service.IsNeeded = false;
+            App.lastActionStart = new DateTime(2026, 2, 14, 10, 11, 12);
+
+            WorkflowTests.RunWorker((worker, e) => new ProblemsFixer(worker, e).FixProblems<ServiceProblem>(wizard));
+            Assert.Equal(3, RegistryHelper.GetValue(key, "Start"));
+
+            string point = DB.LoadRestorationPoints().Single(p => p.StartsWith("2026-02-14"));
+            ObservableCollection<RegistryProblem> restore = new ObservableCollection<RegistryProblem>(DB.LoadRegistryProblems("RESTORE", point));
+            WorkflowTests.RunWorker((worker, e) => new ProblemsRestorer(worker, e, point).RestoreProblems(restore));
+            Assert.Equal(2, RegistryHelper.GetValue(key, "Start"));
+        }
     }
 }

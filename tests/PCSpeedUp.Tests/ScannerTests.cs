@@ -76,8 +76,9 @@ namespace PCSpeedUp.Tests
 
             scanner.Scan(ref current, scanner.GetTotalItems());
 
-            RegistryProblem problem = Assert.Single(collection);
-            Assert.Equal(key, problem.KeyName);
+            // Other tests leave other listed services off manual start (FixSelectedTests).
+            RegistryProblem problem = Assert.Single(collection, p => p.KeyName == key);
+            Assert.DoesNotContain(collection, p => p.KeyName.EndsWith("WSearch"));
             Assert.Equal(3, problem.Value);
             Assert.Equal(2, problem.OldValue);
             ServiceProblem service = WindowsServicesScanner.CheckCategory(problem);
