@@ -87,5 +87,33 @@ namespace PCSpeedUp.Tests
             WorkflowTests.RunWorker((worker, e) => new ProblemsRestorer(worker, e, point).RestoreProblems(restore));
             Assert.Equal(2, RegistryHelper.GetValue(key, "Start"));
         }
+
+        [Fact]
+        public void UninstallEntryWithMissingUninstallerIsFoundAndRemoved()
+        {
+            string native = @"HKEY_LOCAL_MACHINE\SOFTWARE\Microsoft\Windows\CurrentVersion\Uninstall";
+            string wow = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
+            fixture.WriteFile(@"C:\Program Files\Kept App\uninstall.exe");
+            fixture.SetValue(native + @"\KeptApp", "UninstallString", @"""C:\Program Files\Kept App\uninstall.exe"" /S");
+            fixture.SetValue(wow + @"\GoneApp", "UninstallString", @"""C:\Program Files\Gone App\uninstall.exe"" /S");
+            ObservableCollection<RegistryProblem> found = new ObservableCollection<RegistryProblem>();
+
+            // As MainWindow.ScanRegistry runs it.
+            WorkflowTests.RunWorker((worker, e) =>
+            {
+                UninstallersScanner scanner = new UninstallersScanner(worker, e, found);
+                int currentItem = 0;
+                scanner.Scan(ref currentItem, scanner.GetTotalItems());
+            });
+            RegistryProblem problem = Assert.Single(found);
+            Assert.Equal(wow + @"\GoneApp", problem.KeyName);
+            Assert.Equal(RegistryProblem.ActionType.DeleteKey, problem.Action);
+
+            problem.IsSelected = true;
+            App.lastActionStart = new DateTime(2026, 2, 15, 10, 11, 12);
+            WorkflowTests.RunWorker((worker, e) => new ProblemsFixer(worker, e).FixProblems<RegistryProblem>(found));
+            Assert.Empty(RegistryHelper.GetSubKeyNames(wow));
+            Assert.Equal(new[] { "KeptApp" }, RegistryHelper.GetSubKeyNames(native));
+        }
     }
 }
