@@ -76,8 +76,9 @@ namespace PCSpeedUp.Tests
 
             scanner.Scan(ref current, scanner.GetTotalItems());
 
-            RegistryProblem problem = Assert.Single(collection);
-            Assert.Equal(key, problem.KeyName);
+            // Other tests leave other listed services off manual start (FixSelectedTests).
+            RegistryProblem problem = Assert.Single(collection, p => p.KeyName == key);
+            Assert.DoesNotContain(collection, p => p.KeyName.EndsWith("WSearch"));
             Assert.Equal(3, problem.Value);
             Assert.Equal(2, problem.OldValue);
             ServiceProblem service = WindowsServicesScanner.CheckCategory(problem);
@@ -95,7 +96,8 @@ namespace PCSpeedUp.Tests
 
             Assert.True(new ToolbarsScanner(worker, dwea, collection).Scan());
 
-            BrowserExtensionProblem toolbar = Assert.Single(collection);
+            // The seeded toolbars may be in the store too (FixSelectedTests): only the two rows above count.
+            BrowserExtensionProblem toolbar = Assert.Single(collection, t => t.Name.EndsWith(" Bar"));
             Assert.Equal("Ask Bar", toolbar.Name);
             Assert.Equal(@"HKEY_CURRENT_USER\Software\AskBar", toolbar.KeyName);
             Assert.Equal("Installed", toolbar.ValueName);
