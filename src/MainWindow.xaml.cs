@@ -503,7 +503,7 @@ namespace PCSpeedUp
             {
                 // The services row has no check box: the services the wizard selected are fixed.
                 int services = App.ServicesProblemCollection.Count(p => p.IsSelected);
-                int selected = RegistryProblemsCollection.Count(p => p.IsSelected) + NetworkTweaksCollection.Count(p => p.IsSelected)
+                int selected = RegistryProblemsCollection.Count(p => p.IsSelected) + StartupProgramsCollection.Count(p => p.IsSelected) + NetworkTweaksCollection.Count(p => p.IsSelected)
                     + JunkFilesCollection.Count(p => p.IsSelected) + FragmentedDisksCollection.Count(p => p.IsSelected)
                     + App.ToolbarsAddonsCollection.Count(p => p.IsSelected) + services;
                 bool anyChecked = services > 0 || grdResultTab.Children.OfType<CheckBox>().Any(check => check.IsChecked == true);
