@@ -140,9 +140,9 @@ namespace PCSUService
                         // The installer is not run here; 1 when it is there to run.
                         return Int(File.Exists(DrivePaths.ToLocal(args[1]) ?? "") ? 1 : 0);
                     case "PCSUUCC.Status":
-                        // The first call starts the USB cache (status not yet known); there is no
-                        // cache driver here, so after that it is off.
-                        int status = usbCacheInitialized ? 0 : -1;
+                        // The first call starts the USB cache (status not yet known); after that it
+                        // is what the PCSUUCC.exe stand-in's /install, /on or /off last stored.
+                        int status = usbCacheInitialized ? UsbCacheStatus() : -1;
                         usbCacheInitialized = true;
                         return Int(status);
                     case "PCSUService.SpeedTest":
@@ -154,6 +154,21 @@ namespace PCSUService
             {
                 Console.Error.WriteLine("PCSUService: " + string.Join("^^^", args) + ": " + ex.Message);
                 return Long(-1);
+            }
+        }
+
+        /// <summary>1 (on) or 0 (off) as UC_STATUS holds it, 0 while it holds nothing.</summary>
+        private static int UsbCacheStatus()
+        {
+            lock (dbLock)
+            {
+                using (SqliteConnection connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = DbPath }.ToString()))
+                {
+                    connection.Open();
+                    SqliteCommand cmd = connection.CreateCommand();
+                    cmd.CommandText = "CREATE TABLE IF NOT EXISTS UC_STATUS (status INTEGER NOT NULL); SELECT IFNULL((SELECT status FROM UC_STATUS), 0);";
+                    return Convert.ToInt32(cmd.ExecuteScalar());
+                }
             }
         }
 

@@ -1,0 +1,151 @@
+// Stand-in for PCSUUCC.exe, the product's USB-cache driver tool that the program starts from its
+// own folder (USBControl). It commands no device: it keeps what the tool would leave behind in the
+// database that the PCSUService replacement serves, through that service on 127.0.0.1:4522: the
+// Drives rows, the UC_STAT table and the cache's on/off state (table UC_STATUS, which the
+// replacement's PCSUUCC.Status answers). The drives are the folders of the drives folder
+// (PCSU_DRIVES); those whose letters PCSU_REMOVABLE_DRIVES names (e.g. "E,F") are removable, the
+// others fixed.
+//   /scan [refresh]          a Drives row per drive: sizes and file system of the folder's file
+//                            system, speed and access time measured there; rows of gone drives go
+//   /install X:\ size sys    the cache of that size on drive X (on no other drive), switched on
+//   /on, /off                switches the cache on or off
+//   /u                       UC_STAT: the files of the fixed drives, each read once
+//   /c, /f                   empties the cache; fills it with the UC_STAT files, as far as it holds
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Text;
+using PCSUStubs;
+
+namespace PCSUUCC
+{
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            switch (args[0])
+            {
+                case "/scan":
+                    Scan();
+                    break;
+                case "/install":
+                    string name = Quote(args[1].Substring(0, 2).ToUpperInvariant());
+                    Execute("UPDATE Drives SET CacheInstalled=(Name=" + name + "), CacheSize=(CASE Name WHEN " + name + " THEN " + long.Parse(args[2]) + " ELSE 0 END), CacheUsage=0;" + Status(1));
+                    break;
+                case "/on":
+                    Execute(Status(1));
+                    break;
+                case "/off":
+                    Execute(Status(0));
+                    break;
+                case "/u":
+                    StringBuilder sql = new StringBuilder("BEGIN; DROP TABLE IF EXISTS UC_STAT; CREATE TABLE UC_STAT (file TEXT NOT NULL, read_counter INTEGER NOT NULL, size INTEGER NOT NULL);");
+                    foreach (string drive in Drives().Where(d => !Removable(d)))
+                    {
+                        foreach (FileInfo file in new DirectoryInfo(drive).EnumerateFiles("*", new EnumerationOptions { RecurseSubdirectories = true }))
+                        {
+                            sql.Append("INSERT INTO UC_STAT VALUES (" + Quote(DrivePaths.ToWindows(file.FullName)) + ", 1, " + file.Length + ");");
+                        }
+                    }
+                    Execute(sql + "COMMIT;");
+                    break;
+                case "/c":
+                    Execute("UPDATE Drives SET CacheUsage=0 WHERE CacheInstalled=1;");
+                    break;
+                case "/f":
+                    Execute("UPDATE Drives SET CacheUsage=MIN(CacheSize, (SELECT IFNULL(SUM(size), 0) FROM UC_STAT)) WHERE CacheInstalled=1;");
+                    break;
+            }
+        }
+
+        private static IEnumerable<string> Drives()
+        {
+            return Directory.GetDirectories(DrivePaths.Folder).Where(d => Path.GetFileName(d).Length == 1 && char.IsLetter(Path.GetFileName(d)[0]));
+        }
+
+        private static bool Removable(string drive)
+        {
+            return (System.Environment.GetEnvironmentVariable("PCSU_REMOVABLE_DRIVES") ?? "").ToUpperInvariant().Split(',', StringSplitOptions.TrimEntries).Contains(Path.GetFileName(drive).ToUpperInvariant());
+        }
+
+        private static void Scan()
+        {
+            StringBuilder sql = new StringBuilder();
+            List<string> guids = new List<string>();
+            foreach (string drive in Drives())
+            {
+                DriveInfo info = new DriveInfo(drive);
+                string guid = Quote(new Guid(MD5.HashData(Encoding.UTF8.GetBytes(Path.GetFullPath(drive)))).ToString("B"));
+                guids.Add(guid);
+
+                // Speed: a 1 MB file written through to the drive and read back, bytes per second
+                // over both; access time: milliseconds to open it and read its first 4 KB.
+                string test = Path.Combine(drive, "PCSUUCC.tmp");
+                byte[] data = new byte[1024 * 1024];
+                Random.Shared.NextBytes(data);
+                Stopwatch watch = Stopwatch.StartNew();
+                using (FileStream stream = new FileStream(test, FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough))
+                {
+                    stream.Write(data);
+                    stream.Flush(true);
+                }
+                TimeSpan written = watch.Elapsed;
+                double accessTime;
+                using (FileStream stream = File.OpenRead(test))
+                {
+                    stream.ReadExactly(data, 0, 4096);
+                    accessTime = (watch.Elapsed - written).TotalMilliseconds;
+                    stream.ReadExactly(data, 4096, data.Length - 4096);
+                }
+                long speed = (long)(2.0 * data.Length / watch.Elapsed.TotalSeconds);
+                File.Delete(test);
+
+                sql.Append(string.Format(CultureInfo.InvariantCulture,
+                    "INSERT INTO Drives (Name, GUID, Type, FileSystem, TotalSize, FreeSize, Speed, AccessTime, CacheInstalled, CacheSize, CacheUsage) VALUES ({0}, {1}, '{2}', {3}, {4}, {5}, {6}, {7}, 0, 0, 0) " +
+                    "ON CONFLICT(GUID) DO UPDATE SET Name=excluded.Name, Type=excluded.Type, FileSystem=excluded.FileSystem, TotalSize=excluded.TotalSize, FreeSize=excluded.FreeSize, Speed=excluded.Speed, AccessTime=excluded.AccessTime;",
+                    Quote(Path.GetFileName(drive).ToUpperInvariant() + ":"), guid, Removable(drive) ? "removeable" : "fixed", Quote(info.DriveFormat),
+                    info.TotalSize, info.AvailableFreeSpace, Math.Min(speed, int.MaxValue), accessTime));
+            }
+            Execute("DELETE FROM Drives WHERE GUID NOT IN (" + string.Join(", ", guids) + ");" + sql);
+        }
+
+        private static string Status(int status)
+        {
+            return "CREATE TABLE IF NOT EXISTS UC_STATUS (status INTEGER NOT NULL); DELETE FROM UC_STATUS; INSERT INTO UC_STATUS VALUES (" + status + ");";
+        }
+
+        private static string Quote(string text)
+        {
+            return "'" + text.Replace("'", "''") + "'";
+        }
+
+        /// <summary>
+        /// Runs the statements on the replacement's database as the program's DB.ExecuteNonQuery
+        /// does (protocol in Misc/PCSpeedUpSvcProxy.cs); a failure ends the program with its message.
+        /// </summary>
+        private static void Execute(string sql)
+        {
+            using (TcpClient client = new TcpClient("127.0.0.1", 4522))
+            {
+                NetworkStream stream = client.GetStream();
+                byte[] request = Encoding.Unicode.GetBytes("DB.ExecuteNonQuery^^^" + sql);
+                stream.Write(BitConverter.GetBytes(request.Length));
+                stream.Write(request);
+                byte[] header = new byte[4];
+                stream.ReadExactly(header);
+                byte[] reply = new byte[BitConverter.ToInt32(header, 0) - 4];
+                stream.ReadExactly(reply);
+                // [int32 1] on success, else [int32 0][byte count][UTF-16 message]
+                if (BitConverter.ToInt32(reply, 0) != 1)
+                {
+                    throw new Exception(Encoding.Unicode.GetString(reply, 8, BitConverter.ToInt32(reply, 4)));
+                }
+            }
+        }
+    }
+}
