@@ -2,7 +2,7 @@ namespace PCSpeedUp.Database
 {
     public class DBDriveInfo
     {
-        public string Name;
+        public string Name { get; set; }
         public long TotalSize;
         public long FreeSize;
         public string FileSystem;
