@@ -482,7 +482,15 @@ namespace PCSpeedUp
 
         private void btnUsbCacheSelected_Click(object sender, RoutedEventArgs e)
         {
-            new UsbWizardControl().Show();
+            UsbWizardControl wizard = new UsbWizardControl();
+            // Enable closes the wizard with true: the cache goes on the drive it shows, as the USB
+            // screen's switch installs it.
+            wizard.Closed += (s, a) =>
+            {
+                if (wizard.DialogResult == true)
+                    ctrlUsb.RunInstallDriver((DBDriveInfo)wizard.cbxUsbSelect.SelectedItem, null);
+            };
+            wizard.Show();
         }
 
         #endregion
