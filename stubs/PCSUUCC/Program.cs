@@ -6,7 +6,8 @@
 // (PCSU_DRIVES); those whose letters PCSU_REMOVABLE_DRIVES names (e.g. "E,F") are removable, the
 // others fixed.
 //   /scan [refresh]          a Drives row per drive: sizes and file system of the folder's file
-//                            system, speed and access time measured there; rows of gone drives go
+//                            system, speed and access time measured there (best of three rounds);
+//                            rows of gone drives go
 //   /install X:\ size sys    the cache of that size on drive X (on no other drive), switched on
 //   /on, /off                switches the cache on or off
 //   /u                       UC_STAT: the files of the fixed drives, each read once
@@ -83,27 +84,12 @@ namespace PCSUUCC
                 string guid = Quote(new Guid(MD5.HashData(Encoding.UTF8.GetBytes(Path.GetFullPath(drive)))).ToString("B"));
                 guids.Add(guid);
 
-                // Speed: a 1 MB file written through to the drive and read back, bytes per second
-                // over both; access time: milliseconds to open it and read its first 4 KB.
-                string test = Path.Combine(drive, "PCSUUCC.tmp");
-                byte[] data = new byte[1024 * 1024];
-                Random.Shared.NextBytes(data);
-                Stopwatch watch = Stopwatch.StartNew();
-                using (FileStream stream = new FileStream(test, FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough))
+                long speed = 0;
+                double accessTime = double.MaxValue;
+                for (int i = 0; i < 3; i++)
                 {
-                    stream.Write(data);
-                    stream.Flush(true);
+                    Measure(drive, ref speed, ref accessTime);
                 }
-                TimeSpan written = watch.Elapsed;
-                double accessTime;
-                using (FileStream stream = File.OpenRead(test))
-                {
-                    stream.ReadExactly(data, 0, 4096);
-                    accessTime = (watch.Elapsed - written).TotalMilliseconds;
-                    stream.ReadExactly(data, 4096, data.Length - 4096);
-                }
-                long speed = (long)(2.0 * data.Length / watch.Elapsed.TotalSeconds);
-                File.Delete(test);
 
                 sql.Append(string.Format(CultureInfo.InvariantCulture,
                     "INSERT INTO Drives (Name, GUID, Type, FileSystem, TotalSize, FreeSize, Speed, AccessTime, CacheInstalled, CacheSize, CacheUsage) VALUES ({0}, {1}, '{2}', {3}, {4}, {5}, {6}, {7}, 0, 0, 0) " +
@@ -112,6 +98,33 @@ namespace PCSUUCC
                     info.TotalSize, info.AvailableFreeSpace, Math.Min(speed, int.MaxValue), accessTime));
             }
             Execute("DELETE FROM Drives WHERE GUID NOT IN (" + string.Join(", ", guids) + ");" + sql);
+        }
+
+        /// <summary>
+        /// Writes a 1 MB file through to the drive and reads it back; keeps the higher speed (bytes
+        /// per second over both) and the lower access time (milliseconds to open it and read its
+        /// first 4 KB) of this and earlier rounds.
+        /// </summary>
+        private static void Measure(string drive, ref long speed, ref double accessTime)
+        {
+            string test = Path.Combine(drive, "PCSUUCC.tmp");
+            byte[] data = new byte[1024 * 1024];
+            Random.Shared.NextBytes(data);
+            Stopwatch watch = Stopwatch.StartNew();
+            using (FileStream stream = new FileStream(test, FileMode.Create, FileAccess.Write, FileShare.None, 4096, FileOptions.WriteThrough))
+            {
+                stream.Write(data);
+                stream.Flush(true);
+            }
+            TimeSpan written = watch.Elapsed;
+            using (FileStream stream = File.OpenRead(test))
+            {
+                stream.ReadExactly(data, 0, 4096);
+                accessTime = Math.Min(accessTime, (watch.Elapsed - written).TotalMilliseconds);
+                stream.ReadExactly(data, 4096, data.Length - 4096);
+            }
+            speed = Math.Max(speed, (long)(2.0 * data.Length / watch.Elapsed.TotalSeconds));
+            File.Delete(test);
         }
 
         private static string Status(int status)
