@@ -1,8 +1,9 @@
 // Stand-in for PCSUUCC.exe, the product's USB-cache driver tool that the program starts from its
 // own folder (USBControl). It commands no device: it keeps what the tool would leave behind in the
-// database that the PCSUService replacement serves, through that service on 127.0.0.1:4522: the
-// Drives rows, the UC_STAT table and the cache's on/off state (table UC_STATUS, which the
-// replacement's PCSUUCC.Status answers). The drives are the folders of the drives folder
+// database that the PCSUService replacement serves (PCSU_DB, else the documents folder that the
+// program hands to the service's Initialize, as the registry store names it): the Drives rows, the
+// UC_STAT table and the cache's on/off state (table UC_STATUS, which the replacement's
+// PCSUUCC.Status answers). The drives are the folders of the drives folder
 // (PCSU_DRIVES); those whose letters PCSU_REMOVABLE_DRIVES names (e.g. "E,F") are removable, the
 // others fixed.
 //   /scan [refresh]          a Drives row per drive: sizes and file system of the folder's file
@@ -15,45 +16,49 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net.Sockets;
 using System.Security.Cryptography;
 using System.Text;
+using Microsoft.Data.Sqlite;
 using PCSUStubs;
 
 namespace PCSUUCC
 {
     public static class Program
     {
+        private static SqliteConnection connection;
+
         public static void Main(string[] args)
         {
+            connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = DbPath() }.ToString());
+            connection.Open();
             switch (args[0])
             {
                 case "/scan":
                     Scan();
                     break;
                 case "/install":
-                    string name = Quote(args[1].Substring(0, 2).ToUpperInvariant());
-                    Execute("UPDATE Drives SET CacheInstalled=(Name=" + name + "), CacheSize=(CASE Name WHEN " + name + " THEN " + long.Parse(args[2]) + " ELSE 0 END), CacheUsage=0;" + Status(1));
+                    Execute("UPDATE Drives SET CacheInstalled=(Name=$0), CacheSize=(CASE Name WHEN $0 THEN $1 ELSE 0 END), CacheUsage=0;",
+                        args[1].Substring(0, 2).ToUpperInvariant(), long.Parse(args[2]));
+                    Execute(Status, 1);
                     break;
                 case "/on":
-                    Execute(Status(1));
+                    Execute(Status, 1);
                     break;
                 case "/off":
-                    Execute(Status(0));
+                    Execute(Status, 0);
                     break;
                 case "/u":
-                    StringBuilder sql = new StringBuilder("BEGIN; DROP TABLE IF EXISTS UC_STAT; CREATE TABLE UC_STAT (file TEXT NOT NULL, read_counter INTEGER NOT NULL, size INTEGER NOT NULL);");
+                    Execute("DROP TABLE IF EXISTS UC_STAT; CREATE TABLE UC_STAT (file TEXT NOT NULL, read_counter INTEGER NOT NULL, size INTEGER NOT NULL); BEGIN;");
                     foreach (string drive in Drives().Where(d => !Removable(d)))
                     {
                         foreach (FileInfo file in new DirectoryInfo(drive).EnumerateFiles("*", new EnumerationOptions { RecurseSubdirectories = true }))
                         {
-                            sql.Append("INSERT INTO UC_STAT VALUES (" + Quote(DrivePaths.ToWindows(file.FullName)) + ", 1, " + file.Length + ");");
+                            Execute("INSERT INTO UC_STAT VALUES ($0, 1, $1);", DrivePaths.ToWindows(file.FullName), file.Length);
                         }
                     }
-                    Execute(sql + "COMMIT;");
+                    Execute("COMMIT;");
                     break;
                 case "/c":
                     Execute("UPDATE Drives SET CacheUsage=0 WHERE CacheInstalled=1;");
@@ -76,12 +81,11 @@ namespace PCSUUCC
 
         private static void Scan()
         {
-            StringBuilder sql = new StringBuilder();
             List<string> guids = new List<string>();
             foreach (string drive in Drives())
             {
                 DriveInfo info = new DriveInfo(drive);
-                string guid = Quote(new Guid(MD5.HashData(Encoding.UTF8.GetBytes(Path.GetFullPath(drive)))).ToString("B"));
+                string guid = new Guid(MD5.HashData(Encoding.UTF8.GetBytes(Path.GetFullPath(drive)))).ToString("B");
                 guids.Add(guid);
 
                 long speed = 0;
@@ -91,13 +95,12 @@ namespace PCSUUCC
                     Measure(drive, ref speed, ref accessTime);
                 }
 
-                sql.Append(string.Format(CultureInfo.InvariantCulture,
-                    "INSERT INTO Drives (Name, GUID, Type, FileSystem, TotalSize, FreeSize, Speed, AccessTime, CacheInstalled, CacheSize, CacheUsage) VALUES ({0}, {1}, '{2}', {3}, {4}, {5}, {6}, {7}, 0, 0, 0) " +
+                Execute("INSERT INTO Drives (Name, GUID, Type, FileSystem, TotalSize, FreeSize, Speed, AccessTime, CacheInstalled, CacheSize, CacheUsage) VALUES ($0, $1, $2, $3, $4, $5, $6, $7, 0, 0, 0) " +
                     "ON CONFLICT(GUID) DO UPDATE SET Name=excluded.Name, Type=excluded.Type, FileSystem=excluded.FileSystem, TotalSize=excluded.TotalSize, FreeSize=excluded.FreeSize, Speed=excluded.Speed, AccessTime=excluded.AccessTime;",
-                    Quote(Path.GetFileName(drive).ToUpperInvariant() + ":"), guid, Removable(drive) ? "removeable" : "fixed", Quote(info.DriveFormat),
-                    info.TotalSize, info.AvailableFreeSpace, Math.Min(speed, int.MaxValue), accessTime));
+                    Path.GetFileName(drive).ToUpperInvariant() + ":", guid, Removable(drive) ? "removeable" : "fixed", info.DriveFormat,
+                    info.TotalSize, info.AvailableFreeSpace, Math.Min(speed, int.MaxValue), accessTime);
             }
-            Execute("DELETE FROM Drives WHERE GUID NOT IN (" + string.Join(", ", guids) + ");" + sql);
+            Execute("DELETE FROM Drives WHERE GUID NOT IN (SELECT value FROM json_each($0));", System.Text.Json.JsonSerializer.Serialize(guids));
         }
 
         /// <summary>
@@ -127,38 +130,39 @@ namespace PCSUUCC
             File.Delete(test);
         }
 
-        private static string Status(int status)
-        {
-            return "CREATE TABLE IF NOT EXISTS UC_STATUS (status INTEGER NOT NULL); DELETE FROM UC_STATUS; INSERT INTO UC_STATUS VALUES (" + status + ");";
-        }
-
-        private static string Quote(string text)
-        {
-            return "'" + text.Replace("'", "''") + "'";
-        }
+        /// <summary>Stores the on/off state given as its value.</summary>
+        private const string Status = "CREATE TABLE IF NOT EXISTS UC_STATUS (status INTEGER NOT NULL); DELETE FROM UC_STATUS; INSERT INTO UC_STATUS VALUES ($0);";
 
         /// <summary>
-        /// Runs the statements on the replacement's database as the program's DB.ExecuteNonQuery
-        /// does (protocol in Misc/PCSpeedUpSvcProxy.cs); a failure ends the program with its message.
+        /// The replacement's database: PCSU_DB, else PCSpeedUp\PCSpeedUp.db in the Personal folder
+        /// (else HOMEPATH) that the program reads from the registry and hands to Initialize.
         /// </summary>
-        private static void Execute(string sql)
+        private static string DbPath()
         {
-            using (TcpClient client = new TcpClient("127.0.0.1", 4522))
+            string db = System.Environment.GetEnvironmentVariable("PCSU_DB");
+            if (db != null)
             {
-                NetworkStream stream = client.GetStream();
-                byte[] request = Encoding.Unicode.GetBytes("DB.ExecuteNonQuery^^^" + sql);
-                stream.Write(BitConverter.GetBytes(request.Length));
-                stream.Write(request);
-                byte[] header = new byte[4];
-                stream.ReadExactly(header);
-                byte[] reply = new byte[BitConverter.ToInt32(header, 0) - 4];
-                stream.ReadExactly(reply);
-                // [int32 1] on success, else [int32 0][byte count][UTF-16 message]
-                if (BitConverter.ToInt32(reply, 0) != 1)
-                {
-                    throw new Exception(Encoding.Unicode.GetString(reply, 8, BitConverter.ToInt32(reply, 4)));
-                }
+                return db;
             }
+            int kind;
+            byte[] data;
+            if (!RegistryStore.GetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Explorer\Shell Folders", "Personal", out kind, out data))
+            {
+                RegistryStore.GetValue(@"HKEY_CURRENT_USER\Volatile Environment", "HOMEPATH", out kind, out data);
+            }
+            return Path.Combine(DrivePaths.ToLocal(Encoding.Unicode.GetString(data).TrimEnd('\0')), "PCSpeedUp", "PCSpeedUp.db");
+        }
+
+        /// <summary>Runs the statements with the values as parameters $0, $1, ...; a failure ends the program with its message.</summary>
+        private static void Execute(string sql, params object[] values)
+        {
+            SqliteCommand cmd = connection.CreateCommand();
+            cmd.CommandText = sql;
+            for (int i = 0; i < values.Length; i++)
+            {
+                cmd.Parameters.AddWithValue("$" + i, values[i]);
+            }
+            cmd.ExecuteNonQuery();
         }
     }
 }
