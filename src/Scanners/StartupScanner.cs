@@ -144,7 +144,10 @@ namespace PCSpeedUp.Scanners
                     startup.LocationDetails = location;
                     startup.StartupDetails = new StartupDetails { ValueName = fileName, ValueData = file.FullName, ValueType = "Shortcut" };
                     startup.StartupDetails.ID = DB.GetStartupID(startup.StartupDetails);
-                    startup.ApplicationDetails = GetApplicationDetails(file.FullName, false);
+                    // A shortcut is not the program it starts, and its target is not read here:
+                    // its details stay null.
+                    if (!fileName.EndsWith(".lnk", StringComparison.OrdinalIgnoreCase))
+                        startup.ApplicationDetails = GetApplicationDetails(file.FullName, false);
 
                     DB.SaveScanStartupApplication(_scanID, startup);
                 }

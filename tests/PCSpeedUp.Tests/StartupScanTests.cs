@@ -60,6 +60,8 @@ namespace PCSpeedUp.Tests
             Assert.Contains(apps, a => a.Name == "s12-notes.lnk" && a.Path == @"c:\users\tester\start menu\programs\startup" && a.Value == @"C:\Users\tester\Start Menu\Programs\Startup\s12-notes.lnk" && a.Type == "Shortcut");
 
             Assert.Contains(DB.GetSentApplications(null), a => a.commandLine == @"""C:\S12\Here App\here.exe""" && !a.isService);
+            // A shortcut is no program: it is recorded, not sent.
+            Assert.DoesNotContain(DB.GetSentApplications(null), a => a.commandLine.EndsWith("s12-notes.lnk"));
 
             FileVersionInfo version = FileVersionInfo.GetVersionInfo(assembly);
             Assert.False(string.IsNullOrEmpty(version.CompanyName));
