@@ -402,12 +402,14 @@ namespace PCSpeedUp.Forms
                 {
                     Logger.Instance.LogAndReportException(ex);
                 }
-
-                // The restore point is closed even when a fix threw, because the inner catch
-                // swallows the error.
-                if (lSeqNum != 0) // if ok to end
+                finally
                 {
-                    SystemRestore.EndRestore(StringLangs.RegistryCleaner + " Fix", lSeqNum);
+                    // The restore point is closed whether the fixes ran through, threw or were
+                    // cancelled.
+                    if (lSeqNum != 0) // if ok to end
+                    {
+                        SystemRestore.EndRestore(StringLangs.RegistryCleaner + " Fix", lSeqNum);
+                    }
                 }
 
                 if (worker.CancellationPending)
