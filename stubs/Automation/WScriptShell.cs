@@ -9,7 +9,9 @@ namespace WScript
     {
         public int Run(string command)
         {
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(command) { UseShellExecute = true });
+            // A command line: the program or page, then its arguments.
+            string[] parts = command.Split(' ', 2);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(parts[0], parts.Length > 1 ? parts[1] : "") { UseShellExecute = true });
             return 0;
         }
 
