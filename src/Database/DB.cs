@@ -1538,6 +1538,7 @@ UNION SELECT 100, '%ALLUSERSPROFILE%\Start Menu\Programs\Startup' AS Path, 2 AS 
 UNION SELECT 101, '%USERPROFILE%\Start Menu\Programs\Startup' AS Path, 2 AS Type";
             DB.ExecuteNonQuery(sql, true);
 
+
             // Browser is the BrowserType number (1 IE, 2 Firefox). An IE toolbar is its CLSID key,
             // {0} taking the scanner's Wow6432Node prefix; a Firefox one is its extension folder
             // name under each profile's extensions folder.
