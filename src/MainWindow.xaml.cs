@@ -116,6 +116,10 @@ namespace PCSpeedUp
                 ctrlBackground.LoadData();
             else if (page == ctrlSpeedTest)
                 ctrlSpeedTest.LoadSpeedGUI();
+            else if (page == ctrlStartup)
+                ctrlStartup.LoadData();
+            else if (page == ctrlUsb)
+                ctrlUsb.GetDrivesInfo(false);
         }
 
         private void PurchaseMenuItem_Click(object sender, RoutedEventArgs e)

@@ -115,8 +115,9 @@ namespace PCSpeedUp
         }
 
         /// <summary>
-        /// Removes what the toolbar scan found: a registry value ("key;value") or key, a file or
-        /// a folder. An uninstaller command is not run, so it keeps its status.
+        /// Removes what the toolbar scan found: a registry value ("key;value") or key, which the
+        /// restorer can bring back, a file or a folder. An uninstaller command is not run, so it
+        /// keeps its status.
         /// </summary>
         private void FixToolbarProblem(BrowserExtensionProblem problem)
         {
@@ -125,12 +126,12 @@ namespace PCSpeedUp
                 switch (problem.ExtensionType)
                 {
                     case ExtensionType.REGISTRY:
-                        RegistryProblem registryProblem = new RegistryProblem { KeyName = problem.KeyName, ValueName = problem.ValueName };
-                        if (problem.ValueName != null)
-                            Misc.RegistryHelper.DeleteValue(registryProblem);
-                        else
-                            Misc.RegistryHelper.DeleteKey(registryProblem);
-                        problem.Status = PCSpeedUp.Resources.StringLangs.Fixed;
+                        // Fixed as a registry problem, so it gets its restore record too; a key is
+                        // recorded with an empty value name, as the scanners give it.
+                        RegistryProblem registryProblem = new RegistryProblem { KeyName = problem.KeyName, ValueName = problem.ValueName ?? "",
+                            Action = problem.ValueName != null ? RegistryProblem.ActionType.DeleteValue : RegistryProblem.ActionType.DeleteKey };
+                        FixRegistryProblem(registryProblem);
+                        problem.Status = registryProblem.Status;
                         break;
                     case ExtensionType.FILE:
                     case ExtensionType.FOLDER:

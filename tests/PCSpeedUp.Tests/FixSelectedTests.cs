@@ -24,7 +24,7 @@ namespace PCSpeedUp.Tests
         }
 
         [Fact]
-        public void SelectedToolbarIsRemovedAndUnselectedOneStays()
+        public void SelectedToolbarIsRemovedAndRestoredAndUnselectedOneStays()
         {
             // Two toolbars of the seeded list, as their installers register them.
             string google = @"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\CLSID\{2318C2B1-4965-11d4-9B18-009027A5CD4F}";
@@ -43,6 +43,7 @@ namespace PCSpeedUp.Tests
             foreach (BrowserExtensionProblem toolbar in App.ToolbarsAddonsCollection.Where(t => t.Name == "Yahoo! Toolbar"))
                 toolbar.IsSelected = false;
 
+            App.lastActionStart = new DateTime(2026, 2, 13, 10, 11, 12);
             WorkflowTests.RunWorker((worker, e) => new ProblemsFixer(worker, e).FixProblems<BrowserExtensionProblem>(App.ToolbarsAddonsCollection));
 
             Assert.DoesNotContain("{2318C2B1-4965-11d4-9B18-009027A5CD4F}", RegistryHelper.GetSubKeyNames(@"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\CLSID"));
@@ -51,6 +52,13 @@ namespace PCSpeedUp.Tests
             Assert.Equal("Yahoo! Toolbar", RegistryHelper.GetValue(yahoo, ""));
             Assert.All(App.ToolbarsAddonsCollection.Where(t => t.Name == "Yahoo! Toolbar"), t => Assert.Equal(StringLangs.Ignored, t.Status));
             App.ToolbarsAddonsCollection.Clear();
+
+            // The restore point of that fix brings the removed key and value back.
+            string point = DB.LoadRestorationPoints().Single(p => p.StartsWith("2026-02-13"));
+            ObservableCollection<RegistryProblem> restore = new ObservableCollection<RegistryProblem>(DB.LoadRegistryProblems("RESTORE", point));
+            WorkflowTests.RunWorker((worker, e) => new ProblemsRestorer(worker, e, point).RestoreProblems(restore));
+            Assert.Contains("{2318C2B1-4965-11d4-9B18-009027A5CD4F}", RegistryHelper.GetSubKeyNames(@"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\CLSID"));
+            Assert.Equal("", RegistryHelper.GetValue(ieToolbars, "{2318C2B1-4965-11d4-9B18-009027A5CD4F}"));
         }
 
         [Fact]
