@@ -495,12 +495,18 @@ namespace PCSpeedUp
         private void btnUsbCacheSelected_Click(object sender, RoutedEventArgs e)
         {
             UsbWizardControl wizard = new UsbWizardControl();
-            // Enable closes the wizard with true: the cache goes on the drive it shows, as the USB
-            // screen's switch installs it.
+            // Enable closes the wizard with true: the USB screen shows the drive it chose, and the
+            // cache goes on it as the screen's switch installs it, only where the switch is enabled.
             wizard.Closed += (s, a) =>
             {
                 if (wizard.DialogResult == true)
-                    ctrlUsb.RunInstallDriver((DBDriveInfo)wizard.cbxUsbSelect.SelectedItem, null);
+                {
+                    ShowPage(ctrlUsb);
+                    ctrlUsb.GetDrivesInfo(false);
+                    ctrlUsb.cbxUsbSelect.SelectedItem = ctrlUsb.cbxUsbSelect.Items.Cast<DBDriveInfo>().FirstOrDefault(d => d.GUID == ((DBDriveInfo)wizard.cbxUsbSelect.SelectedItem).GUID);
+                    if (ctrlUsb.slider.IsEnabled)
+                        ctrlUsb.RunInstallDriver((DBDriveInfo)ctrlUsb.cbxUsbSelect.SelectedItem, null);
+                }
             };
             wizard.Show();
         }

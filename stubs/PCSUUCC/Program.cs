@@ -5,10 +5,11 @@
 // UC_STAT table and the cache's on/off state (table UC_STATUS, which the replacement's
 // PCSUUCC.Status answers). The drives are the folders of the drives folder
 // (PCSU_DRIVES); those whose letters PCSU_REMOVABLE_DRIVES names (e.g. "E,F") are removable, the
-// others fixed.
+// others fixed. A folder can't measure a device: PCSU_DRIVE_SPEEDS gives the speed (MB/s) and
+// access time (ms) of the drives it names (e.g. "C:10:12,E:40:0.5").
 //   /scan [refresh]          a Drives row per drive: sizes and file system of the folder's file
-//                            system, speed and access time measured there (best of three rounds);
-//                            rows of gone drives go
+//                            system, speed and access time from PCSU_DRIVE_SPEEDS, else measured
+//                            there (best of three rounds); rows of gone drives go
 //   /install X:\ size sys    the cache of that size on drive X (on no other drive), switched on
 //   /on, /off                switches the cache on or off
 //   /u                       UC_STAT: the files of the fixed drives, each read once
@@ -16,6 +17,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -90,7 +92,14 @@ namespace PCSUUCC
 
                 long speed = 0;
                 double accessTime = double.MaxValue;
-                for (int i = 0; i < 3; i++)
+                string[] given = (System.Environment.GetEnvironmentVariable("PCSU_DRIVE_SPEEDS") ?? "").Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries)
+                    .Select(d => d.Split(':')).FirstOrDefault(d => d[0].Equals(Path.GetFileName(drive), StringComparison.OrdinalIgnoreCase));
+                if (given != null)
+                {
+                    speed = (long)(double.Parse(given[1], CultureInfo.InvariantCulture) * 1024 * 1024);
+                    accessTime = double.Parse(given[2], CultureInfo.InvariantCulture);
+                }
+                for (int i = 0; given == null && i < 3; i++)
                 {
                     Measure(drive, ref speed, ref accessTime);
                 }
