@@ -495,14 +495,14 @@ namespace PCSpeedUp
         private void btnUsbCacheSelected_Click(object sender, RoutedEventArgs e)
         {
             UsbWizardControl wizard = new UsbWizardControl();
-            // Enable closes the wizard with true: the USB screen shows the drive it chose, and the
-            // cache goes on it as the screen's switch installs it, only where the switch is enabled.
+            // Enable closes the wizard with true: the USB screen is shown as its menu item shows it,
+            // with the drive the wizard chose, and the cache goes on it as the screen's switch
+            // installs it, only where the switch is enabled.
             wizard.Closed += (s, a) =>
             {
                 if (wizard.DialogResult == true)
                 {
-                    ShowPage(ctrlUsb);
-                    ctrlUsb.GetDrivesInfo(false);
+                    MenuItem_Click(btnUsbMenu, e);
                     ctrlUsb.cbxUsbSelect.SelectedItem = ctrlUsb.cbxUsbSelect.Items.Cast<DBDriveInfo>().FirstOrDefault(d => d.GUID == ((DBDriveInfo)wizard.cbxUsbSelect.SelectedItem).GUID);
                     if (ctrlUsb.slider.IsEnabled)
                         ctrlUsb.RunInstallDriver((DBDriveInfo)ctrlUsb.cbxUsbSelect.SelectedItem, null);
