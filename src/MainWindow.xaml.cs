@@ -496,16 +496,22 @@ namespace PCSpeedUp
         {
             UsbWizardControl wizard = new UsbWizardControl();
             // Enable closes the wizard with true: the USB screen is shown as its menu item shows it,
-            // with the drive the wizard chose, and the cache goes on it as the screen's switch
-            // installs it, only where the switch is enabled.
+            // with the drive the wizard chose, and the cache is turned on there as the screen's
+            // switch turns it on, only where the switch is enabled and not already on.
             wizard.Closed += (s, a) =>
             {
                 if (wizard.DialogResult == true)
                 {
                     MenuItem_Click(btnUsbMenu, e);
                     ctrlUsb.cbxUsbSelect.SelectedItem = ctrlUsb.cbxUsbSelect.Items.Cast<DBDriveInfo>().FirstOrDefault(d => d.GUID == ((DBDriveInfo)wizard.cbxUsbSelect.SelectedItem).GUID);
-                    if (ctrlUsb.slider.IsEnabled)
-                        ctrlUsb.RunInstallDriver((DBDriveInfo)ctrlUsb.cbxUsbSelect.SelectedItem, null);
+                    DBDriveInfo drive = (DBDriveInfo)ctrlUsb.cbxUsbSelect.SelectedItem;
+                    if (ctrlUsb.slider.IsEnabled && ctrlUsb.slider.Value != 1)
+                    {
+                        if (!string.IsNullOrEmpty(ctrlUsb.DriveGUID) && ctrlUsb.DriveGUID == drive.GUID)
+                            ctrlUsb.RunPCSUUCCCommandAsync("On");
+                        else
+                            ctrlUsb.RunInstallDriver(drive, null);
+                    }
                 }
             };
             wizard.Show();

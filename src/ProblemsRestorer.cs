@@ -80,6 +80,8 @@ namespace PCSpeedUp
                         Misc.RegistryHelper.CreateValue(problem);
                         break;
                     case RegistryProblem.ActionType.DeleteKey:
+                        // Recreates the key with the default value it had before the fix.
+                        problem.Value = problem.OldValue;
                         Misc.RegistryHelper.CreateKey(problem);
                         break;
                     case RegistryProblem.ActionType.Unknown:

@@ -58,6 +58,7 @@ namespace PCSpeedUp.Tests
             ObservableCollection<RegistryProblem> restore = new ObservableCollection<RegistryProblem>(DB.LoadRegistryProblems("RESTORE", point));
             WorkflowTests.RunWorker((worker, e) => new ProblemsRestorer(worker, e, point).RestoreProblems(restore));
             Assert.Contains("{2318C2B1-4965-11d4-9B18-009027A5CD4F}", RegistryHelper.GetSubKeyNames(@"HKEY_LOCAL_MACHINE\SOFTWARE\Classes\CLSID"));
+            Assert.Equal("Google Toolbar", RegistryHelper.GetValue(google, ""));
             Assert.Equal("", RegistryHelper.GetValue(ieToolbars, "{2318C2B1-4965-11d4-9B18-009027A5CD4F}"));
         }
 
