@@ -40,6 +40,8 @@ namespace PCSpeedUp.Forms
                     ActivateproductService.activateProductSoapClient client = new ActivateproductService.activateProductSoapClient();
                     client.activateCompleted += new EventHandler<ActivateproductService.activateCompletedEventArgs>(aps_activateCompleted);
                     client.activateAsync(ActivationTextBox.Text + "#" + App.UniqueID + "#" + resolution + "#" + width);
+                    // The window stays open for the server's reply (aps_activateCompleted).
+                    return;
                 }
                 catch (Exception ex)
                 {
