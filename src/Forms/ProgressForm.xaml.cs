@@ -401,6 +401,7 @@ namespace PCSpeedUp.Forms
                 catch (Exception ex)
                 {
                     Logger.Instance.LogAndReportException(ex);
+                    e.Result = false;
                 }
                 finally
                 {
@@ -427,6 +428,7 @@ namespace PCSpeedUp.Forms
             catch (Exception ex)
             {
                 Logger.Instance.LogAndReportException(ex);
+                e.Result = false;
             }
         }
 
@@ -443,8 +445,9 @@ namespace PCSpeedUp.Forms
                 }
                 else
                 {
-                    // A cancelled fix reports false, as Cancel means no results are shown.
-                    DialogResult = !e.Cancelled;
+                    // A cancelled fix reports false, as Cancel means no results are shown; so does
+                    // a fix whose work threw (its catch set Result to false).
+                    DialogResult = !e.Cancelled && !false.Equals(e.Result);
                 }
             }
             catch (Exception ex)
