@@ -93,6 +93,9 @@ namespace PCSpeedUp.Forms
          if (e != null && e.AddedItems.Count > 0)
          {
             BootApplicationSummary app = (BootApplicationSummary) e.AddedItems[0];
+            // A program picked in either list is selected in both, so Apply acts on it.
+            this.lvData1.SelectedItem = app;
+            this.lvData2.SelectedItem = app;
             this.tbApplicationName.Text = app.Name;
             this.tbApplicationPath.Text = app.Value;
             this.tbApplicationStatus.Text = app.Action.ToString();
