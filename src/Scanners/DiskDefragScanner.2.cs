@@ -256,7 +256,8 @@ namespace PCSpeedUp.Scanners
                             else
                             {
                                 Utils.logUserEvent("DefragEnd", problem.DriveName + "|" + p.ExitCode.ToString());
-                                problem.Status = StringLangs.Optimized;
+                                // Defrag exits with 0 only when it has optimized the drive.
+                                problem.Status = p.ExitCode == 0 ? StringLangs.Optimized : StringLangs.Failed;
                             }
 
                             _worker.ReportProgress(100);
