@@ -133,6 +133,12 @@ namespace PCSpeedUp.Scanners
                 {
                     foreach(DirInfo d in kvp.Value)
                     {
+                        if (_worker.CancellationPending)
+                        {
+                            _dwea.Cancel = true;
+                            return false;
+                        }
+
                         try
                         {
                             if (!d.Name.Equals("Documents and Settings", StringComparison.OrdinalIgnoreCase) &&
@@ -248,6 +254,11 @@ namespace PCSpeedUp.Scanners
                     IEnumerable<DirInfo> directories = dir.EnumerateDirectories();
                     foreach (DirInfo d in directories)
                     {
+                        if (_worker.CancellationPending)
+                        {
+                            _dwea.Cancel = true;
+                            return;
+                        }
                         SearchDirectories(d, ref currentItem, totalItems);
                     }
                 }

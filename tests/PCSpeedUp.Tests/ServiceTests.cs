@@ -131,6 +131,31 @@ namespace PCSpeedUp.Tests
         }
 
         [Fact]
+        public void JunkFiles_CancelDuringTheFolderWalkStopsTheWalk()
+        {
+            for (int i = 0; i < 20; i++)
+            {
+                fixture.WriteFile(@"C:\JunkWalk\Folder" + i + @"\notes.txt", "x");
+            }
+            BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true, WorkerSupportsCancellation = true };
+            int stepsAfterCancel = 0;
+            // The user cancels at the walk's first step; each folder walked after that adds a step.
+            worker.ProgressChanged += (s, e) =>
+            {
+                if (worker.CancellationPending)
+                    stepsAfterCancel++;
+                else
+                    worker.CancelAsync();
+            };
+            DoWorkEventArgs dwea = new DoWorkEventArgs(null);
+
+            Assert.False(new JunkFilesScanner(worker, dwea, new ObservableCollection<JunkFileProblem>()).Scan());
+            Assert.True(dwea.Cancel);
+            // Only the folders already entered step out (a few levels), not the 20 folders left.
+            Assert.InRange(stepsAfterCancel, 0, 5);
+        }
+
+        [Fact]
         public void SQLiteDatabase_RowsNullsAndErrorsComeBackAsTheServiceSendsThem()
         {
             SQLiteDatabase db = new SQLiteDatabase();
