@@ -93,7 +93,7 @@ namespace PCSpeedUp.Scanners
         {
             try
             {
-                if (_worker.CancellationPending)
+                if (_worker != null && _worker.CancellationPending)
                 {
                     _dwea.Cancel = true;
                     return;
@@ -120,7 +120,10 @@ namespace PCSpeedUp.Scanners
             }
             finally
             {
-                _worker.ReportProgress(++currentItem * 100 / totalItems);
+                if (_worker != null)
+                {
+                    _worker.ReportProgress(++currentItem * 100 / totalItems);
+                }
             }
         }
     }

@@ -65,6 +65,17 @@ namespace PCSpeedUp.Tests
         }
 
         [Fact]
+        public void NetworkTweaksScannerChecksEveryValueWithoutAWorker()
+        {
+            fixture.SetValue(@"HKEY_CURRENT_USER\Software\Microsoft\Windows\CurrentVersion\Internet Settings", "MaxConnectionsPerServer", 2);
+            var network = new ObservableCollection<RegistryProblem>();
+
+            Assert.True(new NetworkTweaksScanner(null, dwea, network).Scan());
+
+            Assert.Equal(2, network.Single(p => p.ValueName == "MaxConnectionsPerServer").OldValue);
+        }
+
+        [Fact]
         public void WindowsServicesScannerAsksManualStartAndCategorises()
         {
             string key = @"HKEY_LOCAL_MACHINE\SYSTEM\CurrentControlSet\Services\RemoteRegistry";
