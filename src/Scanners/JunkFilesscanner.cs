@@ -93,11 +93,11 @@ namespace PCSpeedUp.Scanners
                                         !di.Name.Equals("Windows", StringComparison.OrdinalIgnoreCase)
                                         )
                                     {
-                                        // Each listed root folder adds its whole subtree to the
-                                        // count, and the increment below adds one for the folder
-                                        // itself. Excluded folders still add that one, because
-                                        // Scan reports progress for every root entry.
-                                        count += di.CountDirectories("*", SearchOption.AllDirectories, _dwea, _worker);
+                                        // Each searched root folder adds its whole subtree and
+                                        // itself, one step each in SearchDirectories. The
+                                        // increment below adds the step that Scan reports for
+                                        // every root entry, searched or excluded.
+                                        count += di.CountDirectories("*", SearchOption.AllDirectories, _dwea, _worker) + 1;
                                     }
                                 }
                                 catch (Exception e) { Logger.Instance.LogException(e); }
