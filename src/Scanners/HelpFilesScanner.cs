@@ -26,8 +26,7 @@ namespace PCSpeedUp.Scanners
         }
 
         /// <summary>
-        /// Counts values, while Scan reports one step per key. The total can therefore exceed the
-        /// steps reported.
+        /// Counts values, one step each in Scan.
         /// </summary>
         public int GetTotalItems()
         {
@@ -80,10 +79,10 @@ namespace PCSpeedUp.Scanners
                                         
                             }
                             catch (Exception ex) { Logger.Instance.LogException(ex); }
+                            finally { _worker.ReportProgress(++currentItem * 100 / totalItems); }
                         }
                     }
                     catch (Exception ex) { Logger.Instance.LogException(ex); }
-                    finally { _worker.ReportProgress(++currentItem * 100 / totalItems); }
                 }
 
                 
