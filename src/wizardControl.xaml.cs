@@ -449,7 +449,7 @@ namespace PCSpeedUp
                 var wcClient = new WebClient();
                 wcClient.DownloadProgressChanged += wcClient_DownloadProgressChanged;
                 wcClient.OpenReadCompleted += wcClient_OpenReadCompleted;
-                wcClient.OpenReadAsync(new Uri("http://www.av-download.example/downloads/setup.exe"));
+                wcClient.OpenReadAsync(new Uri("https://www.av-download.example/downloads/setup.exe"));
             }
             catch (Exception ex)
             {
