@@ -95,7 +95,8 @@ namespace PCSpeedUp
                 }
                 file.Close();
                 StopBusyIndicator();
-                if (writtenBytes == e.Result.Length)
+                // The response stream can't give its length, so the size the server sent is compared.
+                if (writtenBytes == long.Parse(((WebClient)sender).ResponseHeaders[HttpResponseHeader.ContentLength]))
                 {
                     Logger.Instance.LogMessage(destFile + " saved successfully", Logger.MessageType.Info);
                     UpdateProgressBar(0);
