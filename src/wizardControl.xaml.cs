@@ -66,6 +66,7 @@ namespace PCSpeedUp
                 if (e.Error != null)
                 {
                     Logger.Instance.LogAndReportException(e.Error);
+                    StopBusyIndicator();
                     txtStatus.Text = StringLangs.AV_DownloadFailed;
                     Dispatcher.BeginInvoke(() =>
                         {
@@ -123,6 +124,14 @@ namespace PCSpeedUp
             catch (Exception ex)
             {
                 Logger.Instance.LogAndReportException(ex);
+                StopBusyIndicator();
+                Dispatcher.BeginInvoke(() =>
+                {
+                    txtStatus.Text = StringLangs.AV_DownloadFailed;
+                    btnContinueAV.IsEnabled = true;
+                    btnContinueAV.Opacity = 1.0;
+                    btnCancelAV.IsEnabled = true;
+                });
             }
         }
 
