@@ -429,8 +429,13 @@ namespace PCSpeedUp
         {
             try
             {
+                // A refresh runs on the command worker, off the UI thread; its completion comes back
+                // here without one.
                 if (refresh)
-                    RunPCSUUCCCommand("Refresh");
+                {
+                    RunPCSUUCCCommandAsync("Refresh");
+                    return;
+                }
 
                 hddSpeed = DB.GetHDDSpeed();
                 if (hddSpeed != null)
