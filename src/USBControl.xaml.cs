@@ -316,9 +316,9 @@ namespace PCSpeedUp
 
                 // Expected install time is the cache size divided by the drive speed, plus 50%.
                 // Example: 2147483648 bytes at 20971520 B/s (20 MB/s) gives 102.4 s, times 1.5
-                // gives 153 s. The int cast truncates, and a result of 0 would make the division
-                // in the progress report throw.
-                int currentDuration = (int)(minimumNeededCacheSize * 1.5 / driveSpeed); // Drive buffer time in seconds + 50%
+                // gives 153 s. The int cast truncates; at least 1 s is taken, so the division in the
+                // progress report can't be by 0.
+                int currentDuration = Math.Max(1, (int)(minimumNeededCacheSize * 1.5 / driveSpeed)); // Drive buffer time in seconds + 50%
                 int i = 0;
                 while (!p.HasExited)
                 {
