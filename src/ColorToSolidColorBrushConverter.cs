@@ -156,6 +156,7 @@ namespace PCSpeedUp
             };
             GradientStop endStop = new GradientStop()
             {
+                Offset = 1,
                 Color = Color.FromArgb(0xFF, 0xAF, 0xB2, 0xB0)
             };
 
