@@ -9,7 +9,7 @@ namespace PCSpeedUp
     internal class Pie : Shape
     {
         public static readonly DependencyProperty RadiusProperty = 
-                                DependencyProperty.Register("RadiusProperty",
+                                DependencyProperty.Register("Radius",
                                              typeof (double), typeof(Pie),
                                              new PropertyMetadata(0.0, RadiusProperty_Changed));
         /// <summary>
@@ -27,7 +27,7 @@ namespace PCSpeedUp
         }
 
         public static readonly DependencyProperty StartAngleProperty =
-                                DependencyProperty.Register("StartAngleProperty",
+                                DependencyProperty.Register("StartAngle",
                                              typeof(double), typeof(Pie),
                                              new PropertyMetadata(0.0, StartAngleProperty_Changed));
         private static void StartAngleProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -41,7 +41,7 @@ namespace PCSpeedUp
         }
 
         public static readonly DependencyProperty WedgeAngleProperty =
-                                DependencyProperty.Register("WedgeAngleProperty",
+                                DependencyProperty.Register("WedgeAngle",
                                              typeof(double), typeof(Pie),
                                              new PropertyMetadata(0.0, WedgeAngleProperty_Changed));
         private static void WedgeAngleProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -55,7 +55,7 @@ namespace PCSpeedUp
         }
 
         public static readonly DependencyProperty CenterProperty =
-                                DependencyProperty.Register("CenterProperty",
+                                DependencyProperty.Register("Center",
                                              typeof(Point), typeof(Pie),
                                              new PropertyMetadata(new Point(0,0), CenterProperty_Changed));
         private static void CenterProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
