@@ -237,23 +237,21 @@ namespace PCSpeedUp
         /// <summary>
         /// Mirrors the selection onto the main window. The checkbox is set when at least one item
         /// is picked. The button shows AllSelected only when the count is nonzero and equals the
-        /// size of the full collection, otherwise "{PROBLEMS}" is replaced by the count.
+        /// number of listed extensions, otherwise "{PROBLEMS}" is replaced by the count.
         /// </summary>
         private void SelectMainPageBox()
         {
             try
             {
-                // The count comes from the deduplicated per-browser lists, but it is compared with
-                // the undeduplicated total. When duplicates exist, AllSelected may never be
-                // reached. For example, 3 raw items that collapse to 2 give a count of 2 against a
-                // total of 3.
+                // The count comes from the deduplicated per-browser lists and is compared with their
+                // total, so duplicates in the shared collection don't keep AllSelected away.
                 int selectedCount = IEToolbarsCollection.Count(ext => ext.IsSelected) +
                 FirefoxCollection.Count(ext => ext.IsSelected) +
                 ChromeCollection.Count(ext => ext.IsSelected);
 
                 mainWindow.chbxToolbar.IsChecked = (selectedCount > 0);
 
-                if (selectedCount == App.ToolbarsAddonsCollection.Count && selectedCount > 0)
+                if (selectedCount == IEToolbarsCollection.Count + FirefoxCollection.Count + ChromeCollection.Count && selectedCount > 0)
                 {
                     mainWindow.btnToolbarSelected.Content = StringLangs.AllSelected;
                 }
