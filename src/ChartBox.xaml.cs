@@ -74,8 +74,7 @@ namespace PCSpeedUp
                                 else
                                 {
                                     // An unparsable time becomes DateTime.MinValue. The record is
-                                    // still kept, and that date passes the "before minimum" check
-                                    // below.
+                                    // kept, and the check below leaves it out of the chart.
                                     boottimeObj.TimeCreated = DateTime.MinValue;
                                 }
                                 int boottimeMs;
@@ -126,7 +125,7 @@ namespace PCSpeedUp
                     // Only adds event log boots dated before the earliest stored record, so no day
                     // is plotted twice. Entries of 900 seconds or more are skipped. ID -100 marks
                     // these points, and CreateEventLogChart selects them by that ID.
-                    if (minimum > lBoottimes[i].TimeCreated.Date && lBoottimes[i].BootTime < 900)
+                    if (minimum > lBoottimes[i].TimeCreated.Date && lBoottimes[i].BootTime < 900 && lBoottimes[i].TimeCreated != DateTime.MinValue)
                     {
                         this.CoordinateData.Add(new BootGraph
                         {
@@ -161,7 +160,7 @@ namespace PCSpeedUp
             {
                 // Legend width depends on the UI language, presumably to fit the translated cache
                 // legend text. Unlisted languages get 140.
-                switch (System.Threading.Thread.CurrentThread.CurrentCulture.TwoLetterISOLanguageName)
+                switch (System.Threading.Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName)
                 {
                     case "da":
                     case "de":
