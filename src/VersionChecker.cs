@@ -14,6 +14,13 @@ namespace PCSpeedUp
         {
             Logger.Instance.LogMessage(url, Logger.MessageType.Info);
 
+            // The description names the program that the service runs as the update, so it is
+            // read only over https, as the update itself is.
+            if (new Uri(url).Scheme != Uri.UriSchemeHttps)
+            {
+                throw new Exception("ERROR: CheckForNewVersion: not an https address: " + url);
+            }
+
             var wc = new WebClient();
             wc.DownloadStringCompleted += client_DownloadStringCompleted;
             wc.DownloadStringAsync(new Uri(url));
@@ -36,6 +43,10 @@ namespace PCSpeedUp
 
                         if (IsUpdateAvailable(updateOptions))
                         {
+                            if (new Uri(updateOptions.DownloadLocation).Scheme != Uri.UriSchemeHttps)
+                            {
+                                throw new Exception("ERROR: update download is not an https address: " + updateOptions.DownloadLocation);
+                            }
                             var wc = new WebClient();
                             wc.OpenReadCompleted += client2_OpenReadCompleted;
                             wc.OpenReadAsync(new Uri(updateOptions.DownloadLocation));

@@ -72,5 +72,16 @@ namespace PCSpeedUp.Tests
             Assert.Equal(@"C:\Tools\missing-tool.exe", RegistryHelper.GetValue(key, "", null));
             Assert.DoesNotContain(DB.LoadRegistryProblems("RESTORE", point), p => p.KeyName == key);
         }
+
+        /// <summary>
+        /// MainWindow's update check (its UpdateCheckURL setting): the update it names is run by the
+        /// service, so the description is read only over https.
+        /// </summary>
+        [Fact]
+        public void UpdateCheck_RefusesAnUpdateDescriptionOverHttp()
+        {
+            Exception error = Assert.Throws<Exception>(() => VersionChecker.CheckForNewVersion("http://127.0.0.1:1/update.xml"));
+            Assert.Contains("https", error.Message);
+        }
     }
 }
