@@ -215,6 +215,8 @@ namespace PCSpeedUp.Misc
             {
                 Logger.Instance.LogAndReportException(ex2);
 
+                // A reply cut short is no reply: Execute then returns false.
+                returnedValue = null;
                 // Ends Execute's wait loop, which would otherwise never finish.
                 resultReceived = true;                
             }

@@ -181,6 +181,33 @@ namespace PCSpeedUp.Tests
         [Fact]
         public void Proxy_ReadsAReplyWhoseHeaderArrivesSplit()
         {
+            byte[] reply = BitConverter.GetBytes(4 + 8).Concat(BitConverter.GetBytes(7L)).ToArray();
+            WithPeer(() =>
+            {
+                long sequence;
+                Assert.True(SystemRestore.BeginRestore("split", out sequence));
+                Assert.Equal(7, sequence);
+            }, reply.Take(2).ToArray(), reply.Skip(2).Take(2).ToArray(), reply.Skip(4).ToArray());
+        }
+
+        /// <summary>
+        /// A peer that closes the connection halfway through the reply's payload: the call fails
+        /// instead of taking the zero-padded rest as the reply.
+        /// </summary>
+        [Fact]
+        public void Proxy_FailsOnAReplyCutShort()
+        {
+            byte[] reply = BitConverter.GetBytes(4 + 8).Concat(BitConverter.GetBytes(7L)).ToArray();
+            long sequence;
+            WithPeer(() => Assert.Throws<Exception>(() => SystemRestore.BeginRestore("cut", out sequence)), reply.Take(8).ToArray());
+        }
+
+        /// <summary>
+        /// Runs the call with the service stopped and a raw peer on its port that reads one request,
+        /// answers it with the parts given, 200 ms apart, and closes the connection.
+        /// </summary>
+        private static void WithPeer(Action call, params byte[][] parts)
+        {
             PCSUService.Service.Stop();
             TcpListener peer = new TcpListener(IPAddress.Loopback, 4522);
             peer.Start();
@@ -195,10 +222,9 @@ namespace PCSpeedUp.Tests
                         byte[] header = new byte[4];
                         stream.ReadExactly(header);
                         stream.ReadExactly(new byte[BitConverter.ToInt32(header, 0)]);
-                        byte[] reply = BitConverter.GetBytes(4 + 8).Concat(BitConverter.GetBytes(7L)).ToArray();
-                        foreach (var part in new[] { reply.Take(2), reply.Skip(2).Take(2), reply.Skip(4) })
+                        foreach (byte[] part in parts)
                         {
-                            stream.Write(part.ToArray());
+                            stream.Write(part);
                             Thread.Sleep(200);
                         }
                     }
@@ -206,9 +232,7 @@ namespace PCSpeedUp.Tests
                 server.Start();
 
                 Assert.True(PCSpeedUpSvcProxy.Instance.Connect());
-                long sequence;
-                Assert.True(SystemRestore.BeginRestore("split", out sequence));
-                Assert.Equal(7, sequence);
+                call();
                 server.Join();
             }
             finally
