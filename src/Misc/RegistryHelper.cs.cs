@@ -155,9 +155,9 @@ namespace PCSpeedUp.Misc
 		public static void ChangeValue(RegistryProblem problem)
 		{
 			// The old value is read before it is overwritten, so the change can be undone. It is
-			// read with environment names expanded, because GetValue passes
-			// RegistryValueOptions.None.
-			problem.OldValue = GetValue(problem.KeyName, problem.ValueName);
+			// read as written, with environment names left unexpanded, so the undo writes the same
+			// text back.
+			problem.OldValue = GetValue(problem.KeyName, problem.ValueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames);
 			SetValue(problem.KeyName, problem.ValueName, problem.Value, problem.ValueKind);
 		}
 

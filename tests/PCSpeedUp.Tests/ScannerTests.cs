@@ -124,6 +124,11 @@ namespace PCSpeedUp.Tests
             var problems = new ObservableCollection<RegistryProblem>();
             ProblemsHelper.AddRegistryProblem(problems, "SYSTEM", "owner", key, "Owner", Misc.RegistryValueKind.String, "Smith", "O'Neil", RegistryProblem.ActionType.ChangeValue);
             problems[0].IsSelected = true;
+            // An expandable value comes back as written, its variable unexpanded.
+            fixture.SetValue(@"HKEY_CURRENT_USER\Environment", "TOOLS", @"C:\Tools");
+            fixture.SetExpandValue(key, "Editor", @"%TOOLS%\old.exe");
+            ProblemsHelper.AddRegistryProblem(problems, "SYSTEM", "editor", key, "Editor", Misc.RegistryValueKind.ExpandString, @"%TOOLS%\new.exe", @"%TOOLS%\old.exe", RegistryProblem.ActionType.ChangeValue);
+            problems[1].IsSelected = true;
             App.lastActionStart = new System.DateTime(2026, 1, 2, 3, 4, 5);
 
             new ProblemsFixer(worker, dwea).FixProblems(problems);
@@ -132,6 +137,7 @@ namespace PCSpeedUp.Tests
             new ProblemsRestorer(worker, dwea, point).RestoreProblems(ProblemsHelper.LoadRegistryProblems("RESTORE", point));
 
             Assert.Equal("O'Neil", Misc.RegistryHelper.GetValue(key, "Owner"));
+            Assert.Equal(@"%TOOLS%\old.exe", Misc.RegistryHelper.GetValue(key, "Editor", null, Misc.RegistryValueOptions.DoNotExpandEnvironmentNames));
             Assert.Empty(DB.LoadRegistryProblems("RESTORE", point));
         }
 
