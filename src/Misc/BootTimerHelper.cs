@@ -103,7 +103,7 @@ namespace PCSpeedUp.Misc
                         string[] systemIdle = fileLines.ElementAt(2).Split('|');
                         if (systemIdle.Length == 4)
                         {
-                            serviceWait = double.Parse(systemIdle[3]);
+                            serviceWait = double.Parse(systemIdle[3], CultureInfo.InvariantCulture);
                             mainBootDetails.Idle = DateTime.ParseExact(systemIdle[2], "yyyyMMddHHmmss.ffffff", CultureInfo.InvariantCulture) - TimeSpan.FromSeconds(serviceWait);
                         }
                     }
@@ -113,9 +113,9 @@ namespace PCSpeedUp.Misc
                         string[] boottime = fileLines.ElementAt(3).Split('|');
                         if (boottime.Length == 5)
                         {
-                            mainBootDetails.LoginToIdle = double.Parse(boottime[2]) - serviceWait;
-                            mainBootDetails.WinlogonToIdle = double.Parse(boottime[3]) - serviceWait;
-                            mainBootDetails.UptimeAtIdle = double.Parse(boottime[4]) - serviceWait;
+                            mainBootDetails.LoginToIdle = double.Parse(boottime[2], CultureInfo.InvariantCulture) - serviceWait;
+                            mainBootDetails.WinlogonToIdle = double.Parse(boottime[3], CultureInfo.InvariantCulture) - serviceWait;
+                            mainBootDetails.UptimeAtIdle = double.Parse(boottime[4], CultureInfo.InvariantCulture) - serviceWait;
 
                             mainBootDetails.ID = DB.GetBootID(mainBootDetails);
                         }
@@ -158,10 +158,10 @@ namespace PCSpeedUp.Misc
                                 bootApp.Name = test[2];
                                 bootApp.CommandLine = String.IsNullOrEmpty(test[3]) ? null : test[3].Trim();
                                 bootApp.CreationDate = String.IsNullOrEmpty(test[4]) ? DateTime.MinValue : DateTime.Parse(test[4]);
-                                bootApp.LoadTime = bootApp.CreationDate == DateTime.MinValue ? 0 : double.Parse(test[5].Replace("s", ""));
-                                bootApp.TotalProcessorTime = double.Parse(test[6].Replace("s", ""));
-                                bootApp.PeakVirtualMemory = double.Parse(test[7].Replace("MB", ""));
-                                bootApp.TotalTransferCount = double.Parse(test[8].Replace("MB", ""));
+                                bootApp.LoadTime = bootApp.CreationDate == DateTime.MinValue ? 0 : double.Parse(test[5].Replace("s", ""), CultureInfo.InvariantCulture);
+                                bootApp.TotalProcessorTime = double.Parse(test[6].Replace("s", ""), CultureInfo.InvariantCulture);
+                                bootApp.PeakVirtualMemory = double.Parse(test[7].Replace("MB", ""), CultureInfo.InvariantCulture);
+                                bootApp.TotalTransferCount = double.Parse(test[8].Replace("MB", ""), CultureInfo.InvariantCulture);
 
                                 DB.SaveBootApplication(bootApp);
                             }
