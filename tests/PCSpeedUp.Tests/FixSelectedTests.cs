@@ -104,6 +104,7 @@ namespace PCSpeedUp.Tests
             string wow = @"HKEY_LOCAL_MACHINE\SOFTWARE\Wow6432Node\Microsoft\Windows\CurrentVersion\Uninstall";
             fixture.WriteFile(@"C:\Program Files\Kept App\uninstall.exe");
             fixture.SetValue(native + @"\KeptApp", "UninstallString", @"""C:\Program Files\Kept App\uninstall.exe"" /S");
+            fixture.SetValue(native + @"\KeptAppNoArguments", "UninstallString", @"""C:\Program Files\Kept App\uninstall.exe""");
             fixture.SetValue(wow + @"\GoneApp", "UninstallString", @"""C:\Program Files\Gone App\uninstall.exe"" /S");
             ObservableCollection<RegistryProblem> found = new ObservableCollection<RegistryProblem>();
 
@@ -122,7 +123,7 @@ namespace PCSpeedUp.Tests
             App.lastActionStart = new DateTime(2026, 2, 15, 10, 11, 12);
             WorkflowTests.RunWorker((worker, e) => new ProblemsFixer(worker, e).FixProblems<RegistryProblem>(found));
             Assert.Empty(RegistryHelper.GetSubKeyNames(wow));
-            Assert.Equal(new[] { "KeptApp" }, RegistryHelper.GetSubKeyNames(native));
+            Assert.Equal(new[] { "KeptApp", "KeptAppNoArguments" }, RegistryHelper.GetSubKeyNames(native).OrderBy(n => n));
         }
     }
 }
