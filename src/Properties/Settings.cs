@@ -67,8 +67,8 @@ namespace PCSpeedUp.Properties {
 
         /// <summary>
         /// Finds the first Setting element whose Name attribute exactly matches strKey, and returns
-        /// the text of the first Value element before the next Setting. Element names are compared
-        /// case-insensitively, attribute values case-sensitively.
+        /// the text of the first Value element before the next Setting, or an empty string when there
+        /// is none. Element names are compared case-insensitively, attribute values case-sensitively.
         /// </summary>
         private string this[string strKey]
         {
@@ -79,7 +79,7 @@ namespace PCSpeedUp.Properties {
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.XmlResolver = new XmlUrlResolver();
 
-                XmlReader xmlFile = XmlReader.Create("Settings.settings");
+                using XmlReader xmlFile = XmlReader.Create("Settings.settings");
                 xmlFile.MoveToContent();
                 while (xmlFile.Read())
                 {
@@ -102,13 +102,13 @@ namespace PCSpeedUp.Properties {
                                         break;
                                     }
                                 }
-                                return strVal;
+                                return string.Empty;
                             }
                         }
                     }
                 }
 
-                return strVal;                
+                return string.Empty;                
             }
         }
     }
