@@ -9,9 +9,13 @@ namespace PCSpeedUp
     [DataContract]
     public class UpdateOptions
     {
+        [DataMember]
         public string VersionNumber { get; set; }
+        [DataMember]
         public string DownloadLocation { get; set; }
+        [DataMember]
         public bool Silent { get; set; }
+        [DataMember]
         public List<string> Changelog { get; set; }
     }
 }
