@@ -57,7 +57,7 @@ namespace PCSpeedUp.Misc
 
         /// <summary>
         /// Starts an asynchronous connect to port 4522 on localhost and polls for its callback.
-        /// Returns true only if the callback stored a connected socket.
+        /// Returns true only if the callback stored this connect's socket.
         /// </summary>
         public bool Connect()
         {
@@ -84,9 +84,11 @@ namespace PCSpeedUp.Misc
                     Thread.Sleep(10);
                     if (connectCompleted)
                     {
-                        return socket != null;
+                        return socket == clientSocket;
                     }
                 } 
+                // Timed out: closing the socket ends its pending connect.
+                clientSocket.Close();
             }
             catch (Exception ex2)
             {
@@ -98,19 +100,25 @@ namespace PCSpeedUp.Misc
 
         /// <summary>
         /// Marks completion on failure as well as on success so that Connect stops polling. The
-        /// static socket is assigned only on success.
+        /// static socket is assigned only on success, and replaces (and closes) the one before;
+        /// a failed socket is closed. Completion is marked last, once the socket is stored.
         /// </summary>
         private void OnSocketConnectCompleted(object sender, SocketAsyncEventArgs e)
         {
-            connectCompleted = true;
             if (e.SocketError == SocketError.Success)
             {                
+                if (socket != null)
+                {
+                    socket.Close();
+                }
                 socket = (Socket)e.UserToken;                
             }
             else
             {
+                ((Socket)e.UserToken).Close();
                 Logger.Instance.LogAndReportException(new Exception(e.SocketError.ToString(), e.ConnectByNameError));
             }
+            connectCompleted = true;
         }
 
         /// <summary>
