@@ -74,8 +74,8 @@ namespace PCSpeedUp
             {
                 var pathToSave = Path.Combine(App.MyDocsPath, "PCSU_Update.exe");
 
-                var reader = new BinaryReader(e.Result);
-                var writer = new BinaryWriter(File.Create(pathToSave));
+                using var reader = new BinaryReader(e.Result);
+                using var writer = new BinaryWriter(File.Create(pathToSave));
 
                 var buffer = new byte[16384];
 
