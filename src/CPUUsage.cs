@@ -262,12 +262,13 @@ namespace PCSpeedUp
         // Called to get the Network Download Usage
         private double GetCurrentNetworkActivity()
         {
-            double tmpNetworkUsage = 0;
+            double tmpNetworkUsage = lastNetworkUsage;
             ulong tmpNetworkUsage0;
             try
             {
                 tmpNetworkUsage0 = 0;
-                // A failed or throwing read counts as a sample of 0.
+                // A failed or throwing read keeps the last sample, so that tick reads 0 and the
+                // next one is measured from it.
                 if (Utils.GetNetworkUsage(out tmpNetworkUsage0))
                 {
                     tmpNetworkUsage = tmpNetworkUsage0;
