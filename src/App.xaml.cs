@@ -100,13 +100,16 @@ namespace PCSpeedUp
             }
         }
 
+        // Kept for the life of the program, so its name stays held while it runs.
+        private static LocalMessageReceiver queueReceiver;
+
         private bool IsApplicationAlreadyRunning()
         {
             try
             {
                 // Listen throws ListenFailedException when another receiver already holds this
                 // fixed name, which is how a second running copy is detected.
-                LocalMessageReceiver queueReceiver = new LocalMessageReceiver("PCSU-SL-SingleInstance");
+                queueReceiver = new LocalMessageReceiver("PCSU-SL-SingleInstance");
                 queueReceiver.Listen();
             }
             catch (ListenFailedException)
