@@ -175,7 +175,7 @@ namespace PCSpeedUp.Misc
                 App.RestorePointsDir = Path.Combine(App.PCSpeedUpPath, "RestorePoints");
                 if (Utils.DirectoryExists(App.RestorePointsDir) == false)
                 {
-                    done = done && (bool)COMHelper.SysUtils.CreateDirectory(App.RestorePointsDir);
+                    done = (bool)COMHelper.SysUtils.CreateDirectory(App.RestorePointsDir) && done;
                     folders += " RestorePoints";
                 }
 
