@@ -434,7 +434,6 @@ namespace PCSpeedUp.Forms
 
         private void FixerWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            BackgroundWorker worker = (BackgroundWorker)sender;
             try
             {
                 if (e.Error != null)
@@ -529,7 +528,7 @@ namespace PCSpeedUp.Forms
 
                 try
                 {
-                    ProblemsRestorer restorer = new ProblemsRestorer((BackgroundWorker)sender, e, _restorationPoint);
+                    ProblemsRestorer restorer = new ProblemsRestorer(worker, e, _restorationPoint);
                     restorer.RestoreProblems(mainWindow.SelectedRegistryRestoreCollection);
                     e.Result = true;
                 }
@@ -555,7 +554,6 @@ namespace PCSpeedUp.Forms
 
         private void RestoreWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            BackgroundWorker worker = (BackgroundWorker)sender;
             try
             {
                 if (e.Error != null)
