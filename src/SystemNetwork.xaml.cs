@@ -304,14 +304,13 @@ namespace PCSpeedUp
         }
 
         /// <summary>
-        /// Adds up the three group counts and updates the main window's summary. The parameter
-        /// names do not follow the group order; callers pass them as network, system, power.
+        /// Adds up the three group counts and updates the main window's summary.
         /// </summary>
-        private void SelectMainPageBox(int selectedbNetworkItem, int selectedNetworkItem, int selectedPowerItem)
+        private void SelectMainPageBox(int selectedNetwork, int selectedSystem, int selectedPower)
         {
             try
             {
-                int itemCount = selectedbNetworkItem + selectedNetworkItem + selectedPowerItem;
+                int itemCount = selectedNetwork + selectedSystem + selectedPower;
 
                 // The main window's box is ticked as soon as any single item in any group is
                 // selected.
