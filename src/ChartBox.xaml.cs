@@ -202,11 +202,11 @@ namespace PCSpeedUp
                 BubbleSeries bubbleSeries = new BubbleSeries();
                 bubbleSeries.SizeValuePath = "Size";
                 bubbleSeries.Title = "";
-                (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("UptimeAtIdle");
-                (bubbleSeries as DataPointSeries).IndependentValueBinding = new Binding("Idle");
+                bubbleSeries.DependentValueBinding = new Binding("UptimeAtIdle");
+                bubbleSeries.IndependentValueBinding = new Binding("Idle");
                 bubbleSeries.IsSelectionEnabled = true;
                 bubbleSeries.Height = 390;
-                (bubbleSeries as DataPointSeries).DataPointStyle = this.Resources["EventLog"] as Style;
+                bubbleSeries.DataPointStyle = this.Resources["EventLog"] as Style;
                 this.eventLogCoolection = new ObservableCollection<BootGraph>();
                 foreach (BootGraph queryCoordinateData in this.CoordinateData.Where(x => x.ID == -100).ToList())
                 {
@@ -219,7 +219,7 @@ namespace PCSpeedUp
                     // the visible axis range.
                     BootGraph boot = new BootGraph { Idle = this.eventLogCoolection[0].Idle, UptimeAtIdle = this.CoordinateData[0].UptimeAtIdle * -1, Size = 5 };
                     this.eventLogCoolection.Add(boot);
-                    (bubbleSeries as DataPointSeries).ItemsSource = this.eventLogCoolection;
+                    bubbleSeries.ItemsSource = this.eventLogCoolection;
                     this.customChart.Series.Add(bubbleSeries);
                 }
             }
@@ -239,21 +239,21 @@ namespace PCSpeedUp
                 switch (type)
                 {
                     case GraphType.Login:
-                        (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("LoginToIdle");
+                        bubbleSeries.DependentValueBinding = new Binding("LoginToIdle");
                         break;
                     case GraphType.WinLogon:
-                        (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("WinlogonToIdle");
+                        bubbleSeries.DependentValueBinding = new Binding("WinlogonToIdle");
                         break;
                     case GraphType.Uptime:
-                        (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("UptimeAtIdle");
+                        bubbleSeries.DependentValueBinding = new Binding("UptimeAtIdle");
                         break;
                     case GraphType.Multi:
                         break;
                 }
-                (bubbleSeries as DataPointSeries).IndependentValueBinding = new Binding("Idle");
+                bubbleSeries.IndependentValueBinding = new Binding("Idle");
                 bubbleSeries.IsSelectionEnabled = true;
                 bubbleSeries.Height = 390;
-                (bubbleSeries as DataPointSeries).DataPointStyle = this.Resources["USBBubbleDataPointStyle"] as Style;
+                bubbleSeries.DataPointStyle = this.Resources["USBBubbleDataPointStyle"] as Style;
                 this.usbCoolection = new ObservableCollection<BootGraph>();
                 foreach (BootGraph queryCoordinateData in this.CoordinateData.Where(x => x.USBCacheActive == 1).ToList())
                 {
@@ -268,7 +268,7 @@ namespace PCSpeedUp
                     // is non-empty here because the items came from it.
                     BootGraph boot = new BootGraph { Idle = this.usbCoolection[0].Idle, UptimeAtIdle = this.CoordinateData[0].UptimeAtIdle * -1, Size = 5 };
                     this.usbCoolection.Add(boot);
-                    (bubbleSeries as DataPointSeries).ItemsSource = this.usbCoolection;
+                    bubbleSeries.ItemsSource = this.usbCoolection;
                     this.customChart.Series.Add(bubbleSeries);
                 }
             }
@@ -288,21 +288,21 @@ namespace PCSpeedUp
                 switch (type)
                 {
                     case GraphType.Login:
-                        (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("LoginToIdle");
+                        bubbleSeries.DependentValueBinding = new Binding("LoginToIdle");
                         break;
                     case GraphType.WinLogon:
-                        (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("WinlogonToIdle");
+                        bubbleSeries.DependentValueBinding = new Binding("WinlogonToIdle");
                         break;
                     case GraphType.Uptime:
-                        (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("UptimeAtIdle");
+                        bubbleSeries.DependentValueBinding = new Binding("UptimeAtIdle");
                         break;
                     case GraphType.Multi:
                         break;
                 }
-                (bubbleSeries as DataPointSeries).IndependentValueBinding = new Binding("Idle");
+                bubbleSeries.IndependentValueBinding = new Binding("Idle");
                 bubbleSeries.IsSelectionEnabled = true;
                 bubbleSeries.Height = 390;
-                (bubbleSeries as DataPointSeries).DataPointStyle = this.Resources["OptimizationBubbleDataPointStyle"] as Style;
+                bubbleSeries.DataPointStyle = this.Resources["OptimizationBubbleDataPointStyle"] as Style;
 
                 this.optiCoolectionTemp = new ObservableCollection<BootGraph>();
                 //LoadQueries for OptimaizerBox
@@ -327,7 +327,7 @@ namespace PCSpeedUp
                     // negative value places it under the axis minimum of 0.
                     BootGraph boot = new BootGraph { Idle = this.optiCoolectionTemp[0].Idle, UptimeAtIdle = this.CoordinateData[0].UptimeAtIdle * -1, Size = 10 };
                     optiCoolection.Add(boot);
-                    (bubbleSeries as DataPointSeries).ItemsSource = optiCoolection;
+                    bubbleSeries.ItemsSource = optiCoolection;
                     this.customChart.Series.Add(bubbleSeries);
                 }
             }
@@ -353,23 +353,23 @@ namespace PCSpeedUp
                     {
                         case GraphType.Login:
                             loginSeries.Title = " LoginToIdle";
-                            (loginSeries as DataPointSeries).DependentValueBinding = new Binding("LoginToIdle");
-                            (loginSeries as DataPointSeries).DataPointStyle = this.Resources["ChartLoginDataPointStyle"] as Style;
+                            loginSeries.DependentValueBinding = new Binding("LoginToIdle");
+                            loginSeries.DataPointStyle = this.Resources["ChartLoginDataPointStyle"] as Style;
                             break;
                         case GraphType.WinLogon:
                             loginSeries.Title = " WinLogonToIdle";
-                            (loginSeries as DataPointSeries).DependentValueBinding = new Binding("WinlogonToIdle");
-                            (loginSeries as DataPointSeries).DataPointStyle = this.Resources["ChartLoginDataPointStyle2"] as Style;
+                            loginSeries.DependentValueBinding = new Binding("WinlogonToIdle");
+                            loginSeries.DataPointStyle = this.Resources["ChartLoginDataPointStyle2"] as Style;
                             break;
                         case GraphType.Uptime:
                             loginSeries.Title = " UptimeAtIdle";
-                            (loginSeries as DataPointSeries).DependentValueBinding = new Binding("UptimeAtIdle");
-                            (loginSeries as DataPointSeries).DataPointStyle = this.Resources["ChartLoginDataPointStyle3"] as Style;
+                            loginSeries.DependentValueBinding = new Binding("UptimeAtIdle");
+                            loginSeries.DataPointStyle = this.Resources["ChartLoginDataPointStyle3"] as Style;
                             break;
                         case GraphType.Multi:
                             break;
                     }
-                    (loginSeries as DataPointSeries).IndependentValueBinding = new Binding("Idle");
+                    loginSeries.IndependentValueBinding = new Binding("Idle");
 
                     loginSeries.IsSelectionEnabled = true;
                     loginSeries.Height = 390;
@@ -405,21 +405,21 @@ namespace PCSpeedUp
             switch (type)
             {
                 case GraphType.Login:
-                    (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("LoginToIdle");
+                    bubbleSeries.DependentValueBinding = new Binding("LoginToIdle");
                     break;
                 case GraphType.WinLogon:
-                    (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("WinlogonToIdle");
+                    bubbleSeries.DependentValueBinding = new Binding("WinlogonToIdle");
                     break;
                 case GraphType.Uptime:
-                    (bubbleSeries as DataPointSeries).DependentValueBinding = new Binding("UptimeAtIdle");
+                    bubbleSeries.DependentValueBinding = new Binding("UptimeAtIdle");
                     break;
                 case GraphType.Multi:
                     break;
             }
-            (bubbleSeries as DataPointSeries).IndependentValueBinding = new Binding("Idle");
+            bubbleSeries.IndependentValueBinding = new Binding("Idle");
             bubbleSeries.IsSelectionEnabled = true;
             bubbleSeries.Height = 390;
-            (bubbleSeries as DataPointSeries).DataPointStyle = this.Resources["BubbleDataPointStyle"] as Style;
+            bubbleSeries.DataPointStyle = this.Resources["BubbleDataPointStyle"] as Style;
             if (CoordinateData.Count > 0)
             {
                 ObservableCollection<BootGraph> boot = new ObservableCollection<BootGraph>();
@@ -430,7 +430,7 @@ namespace PCSpeedUp
                 // show.
                 BootGraph filler = new BootGraph { Idle = boot[0].Idle, LoginToIdle = this.CoordinateData[0].LoginToIdle * 100, WinlogonToIdle = this.CoordinateData[0].WinlogonToIdle * 100, UptimeAtIdle = this.CoordinateData[0].UptimeAtIdle * 100, Size = 10 };
                 boot.Add(filler);
-                (bubbleSeries as DataPointSeries).ItemsSource = boot;
+                bubbleSeries.ItemsSource = boot;
                 customChart.Series.Add(bubbleSeries);
             }
         }
