@@ -20,7 +20,7 @@ namespace PCSpeedUp
     public partial class wizardControl
     {
         private int actuallIndex;
-        private List<UnnecessaryServicesControl.WizardQuery> testQuestion = new List<UnnecessaryServicesControl.WizardQuery>();
+        private List<UnnecessaryServicesControl.WizardQuery> questions = new List<UnnecessaryServicesControl.WizardQuery>();
         private WindowType currentType;
         private BackgroundWorker worker;
         private bool IsUserClickedContinue;
@@ -223,8 +223,8 @@ namespace PCSpeedUp
             {
                 if (DataContext != null)
                 {
-                    testQuestion = DataContext as List<UnnecessaryServicesControl.WizardQuery>;
-                    if (testQuestion.Count > 0)
+                    questions = DataContext as List<UnnecessaryServicesControl.WizardQuery>;
+                    if (questions.Count > 0)
                     {
                         if (currentType == WindowType.Optimized)
                         {
@@ -256,8 +256,8 @@ namespace PCSpeedUp
                 if (currentType == WindowType.Optimized)
                 {
                     App.MainWindow.GenerateQuestionsForServices();
-                    testQuestion = App.MainWindow.ListOfQuestions;
-                    if (testQuestion.Count > 0)
+                    questions = App.MainWindow.ListOfQuestions;
+                    if (questions.Count > 0)
                     {
                         App.OptimizedStarted = true;
                         DB.SetSettingValue("OptimizedStarted", "True");
@@ -283,26 +283,26 @@ namespace PCSpeedUp
         {
             try
             {
-                if (index < testQuestion.Count)
+                if (index < questions.Count)
                 {
-                    txtQuestion.Text = testQuestion[index].Question;
-                    txtSteps.Text = string.Format("{2} {0} {3} {1}", index + 1, testQuestion.Count(), StringLangs.Step, StringLangs.PrepositionOf);
+                    txtQuestion.Text = questions[index].Question;
+                    txtSteps.Text = string.Format("{2} {0} {3} {1}", index + 1, questions.Count(), StringLangs.Step, StringLangs.PrepositionOf);
                     txtActualQuestion.Text = string.Format("{1}: {0}", index + 1, StringLangs.Step);
                     if (currentType == WindowType.StartupManager)
                     {
-                        if (!String.IsNullOrEmpty(testQuestion[index].Note))
+                        if (!String.IsNullOrEmpty(questions[index].Note))
                         {
                             txtNote.Visibility = Visibility.Visible;
-                            txtNote.Text = testQuestion[index].Note;
+                            txtNote.Text = questions[index].Note;
                         }
                         else
                         {
                             txtNote.Visibility = Visibility.Collapsed;
                         }
                     }
-                    rbYes.IsChecked = testQuestion[index].AnswerQ == Answer.TRUE;
-                    rbNo.IsChecked = testQuestion[index].AnswerQ == Answer.FALSE;
-                    rbUnknown.IsChecked = testQuestion[index].AnswerQ == Answer.NONE;
+                    rbYes.IsChecked = questions[index].AnswerQ == Answer.TRUE;
+                    rbNo.IsChecked = questions[index].AnswerQ == Answer.FALSE;
+                    rbUnknown.IsChecked = questions[index].AnswerQ == Answer.NONE;
                 }
             }
             catch (Exception ex)
@@ -333,10 +333,10 @@ namespace PCSpeedUp
                 {
                     if (currentType == WindowType.StartupManager)
                     {
-                        DB.UpdateStartupAction(testQuestion[actuallIndex].Question, testQuestion[actuallIndex].AnswerQ);
+                        DB.UpdateStartupAction(questions[actuallIndex].Question, questions[actuallIndex].AnswerQ);
                     }
                     actuallIndex++;
-                    if (actuallIndex >= testQuestion.Count())
+                    if (actuallIndex >= questions.Count())
                     {
                         if (currentType == WindowType.Optimized)
                         {
@@ -379,9 +379,9 @@ namespace PCSpeedUp
         {
             try
             {
-                if (actuallIndex < testQuestion.Count)
+                if (actuallIndex < questions.Count)
                 {
-                    testQuestion[actuallIndex].AnswerQ = Answer.TRUE;
+                    questions[actuallIndex].AnswerQ = Answer.TRUE;
                     txtWarning.Visibility = Visibility.Collapsed;
                 }
             }
@@ -395,9 +395,9 @@ namespace PCSpeedUp
         {
             try
             {
-                if (actuallIndex < testQuestion.Count)
+                if (actuallIndex < questions.Count)
                 {
-                    testQuestion[actuallIndex].AnswerQ = Answer.FALSE;
+                    questions[actuallIndex].AnswerQ = Answer.FALSE;
                     txtWarning.Visibility = Visibility.Collapsed;
                 }
             }
@@ -411,9 +411,9 @@ namespace PCSpeedUp
         {
             try
             {
-                if (actuallIndex < testQuestion.Count)
+                if (actuallIndex < questions.Count)
                 {
-                    testQuestion[actuallIndex].AnswerQ = Answer.NONE;
+                    questions[actuallIndex].AnswerQ = Answer.NONE;
                     txtWarning.Visibility = Visibility.Collapsed;
                 }
             }
