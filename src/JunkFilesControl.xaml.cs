@@ -699,7 +699,7 @@ namespace PCSpeedUp
                 double size = internetFiles + tempFolders + java + chrome + firefox + other;
                 if (size > 0)
                 {
-                    txtTotalSize.Text = String.Format("~{0:0.00} MB", Convert.ToDouble(size / 1024));
+                    txtTotalSize.Text = String.Format("~{0:0.00} MB", size / 1024);
                 }
                 else
                 {
@@ -724,7 +724,7 @@ namespace PCSpeedUp
                 double Total = App.JunkFilesCollection.Sum(file => file.IsSelected ? file.Size : 0);
                 if (Total > 0)
                 {
-                    txtTotalSize.Text = String.Format("~{0:0.00} MB", Convert.ToDouble(Total / 1024));
+                    txtTotalSize.Text = String.Format("~{0:0.00} MB", Total / 1024);
                 }
                 else
                 {
