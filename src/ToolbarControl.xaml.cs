@@ -295,7 +295,7 @@ namespace PCSpeedUp
                 // including duplicates, takes the checkbox state.
                 foreach (var browserExt in App.ToolbarsAddonsCollection.Where(x => x.Name == chxBrowser.Tag.ToString()))
                 {
-                    browserExt.IsSelected = (bool)chxBrowser.IsChecked && (bool)chxBrowser.IsChecked;
+                    browserExt.IsSelected = (bool)chxBrowser.IsChecked;
                 }
             }
             SelectMainPageBox();
