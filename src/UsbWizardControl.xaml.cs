@@ -123,11 +123,9 @@ namespace PCSpeedUp
                         }
                         else
                         {
-                            // 2 * 1024 * 1024 * 1024L is 2,147,483,648 bytes (2 GiB). The L suffix
-                            // makes the product a long; with ints only it would overflow. The
-                            // space check comes before the speed check, so a drive that is small
-                            // and slow shows NotEnoughSpace.
-                            if (cbxUsbSelect.SelectedItem != null && ((DBDriveInfo)cbxUsbSelect.SelectedItem).FreeSize < (2 * 1024 * 1024 * 1024L))
+                            // The space check comes before the speed check, so a drive that is
+                            // small and slow shows NotEnoughSpace.
+                            if (cbxUsbSelect.SelectedItem != null && ((DBDriveInfo)cbxUsbSelect.SelectedItem).FreeSize < USBControl.MinimumFreeSpace)
                             {
                                 SetUI(UsbState.NotEnoughSpace);
                             }
