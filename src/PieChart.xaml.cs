@@ -146,18 +146,18 @@ namespace PCSpeedUp
         }
         private RadialGradientBrush CreateRadialGradientBrush(Color color1, double offset1, Color color2, double offset2)
         {
-            RadialGradientBrush stop = new RadialGradientBrush();
+            RadialGradientBrush brush = new RadialGradientBrush();
             
             GradientStop gsFirst = new GradientStop();
             gsFirst.Color = color1;
             gsFirst.Offset = offset1;
-            stop.GradientStops.Add(gsFirst);
+            brush.GradientStops.Add(gsFirst);
 
             GradientStop gsSecond = new GradientStop();
             gsSecond.Color = color2;
             gsSecond.Offset = offset2;
-            stop.GradientStops.Add(gsSecond);
-            return stop;
+            brush.GradientStops.Add(gsSecond);
+            return brush;
         }
 
         private double[] _data;
