@@ -952,21 +952,21 @@ namespace PCSpeedUp
         {
             try
             {
-                string tempVar = "";
+                string wowNode = "";
                 if (Utils.Is64BitOS)
                 {
-                    tempVar = @"Wow6432Node\";
+                    wowNode = @"Wow6432Node\";
                 }
 
-                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + tempVar + @"Rallarix Limited\PC Speed Up", "ST_CountryCode", false);
-                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + tempVar + @"Rallarix Limited\PC Speed Up", "ST_Domain", false);
-                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + tempVar + @"Rallarix Limited\PC Speed Up", "ST_Download", false);
-                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + tempVar + @"Rallarix Limited\PC Speed Up", "ST_Ping", false);
-                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + tempVar + @"Rallarix Limited\PC Speed Up", "ST_Progress", false);
-                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + tempVar + @"Rallarix Limited\PC Speed Up", "ST_Server", false);
-                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + tempVar + @"Rallarix Limited\PC Speed Up", "ST_Status", false);
-                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + tempVar + @"Rallarix Limited\PC Speed Up", "ST_TimeStamp", false);
-                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + tempVar + @"Rallarix Limited\PC Speed Up", "ST_Upload", false);
+                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + wowNode + @"Rallarix Limited\PC Speed Up", "ST_CountryCode", false);
+                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + wowNode + @"Rallarix Limited\PC Speed Up", "ST_Domain", false);
+                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + wowNode + @"Rallarix Limited\PC Speed Up", "ST_Download", false);
+                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + wowNode + @"Rallarix Limited\PC Speed Up", "ST_Ping", false);
+                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + wowNode + @"Rallarix Limited\PC Speed Up", "ST_Progress", false);
+                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + wowNode + @"Rallarix Limited\PC Speed Up", "ST_Server", false);
+                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + wowNode + @"Rallarix Limited\PC Speed Up", "ST_Status", false);
+                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + wowNode + @"Rallarix Limited\PC Speed Up", "ST_TimeStamp", false);
+                RegistryHelper.DeleteValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\" + wowNode + @"Rallarix Limited\PC Speed Up", "ST_Upload", false);
             }
             catch (Exception ex)
             {
