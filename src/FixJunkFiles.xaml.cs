@@ -52,10 +52,10 @@ namespace PCSpeedUp
                     dgOthers.Opacity = 0;
 
                 int ignored = (from file in tempOthers where file.Status == StringLangs.Ignored select file).Count();
-                int fixedd = (from file in tempOthers where file.Status == StringLangs.Fixed select file).Count();
+                int repaired = (from file in tempOthers where file.Status == StringLangs.Fixed select file).Count();
                 int failed = (from file in tempOthers where file.Status == StringLangs.Failed select file).Count();
 
-                txtOthersItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, fixedd, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
+                txtOthersItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, repaired, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
             }
             catch (System.Exception ex)
             {
@@ -74,10 +74,10 @@ namespace PCSpeedUp
                     dgFirefox.Opacity = 0;
 
                 int ignored = (from file in tempFirefox where file.Status == StringLangs.Ignored select file).Count();
-                int fixedd = (from file in tempFirefox where file.Status == StringLangs.Fixed select file).Count();
+                int repaired = (from file in tempFirefox where file.Status == StringLangs.Fixed select file).Count();
                 int failed = (from file in tempFirefox where file.Status == StringLangs.Failed select file).Count();
 
-                txtFirefoxItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, fixedd, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
+                txtFirefoxItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, repaired, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
             }
             catch (System.Exception ex)
             {
@@ -96,10 +96,10 @@ namespace PCSpeedUp
                     dgChrome.Opacity = 0;
 
                 int ignored = (from file in tempChrome where file.Status == StringLangs.Ignored select file).Count();
-                int fixedd = (from file in tempChrome where file.Status == StringLangs.Fixed select file).Count();
+                int repaired = (from file in tempChrome where file.Status == StringLangs.Fixed select file).Count();
                 int failed = (from file in tempChrome where file.Status == StringLangs.Failed select file).Count();
 
-                txtChromeItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, fixedd, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
+                txtChromeItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, repaired, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
             }
             catch (System.Exception ex)
             {
@@ -118,10 +118,10 @@ namespace PCSpeedUp
                     dgJavaFiles.Opacity = 0;
 
                 int ignored = (from file in tempJava where file.Status == StringLangs.Ignored select file).Count();
-                int fixedd = (from file in tempJava where file.Status == StringLangs.Fixed select file).Count();
+                int repaired = (from file in tempJava where file.Status == StringLangs.Fixed select file).Count();
                 int failed = (from file in tempJava where file.Status == StringLangs.Failed select file).Count();
 
-                txtJavaItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, fixedd, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
+                txtJavaItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, repaired, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
             }
             catch (System.Exception ex)
             {
@@ -140,10 +140,10 @@ namespace PCSpeedUp
                     dgTemporaryFolders.Opacity = 0;
 
                 int ignored = (from file in tempFolders where file.Status == StringLangs.Ignored select file).Count();
-                int fixedd = (from file in tempFolders where file.Status == StringLangs.Fixed select file).Count();
+                int repaired = (from file in tempFolders where file.Status == StringLangs.Fixed select file).Count();
                 int failed = (from file in tempFolders where file.Status == StringLangs.Failed select file).Count();
 
-                txtTempFoldersItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, fixedd, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
+                txtTempFoldersItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}", StringLangs.Fixed, repaired, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
             }
             catch (System.Exception ex)
             {
@@ -171,12 +171,12 @@ namespace PCSpeedUp
                 // counted in none of the three totals, so the totals can add up to less than the
                 // grid's row count.
                 int ignored = (from file in tempInternetFiles where file.Status == StringLangs.Ignored select file).Count();
-                int fixedd  = (from file in tempInternetFiles where file.Status == StringLangs.Fixed   select file).Count();
+                int repaired = (from file in tempInternetFiles where file.Status == StringLangs.Fixed   select file).Count();
                 int failed  = (from file in tempInternetFiles where file.Status == StringLangs.Failed  select file).Count();
 
                 // Produces a line like "Fixed: 3   Ignored: 1   Failed: 0" using the localized
                 // labels, with the placeholders paired label-then-count.
-                txtInternetFilesItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}",StringLangs.Fixed, fixedd, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
+                txtInternetFilesItems.Text = string.Format("{0}: {1}   {2}: {3}   {4}: {5}",StringLangs.Fixed, repaired, StringLangs.Ignored, ignored, StringLangs.Failed, failed);
             }
             catch (System.Exception ex)
             {
