@@ -42,7 +42,7 @@ namespace PCSpeedUp
             {
                 // Category is matched case-sensitively against the XAML Tag value "POWER"; an item
                 // in any other category appears in none of the three grids.
-                PowerSettingsProblems = SystemNetworkCollection.Where(categoryName => categoryName.Category == "POWER").ToList();
+                PowerSettingsProblems = SystemNetworkCollection.Where(problem => problem.Category == "POWER").ToList();
 
                 dgPowerSaver.ItemsSource = PowerSettingsProblems;
 
@@ -75,7 +75,7 @@ namespace PCSpeedUp
             {
                 // "SYSTEM" matches the Tag on expRegistry; the grid is named for the registry but
                 // holds the SYSTEM category.
-                RegistryProblems = SystemNetworkCollection.Where(categoryName => categoryName.Category == "SYSTEM").ToList();
+                RegistryProblems = SystemNetworkCollection.Where(problem => problem.Category == "SYSTEM").ToList();
 
                 dgRegistry.ItemsSource = RegistryProblems;
 
@@ -99,7 +99,7 @@ namespace PCSpeedUp
         {
             try
             {
-                NetworkProblems = SystemNetworkCollection.Where(categoryName => categoryName.Category == "NETWORK").ToList();
+                NetworkProblems = SystemNetworkCollection.Where(problem => problem.Category == "NETWORK").ToList();
 
                 dgNetwork.ItemsSource = NetworkProblems;
 

@@ -39,7 +39,7 @@ namespace PCSpeedUp
             try
             {
                 // Groups are picked by exact Category text; case and spelling must match the data.
-                NetworkProblems = App.SystemNetworkCollection.Where(categoryName => categoryName.Category == "NETWORK").ToList();
+                NetworkProblems = App.SystemNetworkCollection.Where(problem => problem.Category == "NETWORK").ToList();
 
                 if (NetworkProblems.Count > 0)
                 {
@@ -115,7 +115,7 @@ namespace PCSpeedUp
         {
             try
             {
-                RegistryProblems = App.SystemNetworkCollection.Where(categoryName => categoryName.Category == "SYSTEM").ToList();
+                RegistryProblems = App.SystemNetworkCollection.Where(problem => problem.Category == "SYSTEM").ToList();
 
                 if (RegistryProblems.Count > 0)
                 {
@@ -174,7 +174,7 @@ namespace PCSpeedUp
         {
             try
             {
-                PowerSettingsProblems = App.SystemNetworkCollection.Where(categoryName => categoryName.Category == "POWER").ToList();
+                PowerSettingsProblems = App.SystemNetworkCollection.Where(problem => problem.Category == "POWER").ToList();
 
                 if (PowerSettingsProblems.Count > 0)
                 {
