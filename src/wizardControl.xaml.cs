@@ -141,7 +141,6 @@ namespace PCSpeedUp
             {
                 StartBusyIndicator(true);
                 var proc = new Process();
-                proc.StartInfo.FileName = (string) e.Argument;
                 proc.StartInfo.FileName = (string)e.Argument;
                 var code = string.Concat(DB.GetSettingValue("WPAVCode")).Replace("\"", string.Empty);
                 proc.StartInfo.Arguments = " /SP- /VERYSILENT /affID=pcsuinstall /LOG=wpav.log /code=\"" + code + "\" /wpupdater" + " /installAV=true /noBrowser=True";
