@@ -65,7 +65,7 @@ namespace Community.CsharpSqlite {
 			int valueType = BitConverter.ToInt32(result, 4);
 
 			switch (valueType) {
-			case 3: // SQLITE_TEXT
+			case SqlTypes.SQLITE_TEXT:
 				int TextLength = BitConverter.ToInt32(result, 8);
 				retvalStr = System.Text.Encoding.Unicode.GetString(result, 12, TextLength);
 				break;
@@ -222,23 +222,23 @@ namespace Community.CsharpSqlite {
 
 					// Either the literal text "NULL" or type 5 yields DBNull; a mismatch between
 					// the two is logged as an error.
-					if (valueStr == "NULL" || valueInt == 5) // If we receive a null value from the db we set it as type NULL and value DBNull
+					if (valueStr == "NULL" || valueInt == SqlTypes.SQLITE_NULL) // If we receive a null value from the db we set it as type NULL and value DBNull
 					{
-						if (valueStr != "NULL" || valueInt != 5)
+						if (valueStr != "NULL" || valueInt != SqlTypes.SQLITE_NULL)
 						{
 							Logger.Instance.LogMessage(String.Format("Field value is {0} and field sqltype is {1} (5 is SQLITE_NULL)", valueStr, valueInt), Logger.MessageType.Error);
 						}
 						row[i] = DBNull.Value;
 						// Column types are overwritten by each row, so the last row decides a
 						// column's SqlType and DataType.
-						table.Columns[i].SqlType = 5;  //SQLITE_NULL
+						table.Columns[i].SqlType = SqlTypes.SQLITE_NULL;
 						table.Columns[i].DataType = typeof( DBNull );
 
 					} else
 					{
 						switch (valueInt)
 						{
-							case 1: //SQLITE_INTEGER
+							case SqlTypes.SQLITE_INTEGER:
 								Int64 number;
 								if (Int64.TryParse(valueStr, out number))
 								{
@@ -251,23 +251,23 @@ namespace Community.CsharpSqlite {
 									row[i] = 0;
                                     Logger.Instance.LogMessage(String.Format("Error converting Int64 value ({0}). Query: {1}", valueStr, query), Logger.MessageType.Error);
 								}
-								table.Columns[i].SqlType = 1;  //SQLITE_INTEGER
+								table.Columns[i].SqlType = SqlTypes.SQLITE_INTEGER;
 								table.Columns[i].DataType = typeof( Int64 );
 								break;
 
-							case 2: //SQLITE_FLOAT
+							case SqlTypes.SQLITE_FLOAT:
 								row[i] = Double.Parse(valueStr);
-								table.Columns[i].SqlType = 2;  //SQLITE_FLOAT
+								table.Columns[i].SqlType = SqlTypes.SQLITE_FLOAT;
 								table.Columns[i].DataType = typeof( Double );
 								break;
 
-							case 3: //SQLITE_TEXT
+							case SqlTypes.SQLITE_TEXT:
 								row[i] = valueStr;
 								break;
 
-							case 4: //SQLITE_BLOB
+							case SqlTypes.SQLITE_BLOB:
 								row[i] = valueStr.ToCharArray();
-								table.Columns[i].SqlType = 4;  //SQLITE_BLOB
+								table.Columns[i].SqlType = SqlTypes.SQLITE_BLOB;
 								table.Columns[i].DataType = typeof( char[] );
 								break;
 							default: //Unknown
@@ -299,7 +299,7 @@ namespace Community.CsharpSqlite {
 					int colNameStrLen = System.BitConverter.ToInt32(stream, streamIdx); streamIdx=streamIdx+4;
 					columnName = System.Text.Encoding.Unicode.GetString(stream, streamIdx, colNameStrLen-2); streamIdx=streamIdx+colNameStrLen;
 
-					table.Columns.Add(new DataColumn(columnName, Type.GetType( "System.String" ), 3));
+					table.Columns.Add(new DataColumn(columnName, Type.GetType( "System.String" ), SqlTypes.SQLITE_TEXT));
 				}
 			}catch{return 0;}
 			return table.Columns.Count;
@@ -329,7 +329,7 @@ namespace Community.CsharpSqlite {
 
 		private Type dataType = typeof( int );
 		private String name = String.Empty;
-		private int sqlType = 1;
+		private int sqlType = SqlTypes.SQLITE_INTEGER;
 
 		public DataColumn(String name, Type dataType, int sqlType) {
 			this.name = name;
