@@ -25,15 +25,15 @@ namespace Community.CsharpSqlite {
 
             // Check for errors.
 
-            int retvalQER = BitConverter.ToInt32(result, 0);
+            int resultCode = BitConverter.ToInt32(result, 0);
 
-            if (retvalQER != 1)
+            if (resultCode != 1)
             {
                 int expected = BitConverter.ToInt32(result, 4);
                 // The count at offset 4 is in bytes, not characters, since Encoding.Unicode takes
                 // a byte count.
                 string strError = System.Text.Encoding.Unicode.GetString(result, 8, expected);
-                throw new Exception("ERROR: DB.ExecuteNonQuery: RetVal=" + retvalQER + ": " + strError + ": " + query);
+                throw new Exception("ERROR: DB.ExecuteNonQuery: RetVal=" + resultCode + ": " + strError + ": " + query);
             }
 		}
 
@@ -49,13 +49,13 @@ namespace Community.CsharpSqlite {
             }
 
             // Check that RetVal is 1.  If not then an invalid sql query was made.
-            int retvalQER = BitConverter.ToInt32(result, 0);
+            int resultCode = BitConverter.ToInt32(result, 0);
 
-            if (retvalQER != 1)
+            if (resultCode != 1)
             {
                 int expected = BitConverter.ToInt32(result, 4);
                 string strError = System.Text.Encoding.Unicode.GetString(result, 8, expected);
-                throw new Exception("ERROR: DB.ExecuteScalar: RetVal=" + retvalQER + ": " + strError + ": " + query);
+                throw new Exception("ERROR: DB.ExecuteScalar: RetVal=" + resultCode + ": " + strError + ": " + query);
             }
 
 			string   retvalStr  = null;
@@ -91,13 +91,13 @@ namespace Community.CsharpSqlite {
             }
 
             // Check that RetVal is 1.  If not then an invalid sql query was made.
-            int retvalQER = BitConverter.ToInt32(result, 0);
+            int resultCode = BitConverter.ToInt32(result, 0);
 
-            if (retvalQER != 1)
+            if (resultCode != 1)
             {
                 int expected = BitConverter.ToInt32(result, 4);
                 string strError = System.Text.Encoding.Unicode.GetString(result, 8, expected);
-                throw new Exception("ERROR: DB.ExecuteReader: RetVal=" + retvalQER + ": " + strError + ": " + query);
+                throw new Exception("ERROR: DB.ExecuteReader: RetVal=" + resultCode + ": " + strError + ": " + query);
             }
 
 			/*
