@@ -29,10 +29,10 @@ namespace Community.CsharpSqlite {
 
             if (resultCode != 1)
             {
-                int expected = BitConverter.ToInt32(result, 4);
+                int errorLength = BitConverter.ToInt32(result, 4);
                 // The count at offset 4 is in bytes, not characters, since Encoding.Unicode takes
                 // a byte count.
-                string strError = System.Text.Encoding.Unicode.GetString(result, 8, expected);
+                string strError = System.Text.Encoding.Unicode.GetString(result, 8, errorLength);
                 throw new Exception("ERROR: DB.ExecuteNonQuery: RetVal=" + resultCode + ": " + strError + ": " + query);
             }
 		}
@@ -53,8 +53,8 @@ namespace Community.CsharpSqlite {
 
             if (resultCode != 1)
             {
-                int expected = BitConverter.ToInt32(result, 4);
-                string strError = System.Text.Encoding.Unicode.GetString(result, 8, expected);
+                int errorLength = BitConverter.ToInt32(result, 4);
+                string strError = System.Text.Encoding.Unicode.GetString(result, 8, errorLength);
                 throw new Exception("ERROR: DB.ExecuteScalar: RetVal=" + resultCode + ": " + strError + ": " + query);
             }
 
@@ -95,8 +95,8 @@ namespace Community.CsharpSqlite {
 
             if (resultCode != 1)
             {
-                int expected = BitConverter.ToInt32(result, 4);
-                string strError = System.Text.Encoding.Unicode.GetString(result, 8, expected);
+                int errorLength = BitConverter.ToInt32(result, 4);
+                string strError = System.Text.Encoding.Unicode.GetString(result, 8, errorLength);
                 throw new Exception("ERROR: DB.ExecuteReader: RetVal=" + resultCode + ": " + strError + ": " + query);
             }
 
