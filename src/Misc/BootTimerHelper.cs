@@ -146,26 +146,26 @@ namespace PCSpeedUp.Misc
 
                         if (processesSection)
                         {
-                            string[] test = fileLines.ElementAt(i).Split(';');
-                            if (test.Length == 9)
+                            string[] processFields = fileLines.ElementAt(i).Split(';');
+                            if (processFields.Length == 9)
                             {
                                 BootApplicationDetails bootApp = new BootApplicationDetails();
 
                                 bootApp.IDBoot = mainBootDetails.ID;
-                                bootApp.ProcessId = int.Parse(test[0]);
+                                bootApp.ProcessId = int.Parse(processFields[0]);
                                 processedIDs.Add(bootApp.ProcessId);
-                                bootApp.ParentProcessId = int.Parse(test[1]);
-                                bootApp.Name = test[2];
-                                bootApp.CommandLine = String.IsNullOrEmpty(test[3]) ? null : test[3].Trim();
-                                bootApp.CreationDate = String.IsNullOrEmpty(test[4]) ? DateTime.MinValue : DateTime.Parse(test[4]);
-                                bootApp.LoadTime = bootApp.CreationDate == DateTime.MinValue ? 0 : double.Parse(test[5].Replace("s", ""), CultureInfo.InvariantCulture);
-                                bootApp.TotalProcessorTime = double.Parse(test[6].Replace("s", ""), CultureInfo.InvariantCulture);
-                                bootApp.PeakVirtualMemory = double.Parse(test[7].Replace("MB", ""), CultureInfo.InvariantCulture);
-                                bootApp.TotalTransferCount = double.Parse(test[8].Replace("MB", ""), CultureInfo.InvariantCulture);
+                                bootApp.ParentProcessId = int.Parse(processFields[1]);
+                                bootApp.Name = processFields[2];
+                                bootApp.CommandLine = String.IsNullOrEmpty(processFields[3]) ? null : processFields[3].Trim();
+                                bootApp.CreationDate = String.IsNullOrEmpty(processFields[4]) ? DateTime.MinValue : DateTime.Parse(processFields[4]);
+                                bootApp.LoadTime = bootApp.CreationDate == DateTime.MinValue ? 0 : double.Parse(processFields[5].Replace("s", ""), CultureInfo.InvariantCulture);
+                                bootApp.TotalProcessorTime = double.Parse(processFields[6].Replace("s", ""), CultureInfo.InvariantCulture);
+                                bootApp.PeakVirtualMemory = double.Parse(processFields[7].Replace("MB", ""), CultureInfo.InvariantCulture);
+                                bootApp.TotalTransferCount = double.Parse(processFields[8].Replace("MB", ""), CultureInfo.InvariantCulture);
 
                                 DB.SaveBootApplication(bootApp);
                             }
-                            else if (test.Length > 9)
+                            else if (processFields.Length > 9)
                             {
                                 Misc.Logger.Instance.LogMessage(fileLines.ElementAt(i), Logger.MessageType.Boottimer);
                             }
