@@ -29,7 +29,7 @@ namespace PCSpeedUp
                 int ssdDiskCount = App.FragmentedDisksCollection.Count(disk => disk.MediaType == MediaType.SSD.ToString());
                 // Before Windows 8, a single SSD in the list hides the master checkbox. Disks then
                 // have to be chosen one by one, and CheckItems_Click leaves the hidden box alone.
-                if (ssdDiskCount != 0 && App.winVersion < WinVersion.Win8)
+                if (ssdDiskCount != 0 && App.winVersion < WindowsVersion.Win8)
                 {
                     chbxMainDiskDefrag.Visibility = Visibility.Collapsed;
                 }
@@ -40,7 +40,7 @@ namespace PCSpeedUp
                     chbxMainDiskDefrag.IsChecked = App.FragmentedDisksCollection.Count(disk => disk.IsSelected) > 0;
                 }
 
-                if (App.winVersion >= WinVersion.Win8)
+                if (App.winVersion >= WindowsVersion.Win8)
                 {
                     txtHeader.Text = StringLangs.OptimiseDrives;
                 }

@@ -69,7 +69,7 @@ namespace PCSpeedUp.Scanners {
                 bool fastBootEnabled = false;
                 // Fast startup is checked only from Windows 8 onward. Older systems return false
                 // and store nothing.
-                if (App.winVersion >= OS.Win8) {
+                if (App.winVersion >= WindowsVersion.Win8) {
                     
                     Logger.Instance.LogMessage("FastBootCheckBegin", Logger.MessageType.Info);
                     Process powercfgChecker = new Process();
