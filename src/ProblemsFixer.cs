@@ -11,12 +11,12 @@ namespace PCSpeedUp
     public class ProblemsFixer
     {
         private BackgroundWorker _worker;
-        private DoWorkEventArgs _dwea;
+        private DoWorkEventArgs _doWorkArgs;
 
-        public ProblemsFixer(BackgroundWorker worker, DoWorkEventArgs dwea)
+        public ProblemsFixer(BackgroundWorker worker, DoWorkEventArgs doWorkArgs)
         {
             _worker = worker;
-            _dwea = dwea;
+            _doWorkArgs = doWorkArgs;
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace PCSpeedUp
                         break;
                     case RegistryProblem.ActionType.Unknown:
                         // The power plan (BatterySaver) is set through powercfg.
-                        Scanners.BatterySaver.Fix(problem, _worker, _dwea);
+                        Scanners.BatterySaver.Fix(problem, _worker, _doWorkArgs);
                         break;
                 }
 
