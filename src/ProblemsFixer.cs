@@ -33,7 +33,7 @@ namespace PCSpeedUp
 
                 foreach (TProblem item in collection)
                 {
-                    IProblem problem = item as IProblem;
+                    IProblem problem = item;
 
                     // A failure on one item is logged and the loop moves on to the next item.
                     try
