@@ -118,7 +118,7 @@ namespace PCSpeedUp
         {
         }
 
-        private void Timer_Tick(object o, EventArgs sender)
+        private void Timer_Tick(object sender, EventArgs e)
         {
             try
             {
