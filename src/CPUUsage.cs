@@ -100,8 +100,8 @@ namespace PCSpeedUp
         {
             // Baselines are taken before the timer starts so the first tick yields a delta over
             // one interval.
-            PCPUUsage();
-            PRAMUsage();
+            InitCPUUsage();
+            InitRAMUsage();
 
             timer = new DispatcherTimer();
             // The network figure assumes one second between samples.
@@ -144,7 +144,7 @@ namespace PCSpeedUp
         }
 
         // Initializes the CPU Usage
-        private void PCPUUsage()
+        private void InitCPUUsage()
         {
             try
             {
@@ -157,7 +157,7 @@ namespace PCSpeedUp
         }
 
         // Initializes the RAM Usage
-        private void PRAMUsage()
+        private void InitRAMUsage()
         {
             try
             {
