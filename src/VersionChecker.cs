@@ -81,7 +81,7 @@ namespace PCSpeedUp
 
                 while (true)
                 {
-                    var iBytes = reader.Read(buffer, 0, 16384);
+                    var iBytes = reader.Read(buffer, 0, buffer.Length);
 
                     if (iBytes == 0)
                     {
