@@ -76,9 +76,6 @@ namespace PCSpeedUp.Properties {
             {
                 string strVal = string.Empty;
 
-                XmlReaderSettings settings = new XmlReaderSettings();
-                settings.XmlResolver = new XmlUrlResolver();
-
                 using XmlReader xmlFile = XmlReader.Create("Settings.settings");
                 xmlFile.MoveToContent();
                 while (xmlFile.Read())
