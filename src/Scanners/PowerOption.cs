@@ -26,7 +26,7 @@ namespace PCSpeedUp.Scanners {
         /// Startup counts as enabled only if it appears before the "not available" heading. The
         /// last line is never examined.
         /// </summary>
-        public bool CheckFastStartpMode(string inputData) {
+        public bool CheckFastStartupMode(string inputData) {
             try {
                 // Lines are split on CRLF only. Output with bare LF arrives as one line, and the
                 // result is then false unless the header line itself also contains "Fast Startup".
@@ -102,12 +102,12 @@ namespace PCSpeedUp.Scanners {
                         powercfgChecker.Stop();
                         Logger.Instance.LogMessage("FastBootCancelled", Logger.MessageType.Info);
 
-                        fastBootEnabled = CheckFastStartpMode(powercfgChecker.StandardOutput);
+                        fastBootEnabled = CheckFastStartupMode(powercfgChecker.StandardOutput);
                         Logger.Instance.LogMessage("FastBootStatus: " + fastBootEnabled.ToString(), Logger.MessageType.Info);
                     }
                     else  
                     {
-                        fastBootEnabled = CheckFastStartpMode(powercfgChecker.StandardOutput);
+                        fastBootEnabled = CheckFastStartupMode(powercfgChecker.StandardOutput);
                         Logger.Instance.LogMessage("FastBootStatus: " + fastBootEnabled.ToString(), Logger.MessageType.Info);
                     }
 

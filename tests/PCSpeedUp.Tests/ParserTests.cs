@@ -99,8 +99,8 @@ namespace PCSpeedUp.Tests
                 "");
             PowerOption option = new PowerOption(null, null);
 
-            Assert.True(option.CheckFastStartpMode(available));
-            Assert.False(option.CheckFastStartpMode(hibernationOff));
+            Assert.True(option.CheckFastStartupMode(available));
+            Assert.False(option.CheckFastStartupMode(hibernationOff));
         }
     }
 
