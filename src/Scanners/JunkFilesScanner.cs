@@ -48,7 +48,7 @@ namespace PCSpeedUp.Scanners
         /// Counts the folders Scan will visit under every fixed drive root, and fills
         /// dRootDirectories as a side effect. It must run before the root loop in Scan.
         /// </summary>
-        public int GetTotalDirectionItems()
+        public int GetTotalDirectoryItems()
         {
             // Starts at 1, so the total is never zero when it is used as a divisor.
             int count = 1;
@@ -126,7 +126,7 @@ namespace PCSpeedUp.Scanners
                     return false;
                 }
                 // This call also fills dRootDirectories, which the loop below depends on.
-                int totalItems = GetTotalDirectionItems();
+                int totalItems = GetTotalDirectoryItems();
                 int currentItem = 0;
 
                 foreach(KeyValuePair<DriveInfo, IEnumerable<DirInfo>> kvp in dRootDirectories)
