@@ -396,10 +396,10 @@ namespace PCSpeedUp.Scanners
                 {
                     try
                     {
-                        IList<FileInformation> ties = d.EnumerateFiles("*", SearchOption.AllDirectories);
-                        dInternetFiles[d] = ties;
+                        IList<FileInformation> files = d.EnumerateFiles("*", SearchOption.AllDirectories);
+                        dInternetFiles[d] = files;
                         // Starts at 1, so the divisor in the check phase is never zero.
-                        totalItems += ties.Count;
+                        totalItems += files.Count;
 
                         if (_worker.CancellationPending)
                         {
@@ -407,9 +407,9 @@ namespace PCSpeedUp.Scanners
                             return totalItems;
                         }
 
-                        IList<DirInfo> tids = d.EnumerateDirectories("*", SearchOption.AllDirectories);
-                        dInternetDirectories[d] = tids;
-                        totalItems += tids.Count;
+                        IList<DirInfo> directories = d.EnumerateDirectories("*", SearchOption.AllDirectories);
+                        dInternetDirectories[d] = directories;
+                        totalItems += directories.Count;
                     }
                     catch (Exception ex) { Logger.Instance.LogException(ex); }
                 }
