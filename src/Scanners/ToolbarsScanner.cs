@@ -373,11 +373,11 @@ namespace PCSpeedUp.Scanners
                                        if(Utils.DirectoryExists(sf.FullName))
                                        {
                                            AddDetectedToolbar(sf.FullName, BrowserType.Firefox, toolbarName, ExtensionType.FOLDER);
-                                           var subfi = new DirInfo(sf.FullName);
-                                           var subfi2 = subfi.EnumerateFiles("*", System.IO.SearchOption.TopDirectoryOnly);
-                                           foreach (var subfi3 in subfi2)
+                                           var nestedFolder = new DirInfo(sf.FullName);
+                                           var nestedFiles = nestedFolder.EnumerateFiles("*", System.IO.SearchOption.TopDirectoryOnly);
+                                           foreach (var nestedFile in nestedFiles)
                                            {
-                                               AddDetectedToolbar(subfi3.FullName, BrowserType.Firefox, toolbarName, ExtensionType.FILE);
+                                               AddDetectedToolbar(nestedFile.FullName, BrowserType.Firefox, toolbarName, ExtensionType.FILE);
                                            }
                                        }
                                    }
