@@ -336,7 +336,7 @@ namespace PCSpeedUp.Scanners
             }
         }
 
-        private void DetectFirefoxExtensionPath(string _path, string toolbarName)
+        private void DetectFirefoxExtensionPath(string extensionPath, string toolbarName)
         {
             try
             {
@@ -353,7 +353,7 @@ namespace PCSpeedUp.Scanners
                         foreach (var directory in subdirectories)
                         {
                             // The extension can be a folder or a single file, so both are checked.
-                            var folderLocation = System.IO.Path.Combine(directory.FullName, string.Format(@"extensions\{0}", _path));
+                            var folderLocation = System.IO.Path.Combine(directory.FullName, string.Format(@"extensions\{0}", extensionPath));
                             if (Utils.DirectoryExists(folderLocation))
                             {
                                 AddDetectedToolbar(folderLocation, BrowserType.Firefox, toolbarName, ExtensionType.FOLDER);
