@@ -86,15 +86,15 @@ namespace PCSpeedUp.Scanners
                 {
                     try
                     {
-                        string tmp = keyName + "\\" + subKeyName;
-                        int subKeyCount = RegistryHelper.GetSubKeyCount(tmp);
-                        int valueCount = RegistryHelper.GetValueCount(tmp);
+                        string fullKeyName = keyName + "\\" + subKeyName;
+                        int subKeyCount = RegistryHelper.GetSubKeyCount(fullKeyName);
+                        int valueCount = RegistryHelper.GetValueCount(fullKeyName);
 
                         // Only one level below each root is examined. A key with any value or
                         // child is kept.
                         if (subKeyCount == 0 && valueCount == 0)
                         {
-                            ProblemsHelper.AddRegistryProblem(_collection, "SYSTEM", PCSpeedUp.Resources.Strings.NoRegKey, tmp, "", RegistryValueKind.Unknown, null, null, RegistryProblem.ActionType.DeleteKey);
+                            ProblemsHelper.AddRegistryProblem(_collection, "SYSTEM", PCSpeedUp.Resources.Strings.NoRegKey, fullKeyName, "", RegistryValueKind.Unknown, null, null, RegistryProblem.ActionType.DeleteKey);
                         }
                     }
                     catch (Exception ex)
