@@ -94,9 +94,7 @@ namespace PCSpeedUp.Scanners
 						// This is in finally, so progress still advances for values that threw or
 						// were skipped. The count is taken before the division, so 3 of 4 gives
 						// 75.
-						int progressPercentage = (++currentItem) * 100 / totalItems;
-
-						_worker.ReportProgress(progressPercentage);
+						_worker.ReportProgress((++currentItem) * 100 / totalItems);
 					}
 				}
 			}
