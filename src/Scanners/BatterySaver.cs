@@ -49,7 +49,7 @@ namespace PCSpeedUp.Scanners
                     if (Utils.CheckIfIsLaptop() && App.winVersion != WindowsVersion.WindowsXp)
                     {
                         var processBattery = new Misc.Process();
-                        GetFileNameProcess(processBattery);
+                        SetFileNameProcess(processBattery);
                         processBattery.StartInfo.Arguments = " /getactivescheme";
                         SetSettingsProcess(processBattery);
                         // Each powercfg run is polled about once a second for up to ten seconds,
@@ -103,7 +103,7 @@ namespace PCSpeedUp.Scanners
                 try
                 {
                     var processBattery = new Misc.Process();
-                    GetFileNameProcess(processBattery);
+                    SetFileNameProcess(processBattery);
                     // If problem.Value does not parse as a GUID, or the system is XP, no arguments
                     // are set and powercfg runs with none.
                     SetArgumentsProcess(processBattery, problem.Value);
@@ -149,7 +149,7 @@ namespace PCSpeedUp.Scanners
             try
             {
                 var processBattery = new Misc.Process();
-                GetFileNameProcess(processBattery);
+                SetFileNameProcess(processBattery);
                 SetArgumentsProcess(processBattery, problem.OldValue);
                 SetSettingsProcess(processBattery);
                 processBattery.Start(1000);
@@ -211,7 +211,7 @@ namespace PCSpeedUp.Scanners
             }
         }
         
-        private static void GetFileNameProcess(Misc.Process processBattery)
+        private static void SetFileNameProcess(Misc.Process processBattery)
         {
             try
             {
