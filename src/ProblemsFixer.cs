@@ -11,12 +11,12 @@ namespace PCSpeedUp
     public class ProblemsFixer
     {
         private BackgroundWorker _worker;
-        private DoWorkEventArgs _doWorkArgs;
+        private DoWorkEventArgs _dwea;
 
-        public ProblemsFixer(BackgroundWorker worker, DoWorkEventArgs doWorkArgs)
+        public ProblemsFixer(BackgroundWorker worker, DoWorkEventArgs dwea)
         {
             _worker = worker;
-            _doWorkArgs = doWorkArgs;
+            _dwea = dwea;
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace PCSpeedUp
                         break;
                     case RegistryProblem.ActionType.Unknown:
                         // The power plan (BatterySaver) is set through powercfg.
-                        Scanners.BatterySaver.Fix(problem, _worker, _doWorkArgs);
+                        Scanners.BatterySaver.Fix(problem, _worker, _dwea);
                         break;
                 }
 

@@ -11,13 +11,13 @@ namespace PCSpeedUp
     public class ProblemsRestorer
     {
         private BackgroundWorker _worker; 
-        private DoWorkEventArgs _doWorkArgs;
+        private DoWorkEventArgs _dwea;
         private string _restorationPoint;
 
-        public ProblemsRestorer(BackgroundWorker worker, DoWorkEventArgs doWorkArgs, string restorationPoint)
+        public ProblemsRestorer(BackgroundWorker worker, DoWorkEventArgs dwea, string restorationPoint)
         {
             _worker = worker;
-            _doWorkArgs = doWorkArgs;
+            _dwea = dwea;
             _restorationPoint = restorationPoint;
         }
 
@@ -87,7 +87,7 @@ namespace PCSpeedUp
                     case RegistryProblem.ActionType.Unknown:
                         // The power plan goes back through powercfg, which also drops the record
                         // or marks the problem Failed.
-                        Scanners.BatterySaver.Restore(problem, _worker, _doWorkArgs, _restorationPoint);
+                        Scanners.BatterySaver.Restore(problem, _worker, _dwea, _restorationPoint);
                         return;
                 }                               
                                 

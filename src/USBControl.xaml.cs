@@ -861,13 +861,13 @@ namespace PCSpeedUp
             }
         }
 
-        public void Scan(BackgroundWorker worker, DoWorkEventArgs doWorkArgs, MainWindow form, bool ssdCheck)
+        public void Scan(BackgroundWorker worker, DoWorkEventArgs dwea, MainWindow form, bool ssdCheck)
         {
             try
             {
                 if (worker.CancellationPending)
                 {
-                    doWorkArgs.Cancel = true;
+                    dwea.Cancel = true;
                     return;
                 }
                 worker.ReportProgress(0);
