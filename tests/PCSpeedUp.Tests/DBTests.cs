@@ -14,10 +14,6 @@ namespace PCSpeedUp.Tests
     [Collection("Service")]
     public class DBTests
     {
-        public DBTests(ServiceFixture fixture)
-        {
-        }
-
         [Fact]
         public void RegistryProblemKeepsQuotesAndCategory()
         {
