@@ -209,7 +209,7 @@ namespace PCSpeedUp.Tests
         private static void WithPeer(Action call, params byte[][] parts)
         {
             PCSUService.Service.Stop();
-            TcpListener peer = new TcpListener(IPAddress.Loopback, 4522);
+            TcpListener peer = new TcpListener(IPAddress.Loopback, PCSUService.Service.Port);
             peer.Start();
             try
             {
